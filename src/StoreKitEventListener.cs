@@ -1,0 +1,8 @@
+using UnityEngine;
+
+
+public class StoreKitEventListener : MonoBehaviour
+{
+	private GameManager GM;
+
+}

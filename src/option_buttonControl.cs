@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Start and Update are empty, so this component has no behaviour.
+/// </summary>
+public class option_buttonControl : MonoBehaviour {
+	void Start () {
+	}
+
+	void Update () {
+	}
+}
