@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using CommonModule;
 
 public static class AssetBundleManager
 {
@@ -283,4 +282,25 @@ public static class AssetBundleManager
 			Unload(fileName,1,breaker);
 		}
 	}	
+
+	// Overloads without a version: they use version 1, as the other callers do.
+	public static AssetBundle getAssetBundle(string fileName)
+	{
+		return getAssetBundle(fileName, 1);
+	}
+
+	public static IEnumerator loadAssetBundle(string fileName)
+	{
+		return loadAssetBundle(fileName, 1);
+	}
+
+	public static IEnumerator downloadAssetBundle(string fileName, string fileURL)
+	{
+		return downloadAssetBundle(fileName, fileURL, 1);
+	}
+
+	public static void Unload(string fileName)
+	{
+		Unload(fileName, 1, false);
+	}
 }

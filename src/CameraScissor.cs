@@ -1,5 +1,5 @@
 using UnityEngine;
-using CommonFunc;
+using static CommonFunc;
 
 /// <summary>
 /// Keeps every camera at 16:9 by shrinking camera rects and adding black cameras over the margins.

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CommonFunc;
+using static CommonFunc;
 
 /// <summary>
 /// Character list row that loads its icon, numbers, gauges and tier pips lazily once visible, and

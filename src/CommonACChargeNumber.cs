@@ -1,5 +1,5 @@
 using UnityEngine;
-using CommonFunc;
+using static CommonFunc;
 
 /// <summary>
 /// Draws a price of up to seven digits with two commas and a currency sign picked by region.

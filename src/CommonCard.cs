@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CommonFunc;
+using static CommonFunc;
 
 /// <summary>
 /// Card view that loads its art from an asset bundle and shows level digits, tier pips, a mask

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CommonFunc;
+using static CommonFunc;
 
 /// <summary>
 /// Large card that adds talent, passion and visual gauges to the base card.

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CommonFunc;
+using static CommonFunc;
 
 /// <summary>
 /// Small card that chooses the special or normal small bundle before base setup.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CommonFunc;
+using static CommonFunc;
 
 /// <summary>
 /// Base for card list screens; subclasses fill initCardList and use the helpers to spawn cards.

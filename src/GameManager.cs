@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using Constains;
+using static Constains;
 using System.Security.Cryptography;
 using FiveRocksUnity;
 
@@ -799,8 +799,7 @@ public class GameManager : MonoBehaviour, FiveRocksActionRequestHandler
                 yield return new WaitForFixedUpdate();
             }
         }
-        else
-            networkQueue.Enqueue(netType);
+        networkQueue.Enqueue(netType);
 
         // The loop repeats while networkRetrySwitch is set. A success clears it, so a retry runs
         // the same netType with the same values again.
@@ -828,6 +827,7 @@ public class GameManager : MonoBehaviour, FiveRocksActionRequestHandler
                     case Constains.networkType.getLoading:
                         yield return StartCoroutine(NM.networkGetLoading());
                         break;
+                    case Constains.networkType.getBanner:
                     case Constains.networkType.getMainFrame:
                         yield return StartCoroutine(NM.networkPostMainFrame(GM.User.user_id));
                         break;
@@ -922,6 +922,7 @@ public class GameManager : MonoBehaviour, FiveRocksActionRequestHandler
                     #endregion
 
                     #region 상점
+                    case Constains.networkType.officeNameChange:
                     case Constains.networkType.postPurchaseItem:
                         yield return StartCoroutine(NM.networkPostItemPurchase(value[0], value[1], value[2]));
                         break;
@@ -1044,6 +1045,7 @@ public class GameManager : MonoBehaviour, FiveRocksActionRequestHandler
                     case Constains.networkType.postQuestEventResultAll:
                         yield return StartCoroutine(NM.networkPostEventResultAll(value[0]));
                         break;
+                    case Constains.networkType.postQuestEventPlay:
                     case Constains.networkType.postQuestPlayEvent:
                         yield return StartCoroutine(NM.networkPostPlayEventQuest(value[0]));
                         break;
@@ -1095,9 +1097,9 @@ public class GameManager : MonoBehaviour, FiveRocksActionRequestHandler
 
                     #region 구매
                     case Constains.networkType.purchasetoserver:
-                        // The scene name for purchase analytics arrives as the fifth value.
-                        string acScene = value[4];
-                        yield return StartCoroutine(NM.networkPostBuyCashItem(value[0], value[1], value[2], value[3], null, acScene));
+                        // The coupon id arrives as the fifth value; KT and U+ send three values, T-store four.
+                        string acScene = value.Length > 4 ? value[4] : null;
+                        yield return StartCoroutine(NM.networkPostBuyCashItem(value[0], value[1], value[2], value.Length > 3 ? value[3] : null, null, acScene));
                         break;
                         #endregion
 

@@ -1542,7 +1542,7 @@ public class NetworkManager : MonoBehaviour {
 			string tempID = (string) parseText["data"]["temporary_email"];
 			string tempPWD = (string) parseText["data"]["temporary_password"];
 
-			string[] writeData = {CommonCrypt.EncryptString_Aes(tempID, "YOUR_FILE_KEY"), CommonCrypt.EncryptString_Aes(tempPWD, "YOUR_FILE_KEY"), GM.GM.Gamedata.registered_email.ToString()};
+			string[] writeData = {CommonCrypt.EncryptString_Aes(tempID, "LOGIN_DATA_KEY"), CommonCrypt.EncryptString_Aes(tempPWD, "LOGIN_DATA_KEY"), GM.GM.Gamedata.registered_email.ToString()};
 			File.WriteAllLines(CommonFunc.pathForDocumentsFile("login.data"), writeData);
 		}
 	}
@@ -3188,7 +3188,7 @@ public class NetworkManager : MonoBehaviour {
 			cashItemDic.Add("receipt", purchaseData);
 			cashItemDic.Add("signature", signature);
 		}
-		else if(GM.storeType == Constains.storeType.ONESTORE) {
+		else if(GM.storeType == Constains.storeType.TSTORE) {
 			cashItemDic.Add("store", GM.storeType.ToString());
 			
 			cashItemDic.Add("receipt", purchaseData);

@@ -270,7 +270,7 @@ public class PaymentManager : MonoBehaviour
 	//          T-Store
 	//********************************************
 	public IEnumerator TStore_Purchase(string itemNum) {
-		if (GM.NM.getServerType() == Constains.serverList.KR_MSServer || serverChanged) {
+		if (GM.NM.getServerType() == Constains.serverList.KR_MainServer || serverChanged) {
 			GM.androidActivityObject.Call("tstoreIAP_Purchase", int.Parse(itemNum));
 		}
 		else if (GM.NM.getServerType() == Constains.serverList.KR_TestServer) {
@@ -462,7 +462,7 @@ public class PaymentManager : MonoBehaviour
 			GM.sendFiveRocksValueEvent("AC", storeType.ToString (), Constains.cashAmount [index] + Constains.cashBonus [index], false, scene);
 
 
-			if (GM.NM.getServerType () == Constains.serverList.KR_MSServer) {
+			if (GM.NM.getServerType () == Constains.serverList.KR_MainServer) {
 				// FiveRocks 
 				switch (Application.platform) {
 				case RuntimePlatform.Android:

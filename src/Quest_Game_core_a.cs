@@ -9,7 +9,6 @@ using System.Security.Cryptography;
 using System.Xml.Serialization;
 
 using UnityEngine.UI;
-using FiveRocks;
 
 public partial class Quest_Game_core : MonoBehaviour {
 	
@@ -484,7 +483,7 @@ public partial class Quest_Game_core : MonoBehaviour {
 			{
 				// Auto play presses ahead of the note by the offset for its preset judgement, and
 				// releases on LongEnd.
-				if ((noteListL[0].type == Constains.stage_noteType.Single ||
+				if ((noteListL[0].type == Constains.stage_noteType.Normal ||
 					noteListL[0].type == Constains.stage_noteType.Double ||
                     noteListL[0].type == Constains.stage_noteType.Special ||
 					noteListL[0].type == Constains.stage_noteType.LongStart) && 
@@ -500,7 +499,7 @@ public partial class Quest_Game_core : MonoBehaviour {
 			}
 			if (noteListR.Count > 0)
 			{
-				if ((noteListR[0].type == Constains.stage_noteType.Single ||
+				if ((noteListR[0].type == Constains.stage_noteType.Normal ||
 					noteListR[0].type == Constains.stage_noteType.Double ||
                     noteListR[0].type == Constains.stage_noteType.Special ||
 					noteListR[0].type == Constains.stage_noteType.LongStart) && 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using FiveRocks;
+using System.Collections;
 
 
 public partial class Quest_Game_core : MonoBehaviour {
@@ -106,6 +106,88 @@ public partial class Quest_Game_core : MonoBehaviour {
                     break;
             }
         }
+    }
+
+    /// <summary>
+    /// Builds the stage from stageData: music, judgement windows, note scores, the unit's SD
+    /// characters and the notes. noteArray holds "L4,R5,..." (lane, then the start in beats or
+    /// seconds by noteType), noteTypeArray one stage_noteType name per note, both in time order.
+    /// </summary>
+    protected virtual IEnumerator initRhythmGame()
+    {
+        yield return StartCoroutine(GM.loadAssetBundle(stageData.musicFile + ".unity3d"));
+        AM.setAudioAsset(GM.getAssetBundle(stageData.musicFile + ".unity3d"));
+        AS = AM.getAudioSource();
+        musicNameObject.text = stageData.musicName;
+        isAuto = GM.GM.Gamedata.isAuto;
+        setInterval(stageData);
+        // The lanes turn 90/12 degrees per beat (times rhythmSpeed), so a note placed by its time
+        // reaches the hit point at that time.
+        rhythmSpinSpeed = 90.0f / 12.0f * rhythmSpeed / stageData.musicMPB;
+
+        // Note score (perfect, great, good, bad) is the unit's stats weighted by the stage bonus.
+        int power = 0;
+        foreach (Constains.cardStruct card in stageData.cardData)
+            power += (int)(card.talent * stageData.bonusT + card.passion * stageData.bonusP + card.visual * stageData.bonusV);
+        addScoreValue = new int[] { power, power * 3 / 4, power / 2, 0 };
+
+        // Members 1..3 stand at basicCharPos 0..2; member 1 is the centre.
+        List<Quest_Game_SDChar> sdCharList = new List<Quest_Game_SDChar>();
+        for (int i = 1; i <= 3; i++)
+        {
+            GameObject sdObj = Instantiate(SDcharacterPrefab) as GameObject;
+            sdObj.transform.parent = charObject.transform;
+            sdObj.transform.localPosition = basicCharPos[i - 1];
+            sdObj.transform.localScale = basicCharScale[i - 1];
+            yield return StartCoroutine(sdObj.GetComponent<Quest_Game_SDChar>().initSDChar(stageData.cardData.Find(x => x.id == stageData.unitData.memberList[i]).card_id));
+            sdCharList.Add(sdObj.GetComponent<Quest_Game_SDChar>());
+        }
+        charAnimManager.initCharAnim(sdCharList, stageData.musicMPB);
+
+        string[] notes = stageData.noteArray.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+        string[] types = stageData.noteTypeArray.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+        stageData.noteList = new List<Constains.stage_note>();
+        for (int i = 0; i < notes.Length; i++)
+        {
+            Constains.stage_note note = new Constains.stage_note();
+            note.LR = (Constains.stage_noteLR)Enum.Parse(typeof(Constains.stage_noteLR), notes[i].Trim().Substring(0, 1));
+            note.startTime = float.Parse(notes[i].Trim().Substring(1));
+            note.type = (Constains.stage_noteType)Enum.Parse(typeof(Constains.stage_noteType), types[i].Trim());
+            note.special = (note.type == Constains.stage_noteType.Special);
+            stageData.noteList.Add(note);
+        }
+
+        // makeLongNote finds the LongEnd in the whole noteList, so all notes are parsed first.
+        for (int i = 0; i < stageData.noteList.Count; i++)
+        {
+            Constains.stage_note note = stageData.noteList[i];
+            note.noteObject = Instantiate(rhythmNotePrefabSet[0]) as GameObject;
+            Quest_Game_Note noteCore = note.noteObject.GetComponent<Quest_Game_Note>();
+            if (note.special)
+                noteCore.noteImage[0].sprite = noteCore.specialSprite;
+            if (note.type == Constains.stage_noteType.Double)
+            {
+                GameObject doubleLine = Instantiate(rhythmNoteDoubleLinePrefab) as GameObject;
+                noteCore.doubleLineTransform = doubleLine.transform;
+                noteCore.doubleLineImage = doubleLine.GetComponent<Quest_Game_DoubleLine>().getDoubleLineImage();
+            }
+
+            note.noteObject.transform.parent = (note.LR == Constains.stage_noteLR.L) ? noteL : noteR;
+            note.noteObject.transform.position = note.noteObject.transform.parent.position - new Vector3(0, 0, 2);
+            // The angle of makeLongNote's first piece, which follows this note.
+            note.noteObject.transform.eulerAngles =
+                new Vector3(0.0f, 0.0f, -((loadTimeConverter(note.startTime) / stageData.musicMPB) * 90) / 12.0f * rhythmSpeed + 90 + 35.5f);
+            stageData.noteList[i] = note;
+
+            if (note.LR == Constains.stage_noteLR.L)
+                noteListL.Add(note);
+            else
+                noteListR.Add(note);
+            if (note.type == Constains.stage_noteType.LongStart)
+                makeLongNote(note, default(Constains.stage_note), note.LR);
+        }
+
+        initRhythmComplete = true;
     }
 
     /// <summary>

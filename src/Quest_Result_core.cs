@@ -386,6 +386,25 @@ public partial class Quest_Result_core : MonoBehaviour {
 		}
 
 	/// <summary>
+	/// Fills the counters from the quest result, then runs the phases in turn. Each is started by
+	/// name so that resultSeqSkip can stop it, and is over once nowPhase is back to none.
+	/// </summary>
+	private IEnumerator resultSeq() {
+		Constains.questGameResult QGR	= QRS.gameResult;
+		gameSet		= new int[]{ QGR.perfect , QGR.great , QGR.good , QGR.bad , QGR.maxcombo };
+		scoreSet	= new int[]{ QGR.score , QGR.extra , QGR.chara };
+		rewardSet	= new int[]{ QRS.gold , QRS.exp , QRS.sc };
+		// The rank sprite is named after the rank letter, e.g. ..._S for "s" or "S".
+		if( QRS.rank != null )	rankSpriteRenderer.sprite	= System.Array.Find( rankSprite , x => x.name.EndsWith( "_" + QRS.rank.ToUpper() ) );
+
+		foreach( string phase in new string[]{ "resultSeqResult" , "resultSeqScore" , "resultSeqRank" , "resultSeqReward" } ) {
+			StartCoroutine( phase );
+			do	yield return null;	while( nowPhase != resultPhase.none );
+			}
+		yield return StartCoroutine( "resultSeqUnit" );
+		}
+
+	/// <summary>
 	/// 성공시 파이브락 이벤트 발생..
 	/// </summary>
 	private void frocksValueSend() {

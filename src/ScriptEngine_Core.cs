@@ -646,6 +646,127 @@ public partial class ScriptEngine_Core : MonoBehaviour
         }
     }
 
+    // Function Controller: runs one command of a line, then takes its marker off scriptFuncQueue.
+    // Next, ScoutSceneSearch, ScoutNext and NextScoutIndex have no function here and only end.
+    protected virtual IEnumerator readScriptFunction(Constains.scriptFunction SCF)
+    {
+        List<Constains.scriptElement> readData = SCF.element;
+
+        switch (SCF.type)
+        {
+            case Constains.scriptFunction.scriptType.Text:
+                yield return StartCoroutine(readScriptFuncText(readData));
+                break;
+            case Constains.scriptFunction.scriptType.AddText:
+                yield return StartCoroutine(readScriptFuncAddText(readData));
+                break;
+            case Constains.scriptFunction.scriptType.BGIMG:
+                yield return StartCoroutine(readScriptFuncBGIMG(readData));
+                break;
+            case Constains.scriptFunction.scriptType.EVENTCG:
+                yield return StartCoroutine(readScriptFuncEventCG(readData));
+                break;
+            case Constains.scriptFunction.scriptType.BGM:
+                yield return StartCoroutine(readScriptFuncBgm(readData));
+                break;
+            case Constains.scriptFunction.scriptType.Effect:
+                yield return StartCoroutine(readScriptFuncEffect(readData));
+                break;
+            case Constains.scriptFunction.scriptType.Voice:
+                yield return StartCoroutine(readScriptFuncVoice(readData));
+                break;
+            case Constains.scriptFunction.scriptType.AddChar:
+                yield return StartCoroutine(readScriptFuncAddChar(readData));
+                break;
+            case Constains.scriptFunction.scriptType.DelChar:
+                yield return StartCoroutine(readScriptFuncDelChar(readData));
+                break;
+            case Constains.scriptFunction.scriptType.ChangeImage:
+                yield return StartCoroutine(readScriptFuncSetCharImg(readData));
+                break;
+            case Constains.scriptFunction.scriptType.TextWindowOpen:
+                yield return StartCoroutine(showTextWindow(readData));
+                break;
+            case Constains.scriptFunction.scriptType.TextWindowClose:
+                yield return StartCoroutine(closeTextWindow(readData));
+                break;
+            case Constains.scriptFunction.scriptType.Select:
+                readScriptFuncSelect(readData);
+                break;
+            case Constains.scriptFunction.scriptType.Scale:
+                yield return StartCoroutine(readScriptFuncScale(readData));
+                break;
+            case Constains.scriptFunction.scriptType.ShakeBG:
+                yield return StartCoroutine(readScriptFuncShakeBG(readData));
+                break;
+            case Constains.scriptFunction.scriptType.Move:
+                yield return StartCoroutine(readScriptFuncMove(readData));
+                break;
+            case Constains.scriptFunction.scriptType.NextLine:
+                yield return StartCoroutine(nextLine(readData));
+                break;
+            case Constains.scriptFunction.scriptType.RandomScene:
+                // The scene index range is given as startX (first) and endX (excluded).
+                funcRandomScene(int.Parse(readData.Find(x => x.name == Constains.scriptElement.scriptEleName.startX).value),
+                    int.Parse(readData.Find(x => x.name == Constains.scriptElement.scriptEleName.endX).value));
+                break;
+            case Constains.scriptFunction.scriptType.MoveScene:
+                yield return StartCoroutine(readScriptFuncMoveScene(readData));
+                break;
+            case Constains.scriptFunction.scriptType.End:
+                closeEngine();
+                break;
+            case Constains.scriptFunction.scriptType.ScoutSelect:
+                yield return StartCoroutine(readScriptFuncSelectScouter(readData));
+                break;
+            case Constains.scriptFunction.scriptType.ScoutSearch:
+                yield return StartCoroutine(readScriptFuncScoutSearch(readData));
+                break;
+            case Constains.scriptFunction.scriptType.SetBlackMask:
+                yield return StartCoroutine(readScriptFuncSetBlackMask(readData));
+                break;
+            case Constains.scriptFunction.scriptType.SetWhiteMask:
+                yield return StartCoroutine(readScriptFuncSetWhiteMask(readData));
+                break;
+            case Constains.scriptFunction.scriptType.EventAnime:
+                yield return StartCoroutine(readScriptFuncEventAnimation(readData));
+                break;
+            case Constains.scriptFunction.scriptType.AddItem:
+                yield return StartCoroutine(readScriptFuncAddItem(readData));
+                break;
+            case Constains.scriptFunction.scriptType.DelItem:
+                yield return StartCoroutine(readScriptFuncDelItem(readData));
+                break;
+            case Constains.scriptFunction.scriptType.SetMental:
+                initMental();
+                break;
+            case Constains.scriptFunction.scriptType.AuditionStart:
+                yield return StartCoroutine(readScriptFuncAuditionStart(readData));
+                break;
+            case Constains.scriptFunction.scriptType.AuditionNext:
+                yield return StartCoroutine(readScriptFuncAuditionNext(readData));
+                break;
+            case Constains.scriptFunction.scriptType.AuditionEnd:
+                yield return StartCoroutine(readScriptFuncAuditionEnd(readData));
+                break;
+            case Constains.scriptFunction.scriptType.Wait:
+                yield return StartCoroutine(readScriptFuncWait(readData));
+                break;
+            case Constains.scriptFunction.scriptType.SetHitBlocker:
+                yield return StartCoroutine(readScriptFuncSetHitBlocker(readData));
+                break;
+            case Constains.scriptFunction.scriptType.Yugami:
+                yield return StartCoroutine(readScriptFuncYugami(readData));
+                break;
+        }
+
+        // closeEngine of a subclass may already have cleared the queue.
+        if (scriptFuncQueue.Count > 0)
+        {
+            scriptFuncQueue.Dequeue();
+        }
+    }
+
     /// <summary>
     /// -1 means the last scene. Any other value is used as is, so a FindIndex miss (-1) from
     /// funcMoveSceneCode also goes to the last scene. Values past the end make readScriptLine fall

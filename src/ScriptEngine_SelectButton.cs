@@ -81,7 +81,7 @@ public class ScriptEngine_SelectButton : CommonButton {
 						SE_C.closeSelect();
 						if(!GM.getNetworkError() && Application.loadedLevelName == "scene_ScriptEngine")
 						{
-							GM.sendFiveRocksValueEvent("AP","Conversation",15);
+							GM.sendFiveRocksValueEvent("AP","Conversation",15,true);
 							GameObject convEffect = Instantiate(SE_C.convEffectPrefab) as GameObject;
 							convEffect.transform.parent = SE_C.transform;
 							yield return StartCoroutine(convEffect.GetComponent<ScriptEngine_Conv_Effect>().showEffect(selection));

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CommonFunc;
+using static CommonFunc;
 
 /// <summary>
 /// Scroll indicator whose bar size follows the list length and whose position follows the list's y.

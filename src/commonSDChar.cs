@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using FiveRocks;
 using System.Collections.Generic;
 using SimpleJSON;
 using System.IO;
@@ -23,6 +22,10 @@ public class commonSDChar : MonoBehaviour {
 	protected string lastAnimString;
 	protected enum objType {body, effFront, effBack};
 	public enum flip {left, right};
+	// Body slots of sd_char (slot 1 is the body init shows) and overlays of sd_effects (99 clears).
+	public enum mode {default_returns = 1, cmuse_echange_angry, cmuse_echange_blank_sd, cmuse_echange_cheers, cmuse_echange_headturn3,
+		cmuse_echange_joy, cmuse_echange_jump, cmuse_echange_rebellion, cmuse_echange_rebellion2};
+	public enum effect {dust, firecracker, landstreaker, scarlet_light, sparkle, sparkle2, streamer};
 	string[] animName = new string[]{"notice", "walking", "singing_success", "singing_fail", "waiting", "lucky", "unlucky"};
 	protected AssetBundle AB;
 	protected AssetBundle ABEff;

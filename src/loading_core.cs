@@ -1,4 +1,4 @@
-using Constains;
+using static Constains;
 using System.Collections;
 using ex2D.Detail;
 using UnityEngine;

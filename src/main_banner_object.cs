@@ -22,7 +22,7 @@ public class main_banner_object : CommonButton {
 		AssetBundle ab	= GM.getAssetBundle("banner.unity3d");
 		bannerImage.sprite = GM.getAssetBundleSprite(ab, banner.img);
 
-		switch(menuFunc)
+		switch(banner.type)
 		{
 			case "event_quest":
 			case "event_shop":

@@ -4,7 +4,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Collections.Generic;
-using Constains;
+using static Constains;
 
 public class main_core : MonoBehaviour
 {
@@ -546,8 +546,8 @@ public class main_core : MonoBehaviour
         string savePath = CommonFunc.pathForDocumentsFile("login.data");
         string[] loginFile = File.ReadAllLines(savePath);
         
-        string loginID = CommonCrypt.DecryptString_Aes(loginFile[0], "PLACEHOLDER_AES_KEY");
-	    string loginPW = CommonCrypt.DecryptString_Aes(loginFile[1], "PLACEHOLDER_AES_KEY");
+        string loginID = CommonCrypt.DecryptString_Aes(loginFile[0], "LOGIN_DATA_KEY");
+	    string loginPW = CommonCrypt.DecryptString_Aes(loginFile[1], "LOGIN_DATA_KEY");
         GM.GM.Gamedata.registered_email = bool.Parse(loginFile[2]);
 
         string loginPWMD5 = CommonFunc.GetMd5Hash(loginPW);
@@ -570,7 +570,7 @@ public class main_core : MonoBehaviour
         yield return StartCoroutine(GM.network(networkType.postLogin, loginData));
         if (!GM.getNetworkError())
         {            
-            string[] writeData = new string[]{CommonCrypt.EncryptString_Aes(loginID, "PLACEHOLDER_AES_KEY"), CommonCrypt.EncryptString_Aes(loginPW, "PLACEHOLDER_AES_KEY"), GM.GM.Gamedata.registered_email.ToString()};
+            string[] writeData = new string[]{CommonCrypt.EncryptString_Aes(loginID, "LOGIN_DATA_KEY"), CommonCrypt.EncryptString_Aes(loginPW, "LOGIN_DATA_KEY"), GM.GM.Gamedata.registered_email.ToString()};
             File.WriteAllLines(CommonFunc.pathForDocumentsFile("login.data"), writeData);
 
             if (GM.GM.AttendanceInfo.stamp && GM.GM.AttendanceInfo.count < 28)

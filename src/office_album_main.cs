@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using Constains;
+using static Constains;
 
 public class office_album_main : MonoBehaviour 
 {

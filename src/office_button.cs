@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Constains;
+using static Constains;
 
 public class office_button : CommonButton 
 { 

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using static Constains;
 
 public class office_friendObject_core : CommonButton 
 {

@@ -188,7 +188,7 @@ public class option_core : MonoBehaviour {
         {
             string savePath = CommonFunc.pathForDocumentsFile("login.data");
             string[] loginData = File.ReadAllLines(savePath);
-            loginID = CommonCrypt.DecryptString_Aes(loginData[0], "LOGIN_DATA_KEY_PLACEHOLDER");
+            loginID = CommonCrypt.DecryptString_Aes(loginData[0], "LOGIN_DATA_KEY");
         }
         registerGUIStyle.fontSize = CommonFunc.calcFontSize(25f);
        
@@ -428,8 +428,8 @@ public class option_core : MonoBehaviour {
                 {
                     string savePath = CommonFunc.pathForDocumentsFile("login.data");
                     string[] loginData = File.ReadAllLines(savePath);
-                    prev_email = CommonCrypt.DecryptString_Aes(loginData[0], "LOGIN_DATA_KEY_PLACEHOLDER");
-                    prev_password = CommonCrypt.DecryptString_Aes(loginData[1], "LOGIN_DATA_KEY_PLACEHOLDER");
+                    prev_email = CommonCrypt.DecryptString_Aes(loginData[0], "LOGIN_DATA_KEY");
+                    prev_password = CommonCrypt.DecryptString_Aes(loginData[1], "LOGIN_DATA_KEY");
                 }
 
                 string totalStr = emailStr + "|" + CommonFunc.GetMd5Hash(passwordStr_reg) + "|" + prev_email + "|" + prev_password + "|" + birthMonthStr + "|" + birthDayStr;
@@ -441,8 +441,8 @@ public class option_core : MonoBehaviour {
                     GM.GM.Gamedata.registered_email = true;
 
                     string[] writeData = new string[3];
-                    writeData[0] = CommonCrypt.EncryptString_Aes(emailStr, "LOGIN_DATA_KEY_PLACEHOLDER");
-                    writeData[1] = CommonCrypt.EncryptString_Aes(passwordStr_reg, "LOGIN_DATA_KEY_PLACEHOLDER");
+                    writeData[0] = CommonCrypt.EncryptString_Aes(emailStr, "LOGIN_DATA_KEY");
+                    writeData[1] = CommonCrypt.EncryptString_Aes(passwordStr_reg, "LOGIN_DATA_KEY");
                     writeData[2] = GM.GM.Gamedata.registered_email.ToString();
                     File.WriteAllLines(CommonFunc.pathForDocumentsFile("login.data"), writeData);
 
@@ -474,7 +474,7 @@ public class option_core : MonoBehaviour {
     public void checkPassword(string password)
     {
         string savedPW = string.Empty;
-        string inputPW = CommonCrypt.EncryptString_Aes(password, "LOGIN_DATA_KEY_PLACEHOLDER");
+        string inputPW = CommonCrypt.EncryptString_Aes(password, "LOGIN_DATA_KEY");
 
         if (File.Exists(CommonFunc.pathForDocumentsFile("login.data")))
         {
@@ -593,8 +593,8 @@ public class option_core : MonoBehaviour {
             {
                 string savePath = CommonFunc.pathForDocumentsFile("login.data");
                 string[] loginData = File.ReadAllLines(savePath);
-                useremail = CommonCrypt.DecryptString_Aes(loginData[0], "LOGIN_DATA_KEY_PLACEHOLDER");
-                prev_password = CommonCrypt.DecryptString_Aes(loginData[1], "LOGIN_DATA_KEY_PLACEHOLDER");
+                useremail = CommonCrypt.DecryptString_Aes(loginData[0], "LOGIN_DATA_KEY");
+                prev_password = CommonCrypt.DecryptString_Aes(loginData[1], "LOGIN_DATA_KEY");
             }
 
             string totalStr = useremail + "|" + CommonFunc.GetMd5Hash(passwordStr_chg) + "|" + useremail + "|" + CommonFunc.GetMd5Hash(prev_password);
@@ -604,8 +604,8 @@ public class option_core : MonoBehaviour {
                 GM.GM.Gamedata.registered_email = true;
 
                 string[] writeData = new string[3];
-                writeData[0] = CommonCrypt.EncryptString_Aes(useremail, "LOGIN_DATA_KEY_PLACEHOLDER");
-                writeData[1] = CommonCrypt.EncryptString_Aes(passwordStr_chg, "LOGIN_DATA_KEY_PLACEHOLDER");
+                writeData[0] = CommonCrypt.EncryptString_Aes(useremail, "LOGIN_DATA_KEY");
+                writeData[1] = CommonCrypt.EncryptString_Aes(passwordStr_chg, "LOGIN_DATA_KEY");
                 writeData[2] = GM.GM.Gamedata.registered_email.ToString();
                 File.WriteAllLines(CommonFunc.pathForDocumentsFile("login.data"), writeData);
 

@@ -41,7 +41,7 @@ public class option_passwordCheckPopup : CommonPopupCore
     {
         string savePath = CommonFunc.pathForDocumentsFile("login.data");
         string[] loginData = File.ReadAllLines(savePath);
-        string loginID = CommonCrypt.DecryptString_Aes(loginData[0], "LOGIN_DATA_KEY_PLACEHOLDER");
+        string loginID = CommonCrypt.DecryptString_Aes(loginData[0], "LOGIN_DATA_KEY");
         char[] loginIDArray = loginID.ToCharArray();
         for (int i = 0; i < 3; i++)
         {

@@ -27,7 +27,7 @@ public class produce_button : CommonButton {
                 // the selected card is in CardList, since Find would return no match otherwise.
                 if (GM.GM.CardList.Find(x=>x.id == GM.GM.Gamedata.now_select_card).character_id<900)
                 {
-                    popup = Instantiate(popupPrefab) as GameObject;
+                    popup = Instantiate(GM.popupPrefab) as GameObject;
                     // The OK popup appears when release mode opens, before any card has been
                     // checked.
                     popup.GetComponent<CommonPopupCore>().initPopup(CommonPopupCore.popupType.OK, "warning", StringManager.getString("produce_0"));

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Constains;
+using static Constains;
 using Live2D;
 
 /// <summary>

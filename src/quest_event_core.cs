@@ -124,7 +124,7 @@ public class quest_event_core : MonoBehaviour
 
         // isEnd comes from the server response and must be set before initEventTop, which starts
         // the countdowns only while the event is running.
-        this.isEnd = GM.GM.eventQuest.isEnd;
+        this.isEnd = GM.GM.Gamedata.nowEventQuest.isEnd;
 
         yield return StartCoroutine(questTop.initEventTop());
 
@@ -157,7 +157,7 @@ public class quest_event_core : MonoBehaviour
             GM.GM.Gamedata.eventEndChecked = true;
             GM.SetOption(false);
             GameObject popup = Instantiate(GM.popupPrefab) as GameObject;
-            popup.GetComponent<CommonPopupCore>().initPopup(CommonPopupCore.popupType.OK, "warning", StringManager.getString("questRare_8", new string[] { GM.GM.eventQuest.score.ToString(), GM.GM.eventQuest.myRank.ranking.ToString() }), "common_back");
+            popup.GetComponent<CommonPopupCore>().initPopup(CommonPopupCore.popupType.OK, "warning", StringManager.getString("questRare_8", new string[] { GM.GM.Gamedata.nowEventQuest.score.ToString(), GM.GM.Gamedata.nowEventQuest.myRank.ranking.ToString() }), "common_SceneBack");
             popup.GetComponent<CommonPopupCore>().buttonCancel.SetActive(false);
         }
     }
@@ -248,7 +248,7 @@ public class quest_event_core : MonoBehaviour
             GM.GM.Gamedata.eventEndChecked = true;
             GM.SetOption(false);
             GameObject popup = Instantiate(GM.popupPrefab) as GameObject;
-            popup.GetComponent<CommonPopupCore>().initPopup(CommonPopupCore.popupType.OK, "warning", StringManager.getString("questRare_8", new string[] { GM.GM.eventQuest.score.ToString(), GM.GM.eventQuest.myRank.ranking.ToString()}), "common_back");
+            popup.GetComponent<CommonPopupCore>().initPopup(CommonPopupCore.popupType.OK, "warning", StringManager.getString("questRare_8", new string[] { GM.GM.Gamedata.nowEventQuest.score.ToString(), GM.GM.Gamedata.nowEventQuest.myRank.ranking.ToString()}), "common_SceneBack");
             popup.GetComponent<CommonPopupCore>().buttonCancel.SetActive(false);
 
             iTween.MoveTo(this.startGameButton, new Vector3(-20, -380, -101), 0.2f);

@@ -53,7 +53,7 @@ public class quest_main_core : MonoBehaviour {
 				if(GM.GM.Gamedata.eventEndChecked == false){
 					GameObject popup;
 					popup = Instantiate(GM.popupPrefab) as GameObject;
-					popup.GetComponent<CommonPopupCore>().initPopup(CommonPopupCore.popupType.OK,"warning",StringManager.getString("questRare_8", GM.GM.eventQuest.score.ToString(), GM.GM.eventQuest.myRank.ranking.ToString()));
+					popup.GetComponent<CommonPopupCore>().initPopup(CommonPopupCore.popupType.OK,"warning",StringManager.getString("questRare_8", GM.GM.Gamedata.nowEventQuest.score.ToString(), GM.GM.Gamedata.nowEventQuest.myRank.ranking.ToString()));
 					popup.GetComponent<CommonPopupCore>().buttonCancel.SetActive(false);
 					GM.GM.Gamedata.eventEndChecked = true;
 					GM.SetOption(false);
@@ -105,7 +105,7 @@ public class quest_main_core : MonoBehaviour {
 		rareQuestSpot.localPosition = new Vector3(55.0f,260.0f,0.0f);
 		for(int i = 0; i < GM.GM.rareQuestList.Count;++i){
 			GameObject rareQuest = Instantiate(rareQuestObjectPrefab) as GameObject;
-			rareQuest.name = GM.GM.rareQuestList[i].rare_id.ToString();
+			rareQuest.name = GM.GM.rareQuestList[i].rare_gid.ToString();
 			rareQuest.transform.parent = rareQuestSpot;
 			// Rare quests stack 200 units apart starting at -40, e.g. the third (i = 2) sits at
 			// -440; the get button goes in the next free slot below them.

@@ -65,11 +65,11 @@ public class rollbook_object : MonoBehaviour
         {
             case "GD":
                 IconImg.sprite = goldSprite;
-                quantity.setNumberSprite(attend.reward);
+                quantity.setNumberSprite(attend.reward, false);
                 break;
             case "AC":
                 IconImg.sprite = acSprite;
-                quantity.setNumberSprite(attend.reward);
+                quantity.setNumberSprite(attend.reward, false);
                 break;
 				case "IT":
                     AssetBundle ImageAsset = AssetBundleManager.getAssetBundle("shopitem.unity3d");

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using CommonFunc_DLL;
 using FiveRocksUnity;
 
 /// <summary>
@@ -586,8 +585,8 @@ public class tutorialManager : MonoBehaviour {
 
 		string savePath = CommonFunc.pathForDocumentsFile ("login.data");
 		string[] loginFile = System.IO.File.ReadAllLines (savePath);
-		string loginID = CommonCrypt.DecryptString_Aes( loginFile[0], "LOGIN_DATA_KEY_PLACEHOLDER" );
-		string loginPW = CommonCrypt.DecryptString_Aes( loginFile[1], "LOGIN_DATA_KEY_PLACEHOLDER" );
+		string loginID = CommonCrypt.DecryptString_Aes( loginFile[0], "LOGIN_DATA_KEY" );
+		string loginPW = CommonCrypt.DecryptString_Aes( loginFile[1], "LOGIN_DATA_KEY" );
 		GM.GM.Gamedata.registered_email = bool.Parse( loginFile[2] );
 		string loginPWMD5 = CommonFunc.GetMd5Hash( loginPW );
 		string loginData = "";
@@ -607,8 +606,8 @@ public class tutorialManager : MonoBehaviour {
 
 		if (!GM.getNetworkError()) {
 			string[] writeData = { 
-				CommonCrypt.EncryptString_Aes( loginID, "LOGIN_DATA_KEY_PLACEHOLDER" ), 
-				CommonCrypt.EncryptString_Aes( loginPW, "LOGIN_DATA_KEY_PLACEHOLDER" ),
+				CommonCrypt.EncryptString_Aes( loginID, "LOGIN_DATA_KEY" ), 
+				CommonCrypt.EncryptString_Aes( loginPW, "LOGIN_DATA_KEY" ),
 				GM.GM.Gamedata.registered_email.ToString()
 			};
 

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Constains;
+using static Constains;
 using System.IO;
 
 /// <summary>
@@ -172,9 +172,8 @@ public class voiceAssetDownloader_core : MonoBehaviour
             // queued gives 5 / 23.
             loadingObject.GetComponent<loading_core>().setGauge( downloadList.Count + assetDownloadQueue.Count, i + 1 );
         }
-        // Stops waiting at one remaining entry, so a single download may still be running when
-        // this returns.
-        while ( assetDownloadQueue.Count > 1 )
+        // Waits until every download has been verified.
+        while ( assetDownloadQueue.Count > 0 )
         {
             yield return new WaitForEndOfFrame();
         }
