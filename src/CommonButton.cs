@@ -60,7 +60,7 @@ public class CommonButton : MonoBehaviour {
 	IEnumerator runFunc(IEnumerator func, bool sound) {
 		currentState = State.ButtonUP;
 		setClickEffect(false);
-		if(sound) {
+		if(sound && GM.AM != null) {
 			GM.AM.PlayAudioOnce("SE_SYSTEM_01");
 		}
 		yield return StartCoroutine(func);

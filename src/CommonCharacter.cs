@@ -15,6 +15,7 @@ public class CommonCharacter : LAppCore {
 
 	void Awake() {
 		originScale = transform.localScale;
+		uniqueNum = -1;		// nothing to release until a character is made
 	}
 
 	public IEnumerator setCardID(int card_id, bool touchEnabled, bool stopUpdate, float scale, float alpha) {

@@ -57,11 +57,12 @@ public class NoticeBar_core : MonoBehaviour {
 	// Buys an AP/SC item (by shop_item_id) and uses it at once; check asks first.
 	public void doPointBuynUse(string shopItemID, bool check) {
 		Constains.itemStruct item = GM.GM.itemShopList.Find(x => x.shop_item_id.ToString() == shopItemID);
+		int price = item.price_type == "AC" ? item.price_cash : item.price_type == "GD" ? item.price_gold : item.price_etc;
 		if(check) {
-			showPopup(StringManager.getString("store_10", new string[]{item.itemName, item.quantity.ToString()}), "common_point_buy_n_use_checked", shopItemID);
-		} else if(item.price_type == "AC" && GM.GM.User.amusement_coin < item.price_cash) {
+			showPopup(StringManager.getString("topbar_6", new string[]{item.itemName, price.ToString()}), "common_point_buy_n_use_checked", shopItemID);
+		} else if(item.price_type == "AC" && GM.GM.User.amusement_coin < price) {
 			showPopup(StringManager.getString("common_0"), "common_ac_charge_popup", null);
-		} else if(item.price_type == "GD" && GM.GM.User.gold < item.price_gold) {
+		} else if(item.price_type == "GD" && GM.GM.User.gold < price) {
 			showPopup(StringManager.getString("common_1"), null, null);
 		} else {
 			StartCoroutine(pointCharge(Constains.networkType.postBuyNUseItem, shopItemID));

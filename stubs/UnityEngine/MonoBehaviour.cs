@@ -49,8 +49,6 @@ namespace UnityEngine {
 		}
 		// As in Unity 4, only coroutines started by name can be stopped by name.
 		public void StopCoroutine(string methodName) { Player.StopCoroutines(this, c => c.name == methodName); }
-		public void StopCoroutine(IEnumerator routine) { Player.StopCoroutines(this, c => c.routine == routine); }
-		public void StopCoroutine(Coroutine routine) { Player.StopCoroutines(this, c => c == routine); }
 		public void StopAllCoroutines() { Player.StopCoroutines(this, c => true); }
 	}
 }

@@ -17,6 +17,7 @@ namespace UnityEngine
 		byte[] data;
 		string err;
 		AssetBundle bundle;
+		Task task;
 
 		public WWW(string url) : this(url, null, null) {}
 
@@ -39,7 +40,7 @@ namespace UnityEngine
 						req.Content.Headers.TryAddWithoutValidation(k, v);
 				}
 			}
-			Task.Run(async () => {
+			task = Task.Run(async () => {
 				try {
 					using (var res = await client.SendAsync(req)) {
 						data = await res.Content.ReadAsByteArrayAsync();
@@ -64,7 +65,14 @@ namespace UnityEngine
 		}
 
 		public bool isDone { get { return done; } }
-		public bool keepWaiting { get { return !done; } }
+		// A coroutine waiting on the request waits for the response within the frame, so frame counts stay repeatable.
+		public bool keepWaiting {
+			get {
+				if (task != null)
+					task.Wait();
+				return !done;
+			}
+		}
 		public string error { get { return done ? err : null; } }
 		public byte[] bytes { get { return done && data != null ? data : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); } }

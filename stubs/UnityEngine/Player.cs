@@ -11,8 +11,6 @@ namespace UnityEngine {
 		public static event Action<string> LevelLoaded;
 		// Raised by Reset, for the other engine parts' host state.
 		internal static event Action ResetHooks;
-		// Raised once per frame before the OnGUI calls.
-		internal static event Action GUIPass;
 		public static bool quitRequested;
 		public static string openedURL;
 
@@ -22,6 +20,7 @@ namespace UnityEngine {
 		internal static string pendingLevel;
 		const int Fixed = 0, Update = 1, End = 2;
 		static int phase = Update;
+		static bool resetting;
 
 		// A prefab: an object outside the scene (never found, updated or woken) that Instantiate copies into the scene.
 		// Add its children by setting their parent before adding components to them.
@@ -41,7 +40,7 @@ namespace UnityEngine {
 			for (bool any = true; any; ) {
 				any = false;
 				foreach (MonoBehaviour mb in Behaviours()) {
-					if (mb.started || !mb.enabled || !mb.go.live) continue;
+					if (mb.started || mb.destroyed || !mb.enabled || !mb.go.live) continue;
 					mb.started = any = true;
 					IEnumerator r = Call(mb, "Start") as IEnumerator;
 					if (r != null) StartCoroutine(mb, r, null);
@@ -53,7 +52,6 @@ namespace UnityEngine {
 				if (go.live) foreach (Component c in go.components.ToArray())
 					if (!c.destroyed) try { c.EngineFrame(); } catch (Exception e) { Console.Error.WriteLine(e); }
 			Run("LateUpdate");
-			if (GUIPass != null) GUIPass();
 			Run("OnGUI");
 			phase = End;
 			Resume(End);
@@ -85,12 +83,12 @@ namespace UnityEngine {
 		public static void ApplicationPause(bool paused) { foreach (MonoBehaviour mb in Behaviours()) Call(mb, "OnApplicationPause", paused); }
 		public static void ApplicationQuit() { foreach (MonoBehaviour mb in Behaviours()) Call(mb, "OnApplicationQuit"); }
 
-		// Forgets every object (no callbacks), coroutine and pending work; time, level, input and screen back to the start.
+		// Destroys every object (OnDisable/OnDestroy run, as when play stops; no coroutine starts meanwhile) and forgets all
+		// pending work; time, level, input and screen back to the start.
 		public static void Reset() {
-			foreach (GameObject go in objects) {
-				go.destroyed = true;
-				foreach (Component c in go.components) c.destroyed = true;
-			}
+			resetting = true;
+			foreach (GameObject go in objects.ToArray()) if (go.transform.parentT == null) DestroyNow(go);
+			resetting = false;
 			objects.Clear();
 			coroutines.Clear();
 			destroys.Clear();
@@ -200,6 +198,10 @@ namespace UnityEngine {
 		// ---- coroutines ----
 		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string name) {
 			Coroutine c = new Coroutine { routine = routine, owner = mb, name = name };
+			if (resetting) {
+				c.done = true;
+				return c;
+			}
 			if (mb.destroyed || !mb.go.live) {
 				Console.Error.WriteLine("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
 				c.done = true;
@@ -259,10 +261,10 @@ namespace UnityEngine {
 		}
 
 		// ---- reflection ----
-		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
 		// A method of 0 or 1 parameters declared in the type or a base below MonoBehaviour, any access; the wanted arity first.
 		internal static MethodInfo FindMethod(Type type, string name, bool withArg) {
-			string key = type.AssemblyQualifiedName + ":" + name + withArg;
+			var key = (type, name, withArg);
 			MethodInfo found;
 			if (methods.TryGetValue(key, out found)) return found;
 			MethodInfo other = null;

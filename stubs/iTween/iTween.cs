@@ -154,7 +154,7 @@ public class iTween : MonoBehaviour {
 	// the time by distance; the default is 1 second.
 	static void Launch(GameObject target, Hashtable args, string type, Vector3 from, Vector3 to) {
 		foreach (iTween old in target.GetComponents<iTween>()) {
-			if (old.type == type) {
+			if (old.type == type && !old.stopped) {
 				old.Kill();
 			}
 		}
