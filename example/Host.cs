@@ -70,7 +70,7 @@ public static class Host
 	public static GameManager CreateGameMaster()
 	{
 		// Built inactive and woken at the end, as a scene's objects wake with their inspector values set.
-		GameObject gm = new GameObject("GameManager");
+		GameObject gm = new GameObject("GAMEMASTER");
 		gm.SetActive(false);
 		gm.tag = "GAMEMASTER";
 		gm.AddComponent<AudioSource>();

@@ -163,15 +163,15 @@ public partial class Server {
 		int level = I(uc["level"]), tier = I(uc["tier"]);
 		foreach(string k in new[] { "technic", "visual", "passion" }) c[k] = I(m[k]) + (level - 1) * 5 + tier * 10;
 		c["next_exp"] = NextExp(level);
-		c["tier_lower_bound"] = tier * 100;
-		c["tier_upper_bound"] = tier * 100 + 100;
+		c["tier_lower_bound"] = 1;
+		c["tier_upper_bound"] = 5;
 		return c;
 	}
 
 	// a new user_cards row of card_id for the user
 	JsonObject NewCard(int uid, int cardId) {
 		JsonObject uc = new JsonObject { ["id"] = NextId("user_cards"), ["user_id"] = uid, ["card_id"] = cardId, ["costume"] = false, ["level"] = 1,
-			["exp"] = 0, ["mental"] = 100, ["tier"] = 0, ["tier_point"] = 0, ["is_special"] = false, ["l2d"] = false, ["first_scout"] = true, ["first_evolve"] = false };
+			["exp"] = 0, ["mental"] = 100, ["tier"] = 1, ["tier_point"] = 0, ["is_special"] = false, ["l2d"] = false, ["first_scout"] = true, ["first_evolve"] = false };
 		Arr("user_cards").Add(uc);
 		return uc;
 	}

@@ -1,0 +1,54 @@
+// The tests' host: a fresh engine, data folder and server stand-in for each test, and the boot that the
+// example runs. The engine's state is static, so tests run one at a time.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class TestHost : IDisposable
+{
+	public GameServer.Server Server;
+	public GameManager GM;
+	public string DataPath;
+
+	public TestHost()
+	{
+		Player.Reset();
+		DataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		Server = Host.StartServer("http://127.0.0.1:" + port + "/");
+		Player.LevelLoaded += Host.OnLevelLoaded;
+	}
+
+	// scene_Intro with the GAMEMASTER, the data-charge popup tapped away, run until scene_Logo.
+	public void Boot(bool untilLogo = true)
+	{
+		Application.LoadLevel("scene_Intro");
+		Player.Step();
+		GM = Host.CreateGameMaster();
+		Run(() => GameObject.FindGameObjectWithTag("Popup") != null || GM.initialized);
+		GameObject popup = GameObject.FindGameObjectWithTag("Popup");
+		if (popup != null && untilLogo) Host.Tap(popup.GetComponent<CommonPopupCore>().buttonAccept);
+		if (untilLogo) Assert.True(Run(() => Application.loadedLevelName == "scene_Logo"));
+	}
+
+	public bool Run(Func<bool> cond, int frames = 60 * 60)
+	{
+		return Player.RunUntil(cond, frames);
+	}
+
+	public void Dispose()
+	{
+		Player.Reset();
+		Server.Stop();
+		try { Directory.Delete(DataPath, true); } catch { }
+	}
+}
