@@ -7,13 +7,11 @@ using UnityEngine;
 
 public static class Host
 {
-	public static string Root {
-		get {
-			string dir = AppContext.BaseDirectory;
-			while (dir != null && !File.Exists(Path.Combine(dir, "Game.csproj")))
-				dir = Path.GetDirectoryName(dir);
-			return dir;
-		}
+	// The repository root: above this file's folder.
+	public static string Root { get { return RootOf(); } }
+	static string RootOf([System.Runtime.CompilerServices.CallerFilePath] string file = "")
+	{
+		return Path.GetDirectoryName(Path.GetDirectoryName(file));
 	}
 
 	// The server stand-in, started in-process on this machine unless GAME_SERVER_URL names one.

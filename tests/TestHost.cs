@@ -20,6 +20,7 @@ public class TestHost : IDisposable
 		Player.Reset();
 		DataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
+		Environment.SetEnvironmentVariable("GAME_RESOURCES_PATH", Path.Combine(Host.Root, "Resources"));
 		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 		l.Start();
 		int port = ((IPEndPoint)l.LocalEndpoint).Port;
