@@ -46,9 +46,15 @@ public static class Host
 
 	public static GameObject PopupPrefab()
 	{
-		GameObject p = Player.NewPrefab("popup");
+		return PopupPrefab<CommonPopupCore>("popup");
+	}
+
+	// A popup prefab carrying T (CommonPopupCore or a popup deriving from it) with the parts every popup has.
+	public static GameObject PopupPrefab<T>(string name) where T : CommonPopupCore
+	{
+		GameObject p = Player.NewPrefab(name);
 		p.tag = "Popup";
-		CommonPopupCore core = p.AddComponent<CommonPopupCore>();
+		T core = p.AddComponent<T>();
 		core.screenMask = Add<SpriteRenderer>(p, "mask");
 		core.secretaryImage = Add<SpriteRenderer>(p, "secretary");
 		core.objectSubject = Add<SpriteRenderer>(p, "subject").gameObject;
@@ -79,6 +85,7 @@ public static class Host
 		GM.versionCode = "1.0.0";
 		GM.bundleIdentifier = "com.example.game";
 		GM.AssetDownload = true;
+		GM.tutorialSwitch = false;	// only a join turns the tutorial on
 		GM.SDPopupSprites = new Sprite[20];
 		gm.AddComponent<NetworkManager>();
 		gm.AddComponent<AudioManager>();
@@ -120,10 +127,16 @@ public static class Host
 		GM.NoticeBar = bar;
 		GM.networkWorkingObjectSet = Add<Transform>(gm, "NetworkWorking").gameObject;
 
-		TM.hitblocker = Add<BoxCollider>(gm, "HitBlocker", "HitBlocker").gameObject;
-		TM.hitblockerBreaker = Add<BoxCollider>(gm, "HitBlockerBreaker", "HitBlockerBreaker").gameObject;
+		// The tutorial's blockers are prefabs that tutorialManager instantiates, not objects of the scene.
+		TM.hitblocker = Player.NewPrefab("HitBlocker");
+		TM.hitblocker.tag = "HitBlocker";
+		TM.hitblocker.AddComponent<BoxCollider>();
+		TM.hitblockerBreaker = Player.NewPrefab("HitBlockerBreaker");
+		TM.hitblockerBreaker.tag = "HitBlockerBreaker";
+		TM.hitblockerBreaker.AddComponent<BoxCollider>();
+		TM.hitblockerBreaker.AddComponent<tutorial_HtiBlockerBreaker>();
 		AchM.archivementObject = Add<Transform>(gm, "Achievement").gameObject;
-		AchM.archivementIcon = Add<SpriteRenderer>(AchM.archivementObject, "icon");
+		AchM.archivementIcon = Add<SpriteRenderer>(AchM.archivementObject, "achievementIcon");
 		AchM.archivementText = Add<TextMesh>(AchM.archivementObject, "text");
 		gm.SetActive(true);
 		return GM;

@@ -89,9 +89,9 @@ public class CommonButton : MonoBehaviour {
 		yield return null;
 	}
 
-	// A long press does what a tap does unless a button says otherwise.
+	// A long press on a plain button does nothing; a button that has one says so (as a drag).
 	public virtual IEnumerator buttonLongFunc() {
-		return buttonFunc();
+		yield return null;
 	}
 
 	// A drag over a plain button (e.g. scrolling a list) does nothing.

@@ -220,6 +220,8 @@ public partial class Quest_Game_core : MonoBehaviour {
 	public virtual IEnumerator endGame(bool stageclear)
 	{
 		GM.GM.Gamedata.questResult.gameResult = resultCalc(stageclear);
+		// Emptied before posting: only a success answer fills the rewards again.
+		GM.GM.Gamedata.questResult.rewards = new List<Constains.questResultReward>();
 		
 		Constains.questGameResult QGR = GM.GM.Gamedata.questResult.gameResult;
 		if (stageclear)
@@ -260,7 +262,6 @@ public partial class Quest_Game_core : MonoBehaviour {
 		else
 		{
 			GM.GM.Gamedata.questResult.success = false;
-			GM.GM.Gamedata.questResult.rewards = new List<Constains.questResultReward>();
 		}
 		
 		if(!GM.getNetworkError())

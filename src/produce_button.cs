@@ -44,14 +44,14 @@ public class produce_button : CommonButton {
                 produce.showMultiSelectPopup("eject");
                 break;
             case "produce_buildup_on":
-                // Both the tutorial and the normal path make the same call.
+                // The tutorial skips the level cap check; the normal path makes it.
                 if (GM.tutorial)
                 {
                     produce.CheckCardLVTire(false);
                 }
                 else
                 {
-                    produce.CheckCardLVTire(false);
+                    produce.CheckCardLVTire(true);
                 }
                 break;
             case "produce_buildup":

@@ -346,9 +346,9 @@ public class shop_core : MonoBehaviour {
 
             GameObject popupObject = Instantiate(GM.popupPrefab) as GameObject;
             if (couponUsable) {
-                popupObject.GetComponent<CommonPopupCore>().initPopup(CommonPopupCore.popupType.OK, "buy", StringManager.getString("store_8", new string[]{itemBuyInfo.effect}), "shop_gold_purchase", itemBuyInfo.shop_item_id.ToString());
+                popupObject.GetComponent<CommonPopupCore>().initPopup(CommonPopupCore.popupType.OK, "buy", StringManager.getString("store_8", new string[]{itemBuyInfo.quantity.ToString()}), "shop_gold_purchase", itemBuyInfo.shop_item_id.ToString());
             } else {
-                popupObject.GetComponent<CommonPopupCore>().initPopup(CommonPopupCore.popupType.OK, "buy", StringManager.getString("store_6", new string[]{itemBuyInfo.effect}), "shop_gold_purchase", itemBuyInfo.shop_item_id.ToString());
+                popupObject.GetComponent<CommonPopupCore>().initPopup(CommonPopupCore.popupType.OK, "buy", StringManager.getString("store_6", new string[]{itemBuyInfo.quantity.ToString()}), "shop_gold_purchase", itemBuyInfo.shop_item_id.ToString());
             }
 
         } else if (sceneType == SceneType.acshop) {
@@ -473,10 +473,10 @@ public class shop_core : MonoBehaviour {
                 GM.AM.PlayAudioOnce("SE_SYSTEM_15", false);
             } else if (sceneType == SceneType.goldshop) {
                 Constains.itemStruct shopItem = GM.GM.itemShopList.Find(x => x.shop_item_id.ToString() == itemID);
-                // Two analytics events are sent: prism spent (price_cash) and gold gained (effect
-                // parsed as an int).
+                // Two analytics events are sent: prism spent (price_cash) and gold gained (the pack's
+                // quantity).
                 GM.sendFiveRocksValueEvent(shopItem.price_type, "BuyGold", shopItem.price_cash, true, "Shop");
-                GM.sendFiveRocksValueEvent("GD", "BuyGold", Int32.Parse(shopItem.effect), false, "Shop");
+                GM.sendFiveRocksValueEvent("GD", "BuyGold", shopItem.quantity, false, "Shop");
 
                 // Coupons are fetched again after a gold buy. The panel is redrawn only if that
                 // fetch succeeds, but the success popup shows either way.

@@ -20,7 +20,7 @@ public class shop_itemBuyPopup_Core : CommonPopupCore {
 			if(i < entries.Count){
 				selectButtons[i].GetComponent<shop_button>().menuFuncValue = entries[i].shop_item_id.ToString();
 				quantityNumbers[i].setNumberSprite(entries[i].quantity);
-				priceNumbers[i].setNumberSprite(entries[i].price_type == "AC" ? entries[i].price_cash : entries[i].price_gold);
+				priceNumbers[i].setNumberSprite(entries[i].price_type == "AC" ? entries[i].price_cash : entries[i].price_type == "GD" ? entries[i].price_gold : entries[i].price_etc);
 			}
 		}
 		changeChecker(selectButtons[0].name, entries[0].shop_item_id.ToString());

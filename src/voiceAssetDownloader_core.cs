@@ -199,6 +199,8 @@ public class voiceAssetDownloader_core : MonoBehaviour
         {
             if ( dirInfo.Exists ) dirInfo.Delete( true );   
         }
+        // The pack's bundles themselves (L_<id>_NN.unity3d, where the download saved them).
+        foreach ( string file in Directory.GetFiles( CommonFunc.pathForDocumentsDirectory( string.Empty ), "L_" + characterID + "_*.unity3d" ) ) File.Delete( file );
 
         // Requires a scene object named exactly characterID.
         GameObject.Find( characterID ).GetComponent<voiceAssetDownloader_object>().resetObjectStatus( characterID );

@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,12 @@ public class TestHost : IDisposable
 	public TestHost()
 	{
 		Player.Reset();
+		// A new run of the game: AssetBundleManager's static lists forget the last run's bundles.
+		foreach (FieldInfo f in typeof(AssetBundleManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static)) {
+			object v = f.GetValue(null);
+			MethodInfo clear = v == null ? null : v.GetType().GetMethod("Clear", Type.EmptyTypes);
+			if (clear != null) clear.Invoke(v, null);
+		}
 		DataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
 		Environment.SetEnvironmentVariable("GAME_RESOURCES_PATH", Path.Combine(Host.Root, "Resources"));

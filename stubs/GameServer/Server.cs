@@ -545,7 +545,7 @@ public partial class Server {
 		});
 		Route("POST", @"purchase/(\w+)", r => {
 			JsonObject u = Me(r);
-			Match m = Regex.Match(r.Args[0], @"^acj0(\d+)$");
+			Match m = Regex.Match(r.Args[0], @"^acj0(\d+)$", RegexOptions.IgnoreCase);		// PaymentManager upper-cases the code (ACJ03)
 			int[] amount = { 10, 50, 100, 300, 500, 1000 }, bonus = { 0, 0, 10, 45, 100, 250 };		// Constains.cashAmount / cashBonus
 			int n = m.Success ? int.Parse(m.Groups[1].Value) : 0;
 			if(n < 1 || n > 6) throw No("Unknown product.");

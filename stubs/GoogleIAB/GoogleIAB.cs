@@ -15,7 +15,7 @@ public class GoogleSkuInfo {
 }
 
 public static class GoogleIAB {
-	static bool completeNextPurchase;
+	internal static bool completeNextPurchase;
 	static int orderCount;
 
 	// Test-only: the next purchaseProduct completes (once). Nothing else makes a purchase pass.
@@ -100,8 +100,10 @@ public class GoogleIABManager : MonoBehaviour {
 		}
 	}
 
-	// Only Player.Reset destroys this object: the subscribers of the finished run are dropped with it.
+	// Only Player.Reset destroys this object: the subscribers of the finished run, and a completion it left unused,
+	// are dropped with it.
 	void OnDestroy() {
+		GoogleIAB.completeNextPurchase = false;
 		billingSupportedEvent = null;
 		billingNotSupportedEvent = null;
 		queryInventorySucceededEvent = null;

@@ -44,6 +44,7 @@ namespace UnityEngine {
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(string className) { return AddComponent(FindType(className)); }
 		public Component AddComponent(Type type) {
+			if (type == typeof(Transform)) return trans;		// an object has one Transform
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;
 			components.Add(c);

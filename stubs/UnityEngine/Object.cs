@@ -17,7 +17,8 @@ namespace UnityEngine {
 		public override int GetHashCode() { return id; }
 		public override bool Equals(object o) { return o == null ? IsNull(this) : o is Object && this == (Object)o; }
 
-		static bool IsNull(Object o) { return (object)o == null || o.destroyed; }
+		// A component made with `new` (no GameObject) is null, as in the engine.
+		static bool IsNull(Object o) { return (object)o == null || o.destroyed || (o is Component && ((Component)o).go == null); }
 		public static bool operator ==(Object a, Object b) {
 			bool an = IsNull(a), bn = IsNull(b);
 			return an || bn ? an && bn : ReferenceEquals(a, b);
@@ -40,7 +41,7 @@ namespace UnityEngine {
 
 		public static Object FindObjectOfType(Type type) {
 			foreach (GameObject go in Player.objects.ToArray())
-				if (go.activeInHierarchy) foreach (Component c in go.components)
+				if (go.live) foreach (Component c in go.components)
 					if (type.IsInstanceOfType(c) && !c.destroyed) return c;
 			return null;
 		}

@@ -1,0 +1,307 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// scene_Login (join, login, login.data), scene_tutorial (the tutorial's first phase) and scene_Rollbook (the day's stamp).
+public class LoginTests : TestHost
+{
+	login_core login;
+	login_button startButton, continueButton, check1, check2, accept, joinButton, loginButton;
+	rollbook_core rollbook;
+
+	public LoginTests()
+	{
+		Player.LevelLoaded += OnLevel;
+	}
+
+	void OnLevel(string level)
+	{
+		if (level == "scene_Login") BuildLogin();
+		else if (level == "scene_tutorial") Host.Add<tutorial_core>(null, "Tutorial");
+		else if (level == "scene_Rollbook") BuildRollbook();
+	}
+
+	// ---- scene builders ----
+	void BuildLogin()
+	{
+		GameObject go = new GameObject("Login");
+		go.SetActive(false);
+		login = go.AddComponent<login_core>();
+		login.versionText = Host.Add<TextMesh>(go, "Version");
+		login.logo_big = Host.Add<SpriteRenderer>(go, "LogoBig");
+		login.logo_small = Host.Add<SpriteRenderer>(go, "LogoSmall");
+		login.termsWindow = Window(go, "Terms");
+		login.termsWindow_JP = Window(go, "TermsJP");
+		login.joinWindow = Window(go, "Join");
+		login.loginWindow = Window(go, "LoginWindow");
+		login.textMeshes = new TextMesh[4];
+		for (int i = 0; i < 4; i++)
+			login.textMeshes[i] = Host.Add<TextMesh>(go, "Field" + i);
+		login.textMeshesBaseString = new string[] { "nickname", "code", "id", "password" };
+		login.textwarnings = new TextMesh[0];
+		login.loginGUIStyle = new GUIStyle();
+		login.termsGUIStyle = new GUIStyle();
+		startButton = Btn(go, "login_start", new Vector3(0, -4, 0));
+		login.startButton = startButton.GetComponent<SpriteRenderer>();
+		continueButton = Btn(go, "login_continue", new Vector3(2, -4, 0));
+		login.continueButton = continueButton.gameObject;
+		login.terms1Button_kr = check1 = Btn(login.termsWindow, "terms_check_1", new Vector3(-2, 1, 0));
+		login.terms2Button_kr = check2 = Btn(login.termsWindow, "terms_check_2", new Vector3(-2, 0, 0));
+		accept = Btn(login.termsWindow, "terms_accept", new Vector3(2, 0, 0));
+		login.terms1Button_jp = Btn(login.termsWindow_JP, "terms_check_1", new Vector3(-2, 1, 0));
+		login.joinButton = joinButton = Btn(login.joinWindow, "login_join", new Vector3(2, 1, 0));
+		loginButton = Btn(login.loginWindow, "login_login", new Vector3(2, 2, 0));
+		go.SetActive(true);
+	}
+
+	static GameObject Window(GameObject parent, string name)
+	{
+		GameObject w = Host.Add<Transform>(parent, name).gameObject;
+		w.transform.position = new Vector3(1500, 0, -1);
+		return w;
+	}
+
+	static login_button Btn(GameObject parent, string func, Vector3 pos)
+	{
+		login_button b = Host.Button<login_button>(parent, func, pos);
+		b.menuFunc = func;
+		b.checkerSprites = new Sprite[] { new Sprite(), new Sprite() };
+		return b;
+	}
+
+	void BuildRollbook()
+	{
+		GameObject go = new GameObject("Rollbook");
+		go.SetActive(false);
+		go.tag = "ReAction";
+		go.AddComponent<BoxCollider>().size = new Vector3(4, 4, 1);
+		go.AddComponent<rollbook_button>();	// the whole book, tapped once the stamp is down
+		rollbook = go.AddComponent<rollbook_core>();
+		rollbook.rollbookList = Host.Add<Transform>(go, "List");
+		rollbook.titleText = Host.Add<TextMesh>(go, "Title");
+		rollbook.monthText = Host.Add<TextMesh>(go, "Month");
+		rollbook.basicDesc = Host.Add<TextMesh>(go, "Basic");
+		rollbook.detailDesc = Host.Add<TextMesh>(go, "Detail");
+		for (int i = 0; i < 28; i++)
+			Host.Add<Transform>(go, (i + 1).ToString()).localPosition = new Vector3(i % 7 * 100, -(i / 7) * 100, 0);
+		GameObject p = Player.NewPrefab("Stamp");
+		p.AddComponent<SpriteRenderer>();
+		rollbook_object stamp = p.AddComponent<rollbook_object>();
+		stamp.IconImg = Host.Add<SpriteRenderer>(p, "Icon");
+		stamp.boxSprites = new Sprite[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
+		stamp.goldSprite = new Sprite();
+		stamp.acSprite = new Sprite();
+		stamp.quantity = Host.Add<Common_reward_number>(p, "Quantity");
+		GameObject q = stamp.quantity.gameObject;
+		q.AddComponent<SpriteRenderer>();
+		stamp.quantity.numberObject = Enumerable.Range(0, 6).Select(i => Host.Add<SpriteRenderer>(q, "Digit" + i)).ToArray();
+		stamp.quantity.numberSprite = Enumerable.Range(0, 10).Select(i => new Sprite()).ToArray();
+		stamp.quantity.etcObject = Host.Add<SpriteRenderer>(q, "Etc");
+		rollbook.StampPrefab = p;
+		go.SetActive(true);
+	}
+
+	// tutorialScriptEnginePrefab: the engine with the inspector objects its talk touches.
+	static GameObject TutorialEnginePrefab()
+	{
+		GameObject p = Player.NewPrefab("TutorialEngine");
+		p.tag = "ReAction";
+		p.AddComponent<BoxCollider>().size = new Vector3(4, 4, 1);
+		p.AddComponent<ScriptEngine_XML_Loader>();
+		tutorialEngineAddon engine = p.AddComponent<tutorialEngineAddon>();
+		engine.screenMaskBlack = Host.Add<SpriteRenderer>(p, "MaskBlack").gameObject;
+		engine.screenMaskWhite = Host.Add<SpriteRenderer>(p, "MaskWhite").gameObject;
+		engine.transformTextW = Host.Add<SmoothMove>(p, "TextWindow").transform;
+		Host.Add<TextMesh>(engine.transformTextW.gameObject, "TextWindow_Text");
+		Host.Add<TextMesh>(engine.transformTextW.gameObject, "TextWindow_Name");
+		engine.transformSelect1 = Host.Add<SmoothMove>(p, "Select1").transform;
+		engine.transformSelect2 = Host.Add<SmoothMove>(p, "Select2").transform;
+		return p;
+	}
+
+	// ---- the player's steps ----
+	void ToLoginScreen()
+	{
+		Boot();
+		Assert.True(Run(() => login != null && Application.loadedLevelName == "scene_Login" && !GM.loadingScreen.activeSelf));
+		GM.TM.tutorialScriptEnginePrefab = TutorialEnginePrefab();
+	}
+
+	void Tap(Component c)
+	{
+		Host.Tap(c.gameObject);
+		Run(() => false, 40);	// the tap's function and the windows' slide
+	}
+
+	void Type(params string[] texts)
+	{
+		for (int i = 0; i < texts.Length; i++)
+			GUI.SetFieldText(i, texts[i]);
+		Player.Step();
+	}
+
+	string PopupText()
+	{
+		GameObject popup = GameObject.FindGameObjectWithTag("Popup");
+		return popup == null ? null : popup.GetComponent<CommonPopupCore>().objectTextContents.GetComponent<TextMesh>().text;
+	}
+
+	void Join(string nick)
+	{
+		ToLoginScreen();
+		Tap(startButton);
+		Assert.Equal(login_core.screenNum.terms, login.NowScreenNum);
+		Tap(check1);
+		Tap(check2);
+		Tap(accept);
+		Assert.Equal(login_core.screenNum.join, login.NowScreenNum);
+		Type(nick);
+		Tap(joinButton);
+	}
+
+	string[] LoginData()
+	{
+		return File.ReadAllLines(CommonFunc.pathForDocumentsFile("login.data"));
+	}
+
+	// The given field of each POST the server received on that path.
+	string[] Posted(string path, string field)
+	{
+		lock (Server.Posts) return Server.Posts.Where(p => p.Key == path).Select(p => p.Value[field]).ToArray();
+	}
+
+	int LoginRequests()
+	{
+		lock (Server.Requests) return Server.Requests.Count(r => r.StartsWith("POST user/login"));
+	}
+
+	// ---- tests ----
+	[Fact]
+	public void JoinThenLoginKeepsLoginDataForTheNextLogin()
+	{
+		Join("Newbie");
+		Assert.True(Run(() => Application.loadedLevelName == "scene_tutorial"));
+		Assert.Equal(new[] { "Newbie" }, Posted("user/new", "name"));
+		string tempEmail, tempPassword;
+		lock (Server.S) {
+			var u = Server.S["users"].AsArray().Last();
+			tempEmail = u["temporary_email"].ToString();
+			tempPassword = u["temporary_password"].ToString();
+		}
+		Assert.Equal(new[] { tempEmail }, Posted("user/login", "email"));
+		Assert.Equal("Newbie", GM.TM.userName);
+		string[] saved = LoginData();
+		Assert.Equal(tempEmail, CommonCrypt.DecryptString_Aes(saved[0], "LOGIN_DATA_KEY"));
+		Assert.Equal(tempPassword, CommonCrypt.DecryptString_Aes(saved[1], "LOGIN_DATA_KEY"));
+		Assert.Equal("False", saved[2]);
+
+		// The game starts again: the login screen reads login.data, and the start button logs in with it.
+		Player.Reset();
+		Player.LevelLoaded += Host.OnLevelLoaded;
+		Player.LevelLoaded += OnLevel;
+		login = null;
+		ToLoginScreen();
+		Assert.True(login.loginable);
+		Assert.False(continueButton.GetComponent<BoxCollider>().enabled);
+		Tap(startButton);
+		Assert.True(Run(() => Application.loadedLevelName == "scene_Main"));	// stamped already today: no attendance book
+		Assert.Equal(new[] { tempEmail, tempEmail }, Posted("user/login", "email"));
+		Assert.Equal(tempPassword, Posted("user/login", "password")[1]);	// unregistered: the temporary password as is
+		Assert.Equal("Newbie", GM.GM.User.name);
+		Assert.Equal(1, GM.GM.AttendanceInfo.count);
+		Assert.False(GM.tutorial);
+		string token = (string)typeof(NetworkManager).GetField("token", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GM.NM);
+		Assert.Matches("^[0-9a-f]{32}$", token);
+	}
+
+	[Fact]
+	public void EmptyNicknameIsRefusedBeforeTheServer()
+	{
+		ToLoginScreen();
+		Tap(startButton);
+		Tap(accept);	// the terms unchecked
+		Assert.Equal(StringManager.getString("join_14"), PopupText());
+		Assert.Equal(login_core.screenNum.terms, login.NowScreenNum);
+		Tap(GameObject.FindGameObjectWithTag("Popup").GetComponent<CommonPopupCore>().buttonAccept.transform);
+		Tap(check1);
+		Tap(check2);
+		Tap(accept);
+		Tap(joinButton);
+		Assert.Equal(StringManager.getString("join_12"), PopupText());
+		Assert.Empty(Posted("user/new", "name"));
+		Assert.False(File.Exists(CommonFunc.pathForDocumentsFile("login.data")));
+	}
+
+	[Fact]
+	public void WrongPasswordShowsTheServersErrorAndStaysOnLogin()
+	{
+		ToLoginScreen();
+		Tap(continueButton);
+		Assert.Equal(login_core.screenNum.login, login.NowScreenNum);
+		Type("tester@example.com", "wrong");
+		Tap(loginButton);
+		Assert.Equal("Wrong email or password.", PopupText());
+		Assert.Equal(new[] { "tester@example.com" }, Posted("user/login", "email"));
+		lock (Server.Posts) Assert.Equal(CommonFunc.GetMd5Hash("wrong"), Server.Posts.Last().Value["password"]);
+		Run(() => false, 60);
+		Assert.Equal("scene_Login", Application.loadedLevelName);
+		Assert.True(continueButton.GetComponent<BoxCollider>().enabled);
+		Assert.False(File.Exists(CommonFunc.pathForDocumentsFile("login.data")));
+	}
+
+	[Fact]
+	public void TutorialPlaysItsFirstTalkAndAnswersFromItsData()
+	{
+		Join("Newbie");
+		Assert.True(Run(() => Application.loadedLevelName == "scene_tutorial"));
+		// The second postLogin of login_core ran during the tutorial: answered from tutorialData.xml, not the server.
+		Assert.Equal(1, LoginRequests());
+		Assert.Equal(7480, GM.GM.User.secretary_card);
+		Assert.Equal(20101, GM.GM.User.representative_card);
+
+		Assert.True(Run(() => GM.TM.tutorialScriptEngineObject != null));
+		GameObject engine = GM.TM.tutorialScriptEngineObject;
+		Assert.Equal(tutorialManager.phase.start, GM.TM.nowPhase);
+		TextMesh text = engine.transform.Find("TextWindow/TextWindow_Text").GetComponent<TextMesh>();
+		Assert.True(Run(() => text.text == "프로덕션에 오신 걸 환영해요! 제가 안내해 드릴게요.\n"));
+		Assert.Equal("Hana", engine.transform.Find("TextWindow/TextWindow_Name").GetComponent<TextMesh>().text);
+		Run(() => false, 30);
+		Assert.NotNull(GM.TM.tutorialScriptEngineObject);	// waits for the player's tap
+
+		Host.Tap(engine);
+		Assert.True(Run(() => GM.TM.nowPhase == tutorialManager.phase.main1 && Application.loadedLevelName == "scene_Main"));
+		Assert.True(engine == null);
+		Assert.True(GM.tutorial);
+		Assert.Equal(1, LoginRequests());
+	}
+
+	[Fact]
+	public void LoginStampsTheDayInTheAttendanceBook()
+	{
+		DateTime kst = DateTime.UtcNow.AddHours(9);
+		lock (Server.S) Server.S["users"][0]["attendance"] = System.Text.Json.Nodes.JsonNode.Parse(
+			"{\"year\":" + kst.Year + ",\"month\":" + kst.Month + ",\"count\":2,\"day\":0}");
+		ToLoginScreen();
+		Tap(continueButton);
+		Type("tester@example.com", "pass1234");
+		Tap(loginButton);
+		Assert.True(Run(() => Application.loadedLevelName == "scene_Rollbook" && rollbook != null && rollbook.GetComponent<BoxCollider>().enabled));
+		Assert.Equal(3, GM.GM.AttendanceInfo.count);
+		Assert.Equal(kst.Month + "월 출석부", rollbook.monthText.text);
+
+		rollbook_object today = GameObject.Find("today").GetComponent<rollbook_object>();
+		Assert.Equal(GameObject.Find("3").transform.position + new Vector3(0, 0, -41), today.transform.position);
+		Assert.Same(today.acSprite, today.IconImg.sprite);	// day 3: 5 prisms
+		Assert.Same(today.boxSprites[3], today.GetComponent<SpriteRenderer>().sprite);
+		Assert.Same(today.quantity.numberSprite[5], today.quantity.numberObject[0].sprite);
+		Assert.False(today.quantity.numberObject[1].enabled);
+		Assert.NotNull(GameObject.Find("item7"));
+		lock (Server.S) Assert.Equal(3, (int)Server.S["users"][0]["attendance"]["count"]);
+
+		Host.Tap(rollbook.gameObject);
+		Assert.True(Run(() => Application.loadedLevelName == "scene_Main"));
+	}
+}
