@@ -60,6 +60,10 @@ public static class Host
 		core.objectSubject = Add<SpriteRenderer>(p, "subject").gameObject;
 		core.objectTextContents = Add<TextMesh>(p, "text").gameObject;
 		core.objectInputField = Add<SpriteRenderer>(p, "input");
+		// Behind the buttons, the popup stops taps from reaching the screen under it.
+		BoxCollider blocker = Add<BoxCollider>(p, "HitBlocker", "HitBlocker");
+		blocker.transform.localPosition = new Vector3(0, 0, 1);
+		blocker.size = new Vector3(100, 100, 0.1f);
 		core.buttonAccept = Button<CommonPopupButton>(p, "OK", new Vector3(-1, -2, 0)).gameObject;
 		core.buttonCancel = Button<CommonPopupButton>(p, "Cancel", new Vector3(1, -2, 0)).gameObject;
 		core.buttonBuy = Button<CommonPopupButton>(p, "Buy", new Vector3(0, -3, 0)).gameObject;
@@ -73,6 +77,8 @@ public static class Host
 	// scene_Intro's GAMEMASTER: GameManager with its managers and the inspector values the boot reads.
 	public static GameManager CreateGameMaster()
 	{
+		// The build's scenes whose names the code also writes in another case.
+		Player.BuildLevels("scene_Main", "scene_Scout_result", "scene_Audition");
 		// Built inactive and woken at the end, as a scene's objects wake with their inspector values set.
 		GameObject gm = new GameObject("GAMEMASTER");
 		gm.SetActive(false);

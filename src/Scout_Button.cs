@@ -49,7 +49,7 @@ public class Scout_Button : CommonButton
             // returns.
             if (GM.GM.Gamedata.newCards.Count >0)
             {
-                GM.loadScene("scene_Scout_result");
+                GM.loadScene("scene_Scout_Result");
             }
             else
             {

@@ -23,7 +23,7 @@ public class ScoutTests : TestHost
 
 	void OnLevel(string level)
 	{
-		// Scout_core loads "scene_audition", audition_core reloads "scene_Audition": the engine finds scenes by either case.
+		// One audition scene: Scout_core loads it as "scene_audition", audition_core reloads it as "scene_Audition".
 		switch (level.ToLowerInvariant()) {
 		case "scene_scout": BuildScout(); break;
 		case "scene_scout_event": BuildScoutEvent(); break;
@@ -162,6 +162,14 @@ public class ScoutTests : TestHost
 		EnginePanel(audition, go);
 		audition.transformSelect1 = Select<audition_button>(go, "Select1_button", "audition_stop", null, -1000);
 		audition.transformSelect2 = Select<audition_button>(go, "Select2_button", "audition_continue", null, 1000);
+		foreach (string n in new[] { "CostNumber", "TicketNumber" }) {
+			ScriptEngine_Number number = Host.Add<ScriptEngine_Number>(audition.transformSelect2.gameObject, n);
+			number.numberObject = new SpriteRenderer[] { R(number.gameObject, "d0"), R(number.gameObject, "d1"), R(number.gameObject, "d2") };
+			number.numberSprite = Sprites(10);
+			number.costTypeObject = R(number.gameObject, "type");
+		}
+		audition.costTypeSprite = R(go, "CostType");
+		audition.costTypeSprites = Sprites(6);
 		Host.Button<audition_button>(go, "SkipButton", new Vector3(0, 500, -1)).menuFunc = "audition_skip";
 		ScriptEngine_Mental_Core mental = Host.Add<ScriptEngine_Mental_Core>(go, "Mental");
 		mental.numberObject = new SpriteRenderer[] { R(mental.gameObject, "m0"), R(mental.gameObject, "m1"), R(mental.gameObject, "m2") };
@@ -280,7 +288,7 @@ public class ScoutTests : TestHost
 	void StopToResult()
 	{
 		Host.Tap(engine.transformSelect1.gameObject);
-		Assert.True(Run(() => result != null && Application.loadedLevelName == "scene_Scout_result" && !GM.loadingScreen.activeSelf));
+		Assert.True(Run(AtResult));
 		Run(() => false, 30);
 	}
 
@@ -392,41 +400,84 @@ public class ScoutTests : TestHost
 		Assert.Equal(StringManager.getString("scoutResult_2", "0"), result.topResultCount.text);
 	}
 
-	[Fact]
-	public void AnAuditionRevealsEachCardWithItsScriptAndEndsOnTheResultScreen()
+	// Taps scout 3 (the audition, paid in prisms) and confirms the game's question.
+	void StartAudition()
 	{
-		OpenScoutList();
 		Host.Tap(GameObject.Find("scout3"));
-		// prisms: the game asks first
 		Assert.True(Run(() => GameObject.FindGameObjectWithTag("Popup") != null));
 		GameObject popup = GameObject.FindGameObjectWithTag("Popup");
 		Run(() => false, 10);
 		Assert.Equal("scout_audition_checked", popup.GetComponent<CommonPopupCore>().buttonAccept.GetComponent<CommonPopupButton>().menuFunc);
 		Host.Tap(popup.GetComponent<CommonPopupCore>().buttonAccept);
 		Assert.True(Run(() => audition != null));
-		Dictionary<string, string> draw = Assert.Single(Posted("card"));
-		Assert.Equal("3", draw["scout_id"]);
-		Assert.Equal("3", draw["number"]);
-		Assert.Equal(70, ServerUser("amusement_coin"));
+	}
 
-		// each card: auditionStart.xml -> g_<character>.xml at <character>_2 (first scout) or _3 -> AuditionEnd.xml;
-		// what the text window shows whenever the reveal waits for the player's tap
+	// Reads the audition on, tapping its screen whenever it waits, until done; what it shows at each wait for a tap:
+	// the card index, the scene of g_<character>.xml, the speaker and the revealed character's image.
+	List<string> ReadAudition(Func<bool> done)
+	{
 		var shown = new List<string>();
 		TextMesh name = GameObject.Find("TextWindow_Name").GetComponent<TextMesh>();
-		for (int i = 0; i < 40 && Application.loadedLevelName != "scene_Scout_result"; i++) {
-			if (Run(() => Application.loadedLevelName == "scene_Scout_result", 90)) break;
+		for (int i = 0; i < 40 && !Run(done, 90); i++) {
 			if (audition.transformTextW.position.y > -300)
 				shown.Add(GM.GM.Gamedata.newCardsIndex + ":" + GM.GM.Gamedata.now_script_id + ":" + name.text + ":"
 					+ string.Join("|", GM.GetComponentsInChildren<CommonCharacterPNG>().Select(p => p.GetComponent<SpriteRenderer>().sprite.name)));
 			Host.Tap(audition.gameObject);
 		}
-		Assert.True(Run(() => result != null && !GM.loadingScreen.activeSelf));
-		string[] names = { "", "Hana", "Rin", "Yui" };
-		List<Constains.cardStruct> cards = GM.GM.Gamedata.newCards;
-		Assert.Equal(3, cards.Count);
-		Assert.Equal(cards.Select((c, i) => i + ":" + c.character_id + (c.firstScout ? "_2" : "_3") + ":" + names[c.character_id] + ":" + c.card_id + "_1_1"), shown);
+		Assert.True(done());
+		return shown;
+	}
+
+	// auditionStart.xml -> g_<character>.xml at <character>_2 (a first scout) or _3 -> AuditionEnd.xml, for card i
+	string Revealed(int i)
+	{
+		Constains.cardStruct c = GM.GM.Gamedata.newCards[i];
+		return i + ":" + c.character_id + (c.firstScout ? "_2" : "_3") + ":" + new[] { "", "Hana", "Rin", "Yui" }[c.character_id] + ":" + c.card_id + "_1_1";
+	}
+
+	bool AtResult() { return result != null && Application.loadedLevelName == "scene_Scout_result" && !GM.loadingScreen.activeSelf; }
+
+	[Fact]
+	public void AnAuditionRevealsEachCardWithItsScriptAndEndsOnTheResultScreen()
+	{
+		OpenScoutList();
+		StartAudition();
+		Dictionary<string, string> draw = Assert.Single(Posted("card"));
+		Assert.Equal("3", draw["scout_id"]);
+		Assert.Equal("3", draw["number"]);
+		Assert.Equal(70, ServerUser("amusement_coin"));
+		List<string> shown = ReadAudition(AtResult);
+		Assert.Equal(3, GM.GM.Gamedata.newCards.Count);
+		Assert.Equal(Enumerable.Range(0, 3).Select(Revealed), shown);
 		Assert.Equal(3, GM.GM.Gamedata.newCardsIndex);
 		Run(() => false, 30);
+		AssertDrawnCardsKeptAndShown();
+	}
+
+	[Fact]
+	public void ASingleAuditionOffersAnotherWhichReloadsTheStageThenStops()
+	{
+		lock (Server.S) Server.S["scouts"][2]["number"] = 1;
+		OpenScoutList();
+		StartAudition();
+		Func<bool> offered = () => audition != null && Mathf.Abs(audition.transformSelect1.position.x + 370) < 1;
+		Assert.Equal(new[] { Revealed(0) }, ReadAudition(offered));
+		Assert.Null(GameObject.Find("SkipButton"));
+		// another: no ticket, so the game states the price first
+		audition_core first = audition;
+		Host.Tap(audition.transformSelect2.gameObject);
+		Assert.True(Run(() => GameObject.FindGameObjectWithTag("Popup") != null));
+		Run(() => false, 10);
+		Host.Tap(GameObject.FindGameObjectWithTag("Popup").GetComponent<CommonPopupCore>().buttonAccept);
+		Assert.True(Run(() => audition != first && audition != null));
+		Assert.Equal(2, Posted("card").Count);
+		Assert.Equal(80, ServerUser("amusement_coin"));
+		// the stage set at once (no intro), the second card revealed, then stop
+		Assert.Equal(new[] { Revealed(1) }, ReadAudition(offered));
+		Host.Tap(audition.transformSelect1.gameObject);
+		Assert.True(Run(AtResult));
+		Run(() => false, 30);
+		Assert.Equal(2, GM.GM.Gamedata.newCards.Count);
 		AssertDrawnCardsKeptAndShown();
 	}
 

@@ -31,6 +31,11 @@ namespace UnityEngine {
 			return go;
 		}
 
+		// The build's scene list, in its spelling.
+		public static void BuildLevels(params string[] names) {
+			foreach (string n in names) if (!Application.levels.Contains(n)) Application.levels.Insert(0, n);
+		}
+
 		public static void Step() {
 			Time.frameCount++;
 			Time.now += frameTime;
@@ -101,6 +106,7 @@ namespace UnityEngine {
 			Time.frameCount = 0;
 			Application.loadedLevelName = "";
 			Application.loadedLevel = 0;
+			Application.levels.Clear();
 			Screen.width = 640;
 			Screen.height = 1136;
 			Random.seed = 0;
@@ -113,8 +119,10 @@ namespace UnityEngine {
 			pendingLevel = null;
 			foreach (GameObject go in objects.ToArray())
 				if (go.transform.parentT == null && !go.keep && !go.asset && !go.destroyed) DestroyNow(go);
+			// As in the engine, a level is named case-insensitively and reports the build's spelling.
+			string built = Application.levels.Find(l => string.Equals(l, level, StringComparison.OrdinalIgnoreCase));
+			if (built != null) level = built; else Application.levels.Add(level);
 			Application.loadedLevelName = level;
-			if (!Application.levels.Contains(level)) Application.levels.Add(level);
 			Application.loadedLevel = Application.levels.IndexOf(level);
 			Time.levelStart = Time.now;
 			if (LevelLoaded != null) LevelLoaded(level);
