@@ -144,6 +144,14 @@ public static class Host
 		AchM.archivementObject = Add<Transform>(gm, "Achievement").gameObject;
 		AchM.archivementIcon = Add<SpriteRenderer>(AchM.archivementObject, "achievementIcon");
 		AchM.archivementText = Add<TextMesh>(AchM.archivementObject, "text");
+		// Live2dManager, where CommonCharacter and LAppCore find it: it instantiates a character as its still image
+		// (the card's images) or as its Live2D model.
+		Live2dManager LM = gm.AddComponent<Live2dManager>();
+		LM.pngPrefab = Player.NewPrefab("png");
+		LM.pngPrefab.AddComponent<SpriteRenderer>();
+		LM.pngPrefab.AddComponent<CommonCharacterPNG>();
+		LM.live2dPrefeb = Player.NewPrefab("live2d");
+		LM.live2dPrefeb.AddComponent<LAppModel>();
 		gm.SetActive(true);
 		return GM;
 	}

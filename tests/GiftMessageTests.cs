@@ -1,7 +1,6 @@
 // Gift box, messages, vote and auction (issue 12): each scene as it holds its core, rows and popups, used by taps
 // after seeded user 1 (Tester) logs in. Seed: three gifts (1000 gold, a stamina drink, 10 prisms), messages from
 // Friend and Rival, 100 activity points, a vote at 10 points a vote, an auction whose top bid is Rival's 20 prisms.
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -9,8 +8,6 @@ using Xunit;
 
 public class GiftMessageTests : TestHost
 {
-	bool networkDone;
-
 	public GiftMessageTests()
 	{
 		Player.LevelLoaded += level => {
@@ -26,7 +23,7 @@ public class GiftMessageTests : TestHost
 	[Fact]
 	public void GiftTakenThenAllUntilTheBoxIsEmpty()
 	{
-		LogIn("tester@example.com");
+		LogInAsSeededUser();
 		OpenScene("scene_Giftbox");
 		Transform list = GameObject.Find("Giftbox").GetComponent<giftbox_core>().listSpot;
 		// Gift 5: the login's first-day attendance reward, 1000 gold.
@@ -54,7 +51,7 @@ public class GiftMessageTests : TestHost
 	[Fact]
 	public void MessageWrittenToAFriendAndToAllThenDeletedByTheReceiver()
 	{
-		LogIn("tester@example.com");
+		LogInAsSeededUser();
 		OpenScene("scene_Message");
 		message_core message = GameObject.Find("Message").GetComponent<message_core>();
 		Assert.Equal(new[] { "2", "1" }, Rows(message.listSpot));
@@ -70,7 +67,7 @@ public class GiftMessageTests : TestHost
 		Write(message, "Hello all");
 		Assert.Equal("Hello all", Server.Posts.Single(p => p.Key == "messages/all").Value["message"]);
 
-		LogIn("friend@example.com");
+		LogInAsSeededUser("friend@example.com");
 		OpenScene("scene_Message");
 		message = GameObject.Find("Message").GetComponent<message_core>();
 		Assert.Equal(new[] { "4", "3", "2" }, Rows(message.listSpot));
@@ -87,7 +84,7 @@ public class GiftMessageTests : TestHost
 	[Fact]
 	public void MessageWithABannedWordIsNotSent()
 	{
-		LogIn("tester@example.com");
+		LogInAsSeededUser();
 		OpenScene("scene_Message");
 		Host.Tap(GameObject.Find("Write"));
 		GUI.SetFieldText(0, "운영자 hello");
@@ -101,7 +98,7 @@ public class GiftMessageTests : TestHost
 	[Fact]
 	public void VoteCastSpendsActivityPoints()
 	{
-		LogIn("tester@example.com");
+		LogInAsSeededUser();
 		OpenScene("scene_Vote");
 		vote_core vote = GameObject.Find("Vote").GetComponent<vote_core>();
 		Assert.Equal("100", vote.usablePoint.text);
@@ -127,7 +124,7 @@ public class GiftMessageTests : TestHost
 	[Fact]
 	public void VoteBeyondThePointsIsRefused()
 	{
-		LogIn("tester@example.com");
+		LogInAsSeededUser();
 		OpenScene("scene_Vote");
 		OpenVotePopup();
 		Host.Tap(GameObject.Find("Vote100"));
@@ -141,7 +138,7 @@ public class GiftMessageTests : TestHost
 	[Fact]
 	public void BidUnderTheTopBidIsRefused()
 	{
-		LogIn("tester@example.com");
+		LogInAsSeededUser();
 		OpenScene("scene_Auction");
 		auction_core auction = GameObject.Find("Auction").GetComponent<auction_core>();
 		Assert.Equal("1. Rival  20\n", auction.biddersText.text);
@@ -158,7 +155,7 @@ public class GiftMessageTests : TestHost
 	[Fact]
 	public void BidOverThePlayersPrismsIsRefused()
 	{
-		LogIn("tester@example.com");
+		LogInAsSeededUser();
 		OpenScene("scene_Auction");
 		Host.Tap(GameObject.Find("Bid"));
 		GUI.SetFieldText(0, "500");
@@ -172,7 +169,7 @@ public class GiftMessageTests : TestHost
 	[Fact]
 	public void BidSentAndShownAsThePlayersOwn()
 	{
-		LogIn("tester@example.com");
+		LogInAsSeededUser();
 		OpenScene("scene_Auction");
 		auction_core auction = GameObject.Find("Auction").GetComponent<auction_core>();
 		// The popup opens with the lowest acceptable bid typed in: one over Rival's 20.
@@ -188,36 +185,6 @@ public class GiftMessageTests : TestHost
 	}
 
 	// ---- the path to the screens ----
-
-	// Logs a seeded user in through the game's own network path, as login_core does (boots first if needed).
-	void LogIn(string email)
-	{
-		if (GM == null) {
-			Boot();
-			Assert.True(Run(() => Application.loadedLevelName == "scene_Login"));
-		}
-		Network(Constains.networkType.postLogin, email + "|" + CommonFunc.GetMd5Hash("pass1234"));
-		Network(Constains.networkType.getMainFrame);
-	}
-
-	void OpenScene(string scene)
-	{
-		GM.pushLoadScene(scene);
-		Assert.True(Run(() => Application.loadedLevelName == scene && !GM.loadingScreen.activeSelf));
-	}
-
-	void Network(Constains.networkType type, params string[] values)
-	{
-		networkDone = false;
-		GM.StartCoroutine(Await(GM.network(type, values)));
-		Assert.True(Run(() => networkDone));
-	}
-
-	IEnumerator Await(IEnumerator request)
-	{
-		yield return GM.StartCoroutine(request);
-		networkDone = !GM.getNetworkError();
-	}
 
 	// Taps the leading card (101) of the vote list; its popup opens the frame after.
 	void OpenVotePopup()
@@ -249,18 +216,6 @@ public class GiftMessageTests : TestHost
 		return message.listSpot.FindChild(row + "/" + field).GetComponent<TextMesh>().text;
 	}
 
-	static CommonPopupCore Popup()
-	{
-		GameObject[] popups = GameObject.FindGameObjectsWithTag("Popup");
-		return popups.Length == 0 ? null : popups[popups.Length - 1].GetComponent<CommonPopupCore>();
-	}
-
-	static string PopupText()
-	{
-		CommonPopupCore p = Popup();
-		return p == null ? null : p.objectTextContents.GetComponent<TextMesh>().text;
-	}
-
 	// ---- the scenes' objects ----
 
 	static GameObject Scene(string name)
@@ -272,7 +227,6 @@ public class GiftMessageTests : TestHost
 
 	static SpriteRenderer Sr(GameObject parent, string name) { return Host.Add<SpriteRenderer>(parent, name); }
 	static TextMesh Text(GameObject parent, string name) { return Host.Add<TextMesh>(parent, name); }
-	static Sprite[] Digits() { return Enumerable.Range(0, 10).Select(i => new Sprite { name = i.ToString(), rect = new Rect(0, 0, 20, 30) }).ToArray(); }
 
 	static Transform List(GameObject parent)
 	{
@@ -281,13 +235,6 @@ public class GiftMessageTests : TestHost
 		t.gameObject.AddComponent<BoxCollider>();
 		t.gameObject.AddComponent<SmoothMove>();
 		return t;
-	}
-
-	static T Button<T>(GameObject parent, string name, Vector3 pos, string func) where T : CommonButton
-	{
-		T b = Host.Button<T>(parent, name, pos);
-		b.menuFunc = func;
-		return b;
 	}
 
 	static void BuildGiftbox()
@@ -357,11 +304,8 @@ public class GiftMessageTests : TestHost
 		core.usablePoint = Text(go, "usablePoint");
 		core.remainTime = Text(go, "remainTime");
 		core.refreshTime = Text(go, "refreshTime");
-		GameObject card = Player.NewPrefab("voteCard");
-		card.tag = "ReAction";
-		card.AddComponent<SpriteRenderer>();
-		card.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
-		vote_object v = card.AddComponent<vote_object>();
+		vote_object v = PrefabButton<vote_object>("voteCard", new Vector3(100, 100, 1));
+		GameObject card = v.gameObject;
 		v.doVote = Sr(card, "doVote");
 		v.characterCard = Card(card);
 		v.rankingNumber = VoteNumber(card, "ranking");

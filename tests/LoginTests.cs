@@ -66,8 +66,7 @@ public class LoginTests : TestHost
 
 	static login_button Btn(GameObject parent, string func, Vector3 pos)
 	{
-		login_button b = Host.Button<login_button>(parent, func, pos);
-		b.menuFunc = func;
+		login_button b = Button<login_button>(parent, func, pos, func);
 		b.checkerSprites = new Sprite[] { new Sprite(), new Sprite() };
 		return b;
 	}
@@ -104,24 +103,6 @@ public class LoginTests : TestHost
 		go.SetActive(true);
 	}
 
-	// tutorialScriptEnginePrefab: the engine with the inspector objects its talk touches.
-	static GameObject TutorialEnginePrefab()
-	{
-		GameObject p = Player.NewPrefab("TutorialEngine");
-		p.tag = "ReAction";
-		p.AddComponent<BoxCollider>().size = new Vector3(4, 4, 1);
-		p.AddComponent<ScriptEngine_XML_Loader>();
-		tutorialEngineAddon engine = p.AddComponent<tutorialEngineAddon>();
-		engine.screenMaskBlack = Host.Add<SpriteRenderer>(p, "MaskBlack").gameObject;
-		engine.screenMaskWhite = Host.Add<SpriteRenderer>(p, "MaskWhite").gameObject;
-		engine.transformTextW = Host.Add<SmoothMove>(p, "TextWindow").transform;
-		Host.Add<TextMesh>(engine.transformTextW.gameObject, "TextWindow_Text");
-		Host.Add<TextMesh>(engine.transformTextW.gameObject, "TextWindow_Name");
-		engine.transformSelect1 = Host.Add<SmoothMove>(p, "Select1").transform;
-		engine.transformSelect2 = Host.Add<SmoothMove>(p, "Select2").transform;
-		return p;
-	}
-
 	// ---- the player's steps ----
 	void ToLoginScreen()
 	{
@@ -136,19 +117,6 @@ public class LoginTests : TestHost
 		Run(() => false, 40);	// the tap's function and the windows' slide
 	}
 
-	void Type(params string[] texts)
-	{
-		for (int i = 0; i < texts.Length; i++)
-			GUI.SetFieldText(i, texts[i]);
-		Player.Step();
-	}
-
-	string PopupText()
-	{
-		GameObject popup = GameObject.FindGameObjectWithTag("Popup");
-		return popup == null ? null : popup.GetComponent<CommonPopupCore>().objectTextContents.GetComponent<TextMesh>().text;
-	}
-
 	void Join(string nick)
 	{
 		ToLoginScreen();
@@ -158,7 +126,7 @@ public class LoginTests : TestHost
 		Tap(check2);
 		Tap(accept);
 		Assert.Equal(login_core.screenNum.join, login.NowScreenNum);
-		Type(nick);
+		TypeIntoFields(nick);
 		Tap(joinButton);
 	}
 
@@ -199,9 +167,7 @@ public class LoginTests : TestHost
 		Assert.Equal("False", saved[2]);
 
 		// The game starts again: the login screen reads login.data, and the start button logs in with it.
-		Player.Reset();
-		Player.LevelLoaded += Host.OnLevelLoaded;
-		Player.LevelLoaded += OnLevel;
+		Restart(OnLevel);
 		login = null;
 		ToLoginScreen();
 		Assert.True(login.loginable);
@@ -225,7 +191,7 @@ public class LoginTests : TestHost
 		Tap(accept);	// the terms unchecked
 		Assert.Equal(StringManager.getString("join_14"), PopupText());
 		Assert.Equal(login_core.screenNum.terms, login.NowScreenNum);
-		Tap(GameObject.FindGameObjectWithTag("Popup").GetComponent<CommonPopupCore>().buttonAccept.transform);
+		Tap(Popup().buttonAccept.transform);
 		Tap(check1);
 		Tap(check2);
 		Tap(accept);
@@ -241,7 +207,7 @@ public class LoginTests : TestHost
 		ToLoginScreen();
 		Tap(continueButton);
 		Assert.Equal(login_core.screenNum.login, login.NowScreenNum);
-		Type("tester@example.com", "wrong");
+		TypeIntoFields("tester@example.com", "wrong");
 		Tap(loginButton);
 		Assert.Equal("Wrong email or password.", PopupText());
 		Assert.Equal(new[] { "tester@example.com" }, Posted("user/login", "email"));
@@ -286,7 +252,7 @@ public class LoginTests : TestHost
 			"{\"year\":" + kst.Year + ",\"month\":" + kst.Month + ",\"count\":2,\"day\":0}");
 		ToLoginScreen();
 		Tap(continueButton);
-		Type("tester@example.com", "pass1234");
+		TypeIntoFields("tester@example.com", "pass1234");
 		Tap(loginButton);
 		Assert.True(Run(() => Application.loadedLevelName == "scene_Rollbook" && rollbook != null && rollbook.GetComponent<BoxCollider>().enabled));
 		Assert.Equal(3, GM.GM.AttendanceInfo.count);

@@ -29,17 +29,13 @@ public class MainTests : TestHost
 		main.mentalButton = mental.gameObject;
 		main.newsIcon = Host.Add<SpriteRenderer>(go, "NewsIcon");
 		main.newsText = Host.Add<TextMesh>(go, "NewsText");
-		main_chartouch touch = Host.Button<main_chartouch>(go, "Secretary", new Vector3(0, 2, 0));
+		main_chartouch touch = Button<main_chartouch>(go, "Secretary", new Vector3(0, 2, 0), "char");
 		touch.MC = main;
-		touch.menuFunc = "char";
 		main.secCharObject = touch.gameObject.AddComponent<CommonCharacter>();
 		main.bannerPosition = Host.Add<Transform>(go, "Banners");
 		main.bannerPosition.localPosition = new Vector3(3, 2, 0);
-		GameObject banner = Player.NewPrefab("banner");
-		banner.tag = "ReAction";
-		banner.AddComponent<SpriteRenderer>();
-		banner.AddComponent<BoxCollider>().size = new Vector3(1, 0.5f, 0.1f);
-		main_banner_object b = banner.AddComponent<main_banner_object>();
+		main_banner_object b = PrefabButton<main_banner_object>("banner", new Vector3(1, 0.5f, 0.1f));
+		GameObject banner = b.gameObject;
 		b.bannerImage = Host.Add<SpriteRenderer>(banner, "Image");
 		b.bannerName = Host.Add<TextMesh>(banner, "Name");
 		b.bannerText = Host.Add<TextMesh>(banner, "Text");
@@ -50,23 +46,11 @@ public class MainTests : TestHost
 
 	static main_button MainButton(GameObject parent, string name, float x, string func, string value)
 	{
-		main_button b = Host.Button<main_button>(parent, name, new Vector3(x, -4, 0));
-		b.menuFunc = func;
+		main_button b = Button<main_button>(parent, name, new Vector3(x, -4, 0), func);
 		b.menuFuncValue = value;
 		b.noticeNumberObject = Host.Add<SpriteRenderer>(b.gameObject, "Badge");
 		b.noticeNumberSprite = Enumerable.Range(1, 10).Select(i => new Sprite { name = i < 10 ? i.ToString() : "9+" }).ToArray();
 		return b;
-	}
-
-	// The GAMEMASTER's Live2dManager, with the still-image prefab it instantiates (the card's images).
-	void AddLive2dManager()
-	{
-		Live2dManager lm = GM.gameObject.AddComponent<Live2dManager>();
-		lm.pngPrefab = Player.NewPrefab("png");
-		lm.pngPrefab.AddComponent<SpriteRenderer>();
-		lm.pngPrefab.AddComponent<CommonCharacterPNG>();
-		lm.live2dPrefeb = Player.NewPrefab("live2d");
-		lm.live2dPrefeb.AddComponent<LAppModel>();
 	}
 
 	// The status bar's AP/SC charge popup: two item choices, each with its "use" and "buy" numbers.
@@ -91,22 +75,17 @@ public class MainTests : TestHost
 	{
 		CommonPopupItemButtonNumber n = Host.Add<CommonPopupItemButtonNumber>(parent, "Number");
 		n.numberObject = Enumerable.Range(0, 4).Select(i => Host.Add<SpriteRenderer>(n.gameObject, "Digit" + i)).ToArray();
-		n.numberSprite = Enumerable.Range(0, 10).Select(i => new Sprite { name = i.ToString(), rect = new Rect(0, 0, 20, 30) }).ToArray();
+		n.numberSprite = Digits();
 		n.etcObject = Host.Add<SpriteRenderer>(n.gameObject, "Etc");
 		return n;
 	}
 
-	// ---- the way in: the seeded user 1 logs in through the game's network path, as login_core does ----
+	// ---- the way in: the seeded user 1 logs in, and scene_Main loads the main frame itself ----
 	void LoginToMain()
 	{
-		Boot();
-		Assert.True(Run(() => Application.loadedLevelName == "scene_Login"));
-		AddLive2dManager();
-		GM.StartCoroutine(GM.network(Constains.networkType.postLogin, "tester@example.com|" + CommonFunc.GetMd5Hash("pass1234")));
-		Assert.True(Run(() => GM.networkQueue.Count == 0));
+		LogInAsSeededUser(loadMainFrame: false);
 		Assert.Equal(1, GM.GM.User.user_id);
-		GM.pushLoadScene("scene_Main");
-		Assert.True(Run(() => main != null && !GM.loadingScreen.activeSelf));
+		OpenScene("scene_Main", () => main != null);
 	}
 
 	string Bar(string child)

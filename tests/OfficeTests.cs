@@ -1,5 +1,3 @@
-using System;
-using System.Collections;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -41,12 +39,10 @@ public class OfficeTests : TestHost
 		return t;
 	}
 	static Sprite[] Sprites(params string[] names) { return names.Select(n => new Sprite { name = n, rect = new Rect(0, 0, 20, 30) }).ToArray(); }
-	static Sprite[] Digits() { return Sprites(Enumerable.Range(0, 10).Select(i => i.ToString()).ToArray()); }
 
 	static office_button Button(GameObject parent, string name, Vector3 pos, string func, string value = null)
 	{
-		office_button b = Host.Button<office_button>(parent, name, pos);
-		b.menuFunc = func;
+		office_button b = Button<office_button>(parent, name, pos, func);
 		b.menuFuncValue = value;
 		return b;
 	}
@@ -134,11 +130,8 @@ public class OfficeTests : TestHost
 		Transform list = List(go, "List", -200, 100);
 		office_secretaryList l = list.gameObject.AddComponent<office_secretaryList>();
 		l.barControl = Bar(go, list);
-		GameObject row = Player.NewPrefab("characterRow");
-		row.tag = "ReAction";
-		row.AddComponent<SpriteRenderer>();
-		row.AddComponent<BoxCollider>().size = new Vector3(400, 90, 1);
-		CharacterListObject_core r = row.AddComponent<CharacterListObject_core>();
+		CharacterListObject_core r = PrefabButton<CharacterListObject_core>("characterRow", new Vector3(400, 90, 1));
+		GameObject row = r.gameObject;
 		r.iconObject = Sr(row, "Icon");
 		r.inUnitObject = Sr(row, "InUnit");
 		r.checkObject = Sr(row, "Check");
@@ -181,11 +174,8 @@ public class OfficeTests : TestHost
 		Button(go, "SearchButton", new Vector3(400, 280, 0), "office_friend_search");
 		Button(go, "ReceivedButton", new Vector3(300, 280, 0), "loadScene", "Office_friend_received");
 		Button(go, "BackButton", new Vector3(-500, 280, 0), "back");
-		GameObject row = Player.NewPrefab("friendRow");
-		row.tag = "ReAction";
-		row.AddComponent<SpriteRenderer>();
-		row.AddComponent<BoxCollider>().size = new Vector3(400, 90, 1);
-		office_friendObject_core f = row.AddComponent<office_friendObject_core>();
+		office_friendObject_core f = PrefabButton<office_friendObject_core>("friendRow", new Vector3(400, 90, 1));
+		GameObject row = f.gameObject;
 		f.menuFunc = "friendSelect";
 		f.iconObject = Sr(row, "Icon");
 		f.levelNumber = Number(row, "Level", office_object_number.numberType.level);
@@ -214,11 +204,8 @@ public class OfficeTests : TestHost
 		office_album_main c = go.AddComponent<office_album_main>();
 		c.listSpot = List(go, "List", -500, 250);
 		c.barControl = Bar(go, c.listSpot);
-		GameObject card = Player.NewPrefab("albumCard");
-		card.tag = "ReAction";
-		card.AddComponent<SpriteRenderer>();
-		card.AddComponent<BoxCollider>().size = new Vector3(120, 170, 1);
-		CommonCardSmall small = card.AddComponent<CommonCardSmall>();
+		CommonCardSmall small = PrefabButton<CommonCardSmall>("albumCard", new Vector3(120, 170, 1));
+		GameObject card = small.gameObject;
 		small.BlankCardImage = Sr(card, "Blank");
 		small.CardImageObject = Sr(card, "Image");
 		small.maskObject = Sr(card, "Mask");
@@ -291,11 +278,8 @@ public class OfficeTests : TestHost
 
 	static GameObject ScenarioPrefab(string name, office_scenario_object.type type)
 	{
-		GameObject p = Player.NewPrefab(name);
-		p.tag = "ReAction";
-		p.AddComponent<SpriteRenderer>();
-		p.AddComponent<BoxCollider>().size = new Vector3(500, 70, 1);
-		office_scenario_object s = p.AddComponent<office_scenario_object>();
+		office_scenario_object s = PrefabButton<office_scenario_object>(name, new Vector3(500, 70, 1));
+		GameObject p = s.gameObject;
 		s.objectType = type;
 		s.title = Text(p, "Title");
 		s.description = Text(p, "Description");
@@ -355,11 +339,8 @@ public class OfficeTests : TestHost
 		cat.categorySprites = Sprites("USER", "CARD", "QUEST");
 		cat.percentText = Text(category, "Percent");
 		c.categoryPrefab = category;
-		GameObject tile = Player.NewPrefab("achievement");
-		tile.tag = "ReAction";
-		tile.AddComponent<SpriteRenderer>();
-		tile.AddComponent<BoxCollider>().size = new Vector3(130, 170, 1);
-		office_achievement_object a = tile.AddComponent<office_achievement_object>();
+		office_achievement_object a = PrefabButton<office_achievement_object>("achievement", new Vector3(130, 170, 1));
+		GameObject tile = a.gameObject;
 		a.pointNumber = Number(tile, "Point", office_object_number.numberType.achievementCurrent);
 		a.icon = Sr(tile, "Icon");
 		a.checker = Sr(tile, "Checker");
@@ -368,50 +349,19 @@ public class OfficeTests : TestHost
 		go.SetActive(true);
 	}
 
-	// ---- the way in: user 1 logs in through the game's network path, as login_core does, and opens the office ----
-	bool Do(IEnumerator routine)
-	{
-		bool done = false;
-		GM.StartCoroutine(Then(routine, () => done = true));
-		return Run(() => done);
-	}
-
-	static IEnumerator Then(IEnumerator routine, Action after)
-	{
-		yield return routine;
-		after();
-	}
-
+	// ---- the way in: user 1 logs in and opens the office ----
 	void OpenOffice()
 	{
-		Boot();
-		Assert.True(Run(() => Application.loadedLevelName == "scene_Login"));
-		Live2dManager lm = GM.gameObject.AddComponent<Live2dManager>();
-		lm.pngPrefab = Player.NewPrefab("png");
-		lm.pngPrefab.AddComponent<SpriteRenderer>();
-		lm.pngPrefab.AddComponent<CommonCharacterPNG>();
-		Assert.True(Do(GM.network(Constains.networkType.postLogin, "tester@example.com|" + CommonFunc.GetMd5Hash("pass1234"))));
-		Assert.True(Do(GM.network(Constains.networkType.getMainFrame)));
-		Assert.False(GM.getNetworkError());
-		GM.pushLoadScene("scene_Office_main");
-		Assert.True(Run(() => Application.loadedLevelName == "scene_Office_main" && !GM.loadingScreen.activeSelf));
+		LogInAsSeededUser();
+		OpenScene("scene_Office_main");
 	}
 
 	// Taps an office button and waits for the screen it opens.
 	void Open(string button, string scene)
 	{
 		Host.Tap(GameObject.Find(button));
-		Assert.True(Run(() => Application.loadedLevelName == scene && !GM.loadingScreen.activeSelf));
+		WaitForScene(scene);
 	}
-
-	// The newest popup (an older one may still wait for its end-of-frame destroy).
-	static CommonPopupCore Popup()
-	{
-		GameObject[] popups = GameObject.FindGameObjectsWithTag("Popup");
-		return popups.Length == 0 ? null : popups[popups.Length - 1].GetComponent<CommonPopupCore>();
-	}
-
-	static string PopupText(CommonPopupCore p) { return p.objectTextContents.GetComponent<TextMesh>().text; }
 
 	bool Requested(string r)
 	{
@@ -436,7 +386,7 @@ public class OfficeTests : TestHost
 		GUI.SetFieldText(0, "Aim for the top!");
 		Run(() => false, 2);
 		Host.Tap(input.buttonAccept);
-		Assert.True(Run(() => Popup() != null && PopupText(Popup()) == StringManager.getString("officeMain_0")));
+		Assert.True(Run(() => PopupText() == StringManager.getString("officeMain_0")));
 		Assert.True(Requested("POST office/desc"));
 		Assert.Equal("Aim for the top!", UserField("office_description"));
 		Assert.Equal("Aim for the top!", office.catchphraceText.text);
@@ -452,7 +402,7 @@ public class OfficeTests : TestHost
 		Run(() => false, 2);
 		Host.Tap(input.buttonAccept);
 		Run(() => false, 60);
-		Assert.Equal(StringManager.getString("common_11"), PopupText(Popup()));
+		Assert.Equal(StringManager.getString("common_11"), PopupText());
 		Assert.False(Requested("POST office/desc"));
 		Assert.Equal("Hello from Tester", GM.GM.User.office_description);
 		Assert.Equal("Hello from Tester", office.catchphraceText.text);
@@ -471,7 +421,7 @@ public class OfficeTests : TestHost
 		int before;
 		lock (Server.Requests) before = Server.Requests.Count;
 		Host.Tap(secretary.changeButton);
-		Assert.True(Run(() => Popup() != null && PopupText(Popup()) == StringManager.getString("officeSecretary_0")));
+		Assert.True(Run(() => PopupText() == StringManager.getString("officeSecretary_0")));
 		string[] sent;
 		lock (Server.Requests) sent = Server.Requests.Skip(before).ToArray();
 		Assert.Equal("POST user/1/secretary", sent[0]);
@@ -496,7 +446,7 @@ public class OfficeTests : TestHost
 		GUI.SetFieldText(0, "Riv");
 		Run(() => false, 2);
 		Host.Tap(input.buttonAccept);
-		Assert.True(Run(() => Application.loadedLevelName == "scene_Office_friend_search" && !GM.loadingScreen.activeSelf));
+		WaitForScene("scene_Office_friend_search");
 		GameObject rival = GameObject.Find("3");
 		Assert.Equal("Rival", rival.GetComponent<office_friendObject_core>().nameText.text);
 		Host.Tap(rival);
@@ -530,9 +480,9 @@ public class OfficeTests : TestHost
 		Assert.Equal("GOLD + 1000", GameObject.Find("RewardDesc").GetComponent<TextMesh>().text);
 		Assert.Equal(51000, GM.GM.User.gold);
 		// Claimed again through ArchievementManager: the stand-in refuses, nothing more is given.
-		Assert.True(Do(GM.GetComponent<ArchievementManager>().requestarchievement("ACV_LEVEL_5")));
+		Assert.True(RunToEnd(GM.GetComponent<ArchievementManager>().requestarchievement("ACV_LEVEL_5")));
 		Assert.True(GM.getNetworkError());
-		Assert.Equal("Already received.", PopupText(Popup()));
+		Assert.Equal("Already received.", PopupText());
 		Assert.Equal("51000", UserField("gold"));
 	}
 
@@ -586,7 +536,7 @@ public class OfficeTests : TestHost
 		Open("FriendButton", "scene_Office_friend_main");
 		Host.Tap(GameObject.Find("SearchButton"));
 		Host.Tap(Popup().buttonBuy);
-		Assert.True(Run(() => Application.loadedLevelName == "scene_Office_friend_search" && !GM.loadingScreen.activeSelf));
+		WaitForScene("scene_Office_friend_search");
 		Assert.True(Requested("GET user/recommend?user_id=1&"));
 		Assert.Equal(new[] { "Rival" }, GameObject.Find("Office").GetComponent<office_friend_core>().friendList.Select(f => f.name));
 	}
@@ -604,7 +554,7 @@ public class OfficeTests : TestHost
 		GUI.SetFieldText(0, "See you at the live!");
 		Run(() => false, 2);
 		Host.Tap(input.buttonAccept);
-		Assert.True(Run(() => Popup() != null && PopupText(Popup()) == StringManager.getString("officeFriend_1")));
+		Assert.True(Run(() => PopupText() == StringManager.getString("officeFriend_1")));
 		lock (Server.Posts) {
 			var sent = Server.Posts.Last(p => p.Key == "message").Value;
 			Assert.Equal("2", sent["to_user_ids"]);

@@ -48,7 +48,7 @@ public class OptionTests : TestHost
 		Assert.Equal(0.1f, sources.Last(s => s.isPlaying && s.clip.name == "SE_SYSTEM_01").volume, 3);
 
 		// The next start reads option.data back (GameManager's SetOption(true)).
-		Restart();
+		Restart(OnLevel);
 		Boot();
 		Assert.Equal(0.25f, GM.GM.Gamedata.bgmVol, 3);
 		Assert.Equal(0.1f, GM.GM.Gamedata.effectVol, 3);
@@ -63,19 +63,19 @@ public class OptionTests : TestHost
 		Assert.True(Run(() => Application.loadedLevelName == "scene_Login"));
 		GM.StartCoroutine(GM.network(Constains.networkType.postJoin, "Newbie|nullnullnull"));
 		Assert.True(Run(() => GM.networkQueue.Count == 0));
-		Restart();
+		Restart(OnLevel);
 		OpenOption();
 		Assert.Equal(StringManager.getString("option_17"), option.friendCodeText.text);
 		Tap(userinfo);
 		Assert.Equal(option_core.screenType.register, option.nowScreen);
-		Type("tester@example.com", "", "secret12", "secret12", "7", "24");
+		TypeIntoFields("tester@example.com", "", "secret12", "secret12", "7", "24");
 		Tap(save);
 		Assert.Equal(StringManager.getString("option_9"), PopupText());
 		Tap(Popup().buttonAccept);
 		Tap(save);
 		Assert.Equal("That email is taken.", PopupText());
 		Tap(Popup().buttonAccept);
-		Type("newbie@example.com");
+		TypeIntoFields("newbie@example.com");
 		Tap(save);
 		Assert.True(Run(() => option.nowScreen == option_core.screenType.option));
 
@@ -88,7 +88,7 @@ public class OptionTests : TestHost
 		Assert.Equal("True", saved[2]);
 
 		// The next start logs in with the registered email and the password's md5.
-		Restart();
+		Restart(OnLevel);
 		LogIn();
 		var login = Server.Posts.Last(p => p.Key == "user/login").Value;
 		Assert.Equal("newbie@example.com", login["email"]);
@@ -106,18 +106,18 @@ public class OptionTests : TestHost
 		Tap(userinfo);
 		option_passwordCheckPopup check = Popup().GetComponent<option_passwordCheckPopup>();
 		Assert.Equal("ID : ***ter@example.com", check.popupIDText.text);
-		Type("pass9999");
+		TypeIntoFields("pass9999");
 		Tap(check.buttonAccept);
 		Assert.Equal(StringManager.getString("option_10"), PopupText());
 		Assert.Equal(option_core.screenType.option, option.nowScreen);
 		Tap(Popup().buttonAccept);
 
 		Tap(userinfo);
-		Type("pass1234");
+		TypeIntoFields("pass1234");
 		Tap(Popup().buttonAccept);
 		Assert.Equal(option_core.screenType.change, option.nowScreen);
 		Assert.DoesNotContain(Server.Posts, p => p.Key == "user/1/password");
-		Type("newpass99", "newpass99");
+		TypeIntoFields("newpass99", "newpass99");
 		Tap(save);
 		Assert.True(Run(() => option.nowScreen == option_core.screenType.option));
 		Assert.Equal(CommonFunc.GetMd5Hash("pass1234"), Server.Posts.Single(p => p.Key == "user/1/password").Value["prev_password"]);
@@ -145,8 +145,7 @@ public class OptionTests : TestHost
 	public void HelpPagesForwardAndBackWrappingAtBothEnds()
 	{
 		Boot();
-		GM.pushLoadScene("scene_Help");
-		Assert.True(Run(() => help != null && !GM.loadingScreen.activeSelf));
+		OpenScene("scene_Help", () => help != null);
 		Tap(showHelp);
 		Assert.Equal(new Vector3(0, 0, -150), help.helpPopup.position);
 		string[] pages = new string[6];
@@ -164,7 +163,7 @@ public class OptionTests : TestHost
 		SaveLogin("tester@example.com", "pass1234");
 		OpenOption();
 		Tap(voiceButton);
-		Assert.True(Run(() => voice != null && Application.loadedLevelName == "scene_VoiceDownload" && !GM.loadingScreen.activeSelf));
+		WaitForScene("scene_VoiceDownload", () => voice != null);
 		// One entry per voiced character (cards 103, 203, 303), none downloaded yet.
 		Assert.Equal(new[] { "download", "download", "download" }, new[] { "1", "2", "3" }.Select(c => Entry(c).buttonObject.GetComponent<voiceAssetDownloader_button>().menuFunc));
 		voiceAssetDownloader_object hana = Entry("1");
@@ -200,14 +199,6 @@ public class OptionTests : TestHost
 			CommonCrypt.EncryptString_Aes(email, "LOGIN_DATA_KEY"), CommonCrypt.EncryptString_Aes(password, "LOGIN_DATA_KEY"), "True" });
 	}
 
-	// The game starts again on this device: a fresh engine over the same data folder and server.
-	void Restart()
-	{
-		Player.Reset();
-		Player.LevelLoaded += Host.OnLevelLoaded;
-		Player.LevelLoaded += OnLevel;
-	}
-
 	// Boots to scene_Login, whose start button logs in with login.data; the main frame loads as main_core loads it.
 	void LogIn()
 	{
@@ -223,8 +214,7 @@ public class OptionTests : TestHost
 	void OpenOption()
 	{
 		LogIn();
-		GM.pushLoadScene("scene_Option");
-		Assert.True(Run(() => option != null && Application.loadedLevelName == "scene_Option" && !GM.loadingScreen.activeSelf));
+		OpenScene("scene_Option", () => option != null);
 	}
 
 	void Tap(Component c)
@@ -237,26 +227,6 @@ public class OptionTests : TestHost
 		Host.Tap(go);
 		Run(() => false, 45);	// the tap's function, the windows' half-second slide, the server's answer
 		Run(() => !GM.networkWorkingObjectSet.activeSelf && !GM.loadingScreen.activeSelf);
-	}
-
-	static void Type(params string[] texts)
-	{
-		for (int i = 0; i < texts.Length; i++)
-			GUI.SetFieldText(i, texts[i]);
-		Player.Step();
-	}
-
-	// The newest popup (an older one may still wait for its end-of-frame destroy).
-	static CommonPopupCore Popup()
-	{
-		GameObject[] popups = GameObject.FindGameObjectsWithTag("Popup");
-		return popups.Length == 0 ? null : popups[popups.Length - 1].GetComponent<CommonPopupCore>();
-	}
-
-	static string PopupText()
-	{
-		CommonPopupCore p = Popup();
-		return p == null ? null : p.objectTextContents.GetComponent<TextMesh>().text;
 	}
 
 	static voiceAssetDownloader_object Entry(string character)
@@ -280,8 +250,7 @@ public class OptionTests : TestHost
 		l.textwarnings = new TextMesh[0];
 		l.loginGUIStyle = new GUIStyle();
 		l.termsGUIStyle = new GUIStyle();
-		loginStart = Host.Button<login_button>(go, "Start", new Vector3(0, -4, 0));
-		loginStart.menuFunc = "login_start";
+		loginStart = Button<login_button>(go, "Start", new Vector3(0, -4, 0), "login_start");
 		l.startButton = loginStart.GetComponent<SpriteRenderer>();
 		l.continueButton = Host.Button<login_button>(go, "Continue", new Vector3(2, -4, 0)).gameObject;
 		login_button check = Host.Button<login_button>(go, "Check", new Vector3(-2, 1, 0));
@@ -341,8 +310,7 @@ public class OptionTests : TestHost
 
 	static option_button OptionButton(GameObject parent, string func, string value, Vector3 pos)
 	{
-		option_button b = Host.Button<option_button>(parent, func, pos);
-		b.menuFunc = func;
+		option_button b = Button<option_button>(parent, func, pos, func);
 		b.menuFuncValue = value;
 		return b;
 	}
@@ -369,9 +337,7 @@ public class OptionTests : TestHost
 
 	static help_button HelpButton(GameObject parent, string func, Vector3 pos)
 	{
-		help_button b = Host.Button<help_button>(parent, func, pos);
-		b.menuFunc = func;
-		return b;
+		return Button<help_button>(parent, func, pos, func);
 	}
 
 	void BuildVoice()

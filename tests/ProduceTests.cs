@@ -1,9 +1,6 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -24,38 +21,9 @@ public class ProduceTests : TestHost
 	}
 
 	// ---- helpers ----
-	const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
-
-	// Gives a component's named fields blank objects as its scene does: "name" one (a child carrying the field's
-	// component, a GameObject, a Transform or a Sprite), "name:n" an array or list of n of them.
-	static T Fill<T>(T c, params string[] fields) where T : Component
+	// The number and bar parts of the scenes' blank components.
+	protected override void FillBlankParts(Component c)
 	{
-		foreach (string spec in fields) {
-			string[] p = spec.Split(':');
-			FieldInfo f = null;
-			for (Type t = c.GetType(); f == null; t = t.BaseType) f = t.GetField(p[0], All);
-			Type ft = f.FieldType;
-			if (p.Length == 1) { f.SetValue(c, Blank(ft, c.gameObject, p[0])); continue; }
-			int n = int.Parse(p[1]);
-			Type et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
-			IList list = ft.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
-			for (int i = 0; i < n; i++) {
-				object o = Blank(et, c.gameObject, p[0] + i);
-				if (ft.IsArray) list[i] = o; else list.Add(o);
-			}
-			f.SetValue(c, list);
-		}
-		return c;
-	}
-
-	static object Blank(Type t, GameObject parent, string name)
-	{
-		if (t == typeof(Sprite)) return new Sprite { name = name };
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		if (t == typeof(GameObject)) return go;
-		if (t == typeof(Transform)) return go.transform;
-		Component c = go.AddComponent(t);
 		if (c is produce_numberControl) Fill(c, "numberObject:4", "numberSprite:10", "questionSprite", "arrowDownAnimation", "arrowUpAnimation", "arrowDown1", "arrowDown2", "arrowUP1", "arrowUp2");
 		else if (c is CharacterListObject_number) Fill(c, "numberObject:6", "numberSprite:10", "mentalLowNumberSprite:10");
 		else if (c is unit_number) Fill(c, "numberObject:6", "numberSprite:10");
@@ -65,7 +33,6 @@ public class ProduceTests : TestHost
 			((characterList_barControl)c).barObject.transform.localPosition = new Vector3(0, 220, 0);
 		}
 		else if (c is produce_tierControl) Fill((produce_tierControl)c, "tierPoint", "tierSprite", "tierBackSprite").tierPrefab = SpritePrefab("tier");
-		return c;
 	}
 
 	static GameObject SpritePrefab(string name)
@@ -75,57 +42,11 @@ public class ProduceTests : TestHost
 		return p;
 	}
 
-	// A prefab that is a button: sprite, collider, tagged ReAction.
-	static T PrefabButton<T>(string name, float size) where T : Component
-	{
-		GameObject p = Player.NewPrefab(name);
-		p.tag = "ReAction";
-		p.AddComponent<SpriteRenderer>();
-		p.AddComponent<BoxCollider>().size = new Vector3(size, size * 0.8f, 1);
-		return p.AddComponent<T>();
-	}
-
-	static T Btn<T>(GameObject parent, string name, Vector3 pos, string func = null) where T : CommonButton
-	{
-		T b = Host.Button<T>(parent, name, pos);
-		b.menuFunc = func;
-		return b;
-	}
-
-	bool Do(IEnumerator routine)
-	{
-		bool done = false;
-		GM.StartCoroutine(Then(routine, () => done = true));
-		return Run(() => done);
-	}
-
-	static IEnumerator Then(IEnumerator routine, Action after)
-	{
-		yield return routine;
-		after();
-	}
-
-	// Logs in as user 1 through the game's own network path, as login_core does, then loads the main frame.
-	void Login()
-	{
-		Boot();
-		Assert.True(Do(GM.network(networkType.postLogin, "tester@example.com|" + CommonFunc.GetMd5Hash("pass1234"))));
-		Assert.False(GM.getNetworkError());
-		Assert.True(Do(GM.network(networkType.getMainFrame)));
-		Assert.False(GM.getNetworkError());
-		if (GM.GetComponent<Live2dManager>() == null) {
-			GameObject png = Player.NewPrefab("png");
-			png.AddComponent<SpriteRenderer>();
-			png.AddComponent<CommonCharacterPNG>();
-			GM.gameObject.AddComponent<Live2dManager>().pngPrefab = png;
-		}
-	}
-
+	// User 1 logged in, the scene opened and its requests answered.
 	void Open(string scene)
 	{
-		Login();
-		GM.pushLoadScene(scene);
-		Assert.True(Run(() => Application.loadedLevelName == scene && !GM.loadingScreen.activeSelf && GM.networkQueue.Count == 0));
+		LogInAsSeededUser();
+		OpenScene(scene, () => GM.networkQueue.Count == 0);
 		Run(() => false, 30);
 	}
 
@@ -139,26 +60,18 @@ public class ProduceTests : TestHost
 		lock (Server.Posts) return Server.Posts.Last(p => p.Key == path).Value;
 	}
 
-	static CommonPopupCore Popup()
-	{
-		GameObject p = GameObject.FindGameObjectWithTag("Popup");
-		return p == null ? null : p.GetComponent<CommonPopupCore>();
-	}
-
 	static string Flat(string s) { return s.Replace("\\n", "").Replace("\n", ""); }
 
-	// The text of the popup shown, once one is.
-	string PopupText()
+	// The text of the popup shown, once one is, on one line.
+	string ShownPopupTextOnOneLine()
 	{
-		Assert.True(Run(() => Popup() != null));
-		return Flat(Popup().objectTextContents.GetComponent<TextMesh>().text);
+		return Flat(WaitForPopup().objectTextContents.GetComponent<TextMesh>().text);
 	}
 
 	// Waits for a popup and taps its OK (or cancel) button.
 	void ClosePopup(bool ok = true)
 	{
-		Assert.True(Run(() => Popup() != null));
-		CommonPopupCore p = Popup();
+		CommonPopupCore p = WaitForPopup();
 		Host.Tap(ok ? p.buttonAccept : p.buttonCancel);
 		Assert.True(Run(() => p == null));
 	}
@@ -198,17 +111,17 @@ public class ProduceTests : TestHost
 		produce.characterList.barControl.listObject = list.transform;
 
 		produce_button_control bc = Host.Add<produce_button_control>(go, "Buttons");
-		bc.alignButton = Btn<produce_button>(go, "Align", new Vector3(-300, 400, -101), "produce_show_sort_popup").gameObject;
-		bc.conversationButton = Btn<produce_button>(go, "Conversation", new Vector3(0, 400, -101), "produce_conversation").gameObject;
-		bc.costumeButton = Btn<produce_button>(go, "Costume", new Vector3(-100, -280, -101), "produce_costume_on").gameObject;
+		bc.alignButton = Button<produce_button>(go, "Align", new Vector3(-300, 400, -101), "produce_show_sort_popup").gameObject;
+		bc.conversationButton = Button<produce_button>(go, "Conversation", new Vector3(0, 400, -101), "produce_conversation").gameObject;
+		bc.costumeButton = Button<produce_button>(go, "Costume", new Vector3(-100, -280, -101), "produce_costume_on").gameObject;
 		bc.costumeImage = Host.Add<SpriteRenderer>(go, "CostumeImage").gameObject;
-		bc.buildupButton = Btn<produce_button>(go, "Buildup", new Vector3(100, -280, -101), "produce_buildup_on").gameObject;
-		bc.outButton = Btn<produce_button>(go, "Out", new Vector3(314, -280, -101), "produce_out_on").gameObject;
-		bc.backButton = Btn<produce_button>(go, "Back", new Vector3(472, -280, -101), "back").gameObject;
-		bc.cancelButton = Btn<produce_button>(go, "Cancel", new Vector3(472, -364, -101)).gameObject;
-		bc.execCostumeButton = Btn<produce_button>(go, "ExecCostume", new Vector3(314, -364, -101), "produce_costume_change").gameObject;
-		bc.execOutButton = Btn<produce_button>(go, "ExecOut", new Vector3(314, -364, -101), "produce_out_exec").gameObject;
-		bc.execBuildupButton = Btn<produce_button>(go, "ExecBuildup", new Vector3(314, -364, -101), "produce_buildup").gameObject;
+		bc.buildupButton = Button<produce_button>(go, "Buildup", new Vector3(100, -280, -101), "produce_buildup_on").gameObject;
+		bc.outButton = Button<produce_button>(go, "Out", new Vector3(314, -280, -101), "produce_out_on").gameObject;
+		bc.backButton = Button<produce_button>(go, "Back", new Vector3(472, -280, -101), "back").gameObject;
+		bc.cancelButton = Button<produce_button>(go, "Cancel", new Vector3(472, -364, -101)).gameObject;
+		bc.execCostumeButton = Button<produce_button>(go, "ExecCostume", new Vector3(314, -364, -101), "produce_costume_change").gameObject;
+		bc.execOutButton = Button<produce_button>(go, "ExecOut", new Vector3(314, -364, -101), "produce_out_exec").gameObject;
+		bc.execBuildupButton = Button<produce_button>(go, "ExecBuildup", new Vector3(314, -364, -101), "produce_buildup").gameObject;
 		produce.buttonControl = bc;
 
 		GameObject cl = new GameObject("produceCostumeList");
@@ -220,7 +133,7 @@ public class ProduceTests : TestHost
 			n.gameObject.AddComponent<SpriteRenderer>();
 			return n.gameObject;
 		}).ToArray();
-		produce_costume_object slot = Fill(PrefabButton<produce_costume_object>("costume", 100), "Icon", "checker", "backBox", "l2d",
+		produce_costume_object slot = Fill(PrefabButton<produce_costume_object>("costume", new Vector3(100, 80, 1)), "Icon", "checker", "backBox", "l2d",
 			"blankCostume", "basicCostume", "lv10Costume", "lv30Costume", "specialCostume");
 		costumes.costumeObjectPrefab = slot.gameObject;
 		produce.costumeList = costumes;
@@ -235,9 +148,9 @@ public class ProduceTests : TestHost
 		go.SetActive(true);
 	}
 
-	static GameObject ListRowPrefab()
+	GameObject ListRowPrefab()
 	{
-		CharacterListObject_core row = Fill(PrefabButton<CharacterListObject_core>("row", 80), "iconObject", "inUnitObject", "checkObject", "isNewCard",
+		CharacterListObject_core row = Fill(PrefabButton<CharacterListObject_core>("row", new Vector3(80, 64, 1)), "iconObject", "inUnitObject", "checkObject", "isNewCard",
 			"lowMental", "isSecretary", "expGauge", "tierGauge", "nameText", "costNumber", "levelNumber", "mentalNumber", "talentNumber", "passionNumber",
 			"visualNumber", "tierSpot", "tierFullSprite", "tierBlankSprite", "uncheckedSprite", "checkedSprite", "rarityObject", "raritySprites:3");
 		row.tierPrefab = SpritePrefab("tierPip");
@@ -245,13 +158,13 @@ public class ProduceTests : TestHost
 	}
 
 	// The common sort popup: three slots (SortFirst/Second/Third) that open the list of sort types, one per type.
-	static GameObject SortPopupPrefab()
+	GameObject SortPopupPrefab()
 	{
 		GameObject p = Host.PopupPrefab<Common_SortPopup_Core>("sortPopup");
 		Common_SortPopup_Core sort = Fill(p.GetComponent<Common_SortPopup_Core>(), "sortSprite:6");
 		GameObject Slot(string name)
 		{
-			CommonPopupSortButton b = Btn<CommonPopupSortButton>(p, name, Vector3.zero, "select_sort_type");
+			CommonPopupSortButton b = Button<CommonPopupSortButton>(p, name, Vector3.zero, "select_sort_type");
 			Host.Add<SpriteRenderer>(b.gameObject, "sortIcon");
 			return b.gameObject;
 		}
@@ -259,14 +172,14 @@ public class ProduceTests : TestHost
 		sort.secondSort = Slot("SortSecond");
 		sort.thirdSort = Slot("SortThird");
 		sort.sortSelection = Enumerable.Range(0, 6).Select(i => {
-			CommonPopupSortButton b = Btn<CommonPopupSortButton>(p, "SortType" + i, new Vector3(-200, -100 - 60 * i, -2), "sort_type_select");
+			CommonPopupSortButton b = Button<CommonPopupSortButton>(p, "SortType" + i, new Vector3(-200, -100 - 60 * i, -2), "sort_type_select");
 			b.menuFuncValue = i.ToString();
 			return b.gameObject;
 		}).ToList();
 		return p;
 	}
 
-	static GameObject ComposeAnimationPrefab()
+	GameObject ComposeAnimationPrefab()
 	{
 		GameObject p = Player.NewPrefab("composeAnimation");
 		produce_compose_animation anim = Fill(p.AddComponent<produce_compose_animation>(), "textSpriteRenderer", "textSpriteSet:4", "iconBoxSpriteSet:2",
@@ -294,7 +207,7 @@ public class ProduceTests : TestHost
 		unit.commonPopupPrefab = GM.popupPrefab;
 		unit.unitObjects = new unit_object_core[3];
 		for (int i = 0; i < 3; i++) {
-			unit_object_core u = Fill(Btn<unit_object_core>(go, "Unit" + (i + 1), new Vector3(0, 300 - 250 * i, 0)), "costNumber", "mentalNumber", "talentNumber",
+			unit_object_core u = Fill(Button<unit_object_core>(go, "Unit" + (i + 1), new Vector3(0, 300 - 250 * i, 0)), "costNumber", "mentalNumber", "talentNumber",
 				"passionNumber", "vocalNumber", "mentalTotal", "unitStatus", "unitName", "memberSkillSet:3", "statusSprites:4", "mentalSprites:3",
 				"emptyUnitSprite", "inUnitSprite");
 			u.memberSet = new unit_object_member[3];
@@ -302,7 +215,7 @@ public class ProduceTests : TestHost
 				GameObject box = Host.Add<SpriteRenderer>(u.gameObject, "member" + (k + 1)).gameObject;
 				box.transform.localPosition = new Vector3(-100 + 100 * k, -100, -1);
 				Host.Add<SpriteRenderer>(box, "lowMental");
-				u.memberSet[k] = Fill(Btn<unit_object_member>(box, "icon", Vector3.zero), "selectBox", "unselectBox");
+				u.memberSet[k] = Fill(Button<unit_object_member>(box, "icon", Vector3.zero), "selectBox", "unselectBox");
 				u.memberSet[k].unitObject = u;
 			}
 			unit.unitObjects[i] = u;
@@ -317,8 +230,8 @@ public class ProduceTests : TestHost
 		unit.characterList.barControl = (characterList_barControl)Blank(typeof(characterList_barControl), go, "Bar");
 		unit.characterList.barControl.listObject = list.transform;
 		unit.buttonControl = Host.Add<unit_button_control>(go, "Buttons");
-		unit.buttonControl.saveButton = Btn<unit_button>(go, "unitButton_save", new Vector3(300, -364, -101), "unit_save").gameObject;
-		unit.buttonControl.cancelButton = Btn<unit_button>(go, "unitButton_cancel", new Vector3(450, -364, -101), "unit_cancel").gameObject;
+		unit.buttonControl.saveButton = Button<unit_button>(go, "unitButton_save", new Vector3(300, -364, -101), "unit_save").gameObject;
+		unit.buttonControl.cancelButton = Button<unit_button>(go, "unitButton_cancel", new Vector3(450, -364, -101), "unit_cancel").gameObject;
 		unit.unitDeleteArea = Host.Add<BoxCollider>(go, "DeleteArea").gameObject.AddComponent<unit_deletearea>();
 		unit.unitDeleteArea.transform.position = new Vector3(2000, -378, 0);
 		unit.unitDeleteArea.UC = unit;
@@ -376,7 +289,7 @@ public class ProduceTests : TestHost
 		long gold = GM.GM.User.gold, prisms = GM.GM.User.amusement_coin;
 
 		Host.Tap(Buttons.buildupButton);
-		Assert.Equal(Flat(StringManager.getString("produce_3")), PopupText());
+		Assert.Equal(Flat(StringManager.getString("produce_3")), ShownPopupTextOnOneLine());
 		ClosePopup();
 		Assert.True(Run(() => Shown(Buttons.execBuildupButton)));
 		Host.Tap(Row(5));
@@ -390,7 +303,7 @@ public class ProduceTests : TestHost
 		Assert.Equal(2, select.iconSpot.childCount);
 		Host.Tap(select.buttonAccept);
 		Assert.True(Run(() => select == null && Popup() != null));
-		Assert.Equal(Flat(StringManager.getString("produce_12")), PopupText());
+		Assert.Equal(Flat(StringManager.getString("produce_12")), ShownPopupTextOnOneLine());
 		ClosePopup();
 
 		produce_compose_animation anim = null;
@@ -403,15 +316,15 @@ public class ProduceTests : TestHost
 		Assert.True(failShown);
 		Assert.True(anim == null);			// it destroyed itself at its end
 		Assert.Equal(Flat(StringManager.getString("produce_14") + StringManager.getString("produce_15") + StringManager.getString("produce_18", "1")
-			+ StringManager.getString("produce_20") + StringManager.getString("produce_21")), PopupText());
+			+ StringManager.getString("produce_20") + StringManager.getString("produce_21")), ShownPopupTextOnOneLine());
 		ClosePopup();
 		// the list is read again, then the retry of the failed tier 4 for 40 prisms is offered and taken
-		Assert.Equal(Flat(StringManager.getString("produce_13", "4", "40")), PopupText());
+		Assert.Equal(Flat(StringManager.getString("produce_13", "4", "40")), ShownPopupTextOnOneLine());
 		ClosePopup();
 		anim = null;
 		Assert.True(Run(() => (anim = anim ?? UnityEngine.Object.FindObjectOfType<produce_compose_animation>()) != null));
 		Assert.True(Run(() => anim == null && Popup() != null));
-		Assert.Equal(Flat(StringManager.getString("produce_10")), PopupText());
+		Assert.Equal(Flat(StringManager.getString("produce_10")), ShownPopupTextOnOneLine());
 		ClosePopup();
 		Assert.True(Run(() => Buttons.outButton.GetComponent<BoxCollider>().enabled && GM.networkQueue.Count == 0));
 		Assert.Equal("1", Posted("card/compose/fail")["user_id"]);
@@ -439,7 +352,7 @@ public class ProduceTests : TestHost
 		int requests = Server.Requests.Count;
 
 		Host.Tap(Buttons.buildupButton);
-		Assert.Equal(Flat(StringManager.getString("produce_24")), PopupText());
+		Assert.Equal(Flat(StringManager.getString("produce_24")), ShownPopupTextOnOneLine());
 		Assert.False(Popup().buttonCancel.activeSelf);
 		ClosePopup();
 		Run(() => false, 120);
@@ -456,9 +369,9 @@ public class ProduceTests : TestHost
 		Host.Tap(Row(4));		// level 10 = the cap of tier 1, below the card's cap of 50
 		Assert.True(Run(() => produce.currentCardData.id == 4));
 		Host.Tap(Buttons.buildupButton);
-		Assert.Equal(Flat(StringManager.getString("produce_23")), PopupText());
+		Assert.Equal(Flat(StringManager.getString("produce_23")), ShownPopupTextOnOneLine());
 		ClosePopup();
-		Assert.Equal(Flat(StringManager.getString("produce_3")), PopupText());
+		Assert.Equal(Flat(StringManager.getString("produce_3")), ShownPopupTextOnOneLine());
 		ClosePopup();
 		Assert.True(Run(() => Shown(Buttons.execBuildupButton)));
 		Assert.True(Row(5).GetComponent<CharacterListObject_core>().checkObject.enabled);
@@ -470,7 +383,7 @@ public class ProduceTests : TestHost
 		Open("scene_Produce");
 		long gold = GM.GM.User.gold;
 		Host.Tap(Buttons.outButton);
-		Assert.Equal(Flat(StringManager.getString("produce_0")), PopupText());
+		Assert.Equal(Flat(StringManager.getString("produce_0")), ShownPopupTextOnOneLine());
 		ClosePopup();
 		Assert.True(Run(() => Shown(Buttons.execOutButton)));
 		// a card in a unit can't be checked
@@ -484,9 +397,9 @@ public class ProduceTests : TestHost
 		Assert.Equal("+ 1,000", select.text1_value.text);
 		Host.Tap(select.buttonAccept);
 		Assert.True(Run(() => select == null && Popup() != null));
-		Assert.Equal(Flat(StringManager.getString("produce_11")), PopupText());
+		Assert.Equal(Flat(StringManager.getString("produce_11")), ShownPopupTextOnOneLine());
 		ClosePopup();
-		Assert.Equal(Flat(StringManager.getString("produce_9", "2")), PopupText());
+		Assert.Equal(Flat(StringManager.getString("produce_9", "2")), ShownPopupTextOnOneLine());
 		ClosePopup();
 		Assert.True(Run(() => Row(5) == null && Row(1) != null && Buttons.outButton.GetComponent<BoxCollider>().enabled));
 
@@ -557,7 +470,7 @@ public class ProduceTests : TestHost
 		Assert.Equal("1,1,Team One,1,2,3", Posted("card/unit")["unit1"]);
 		Assert.Equal("3,0,null,0,0,0", Posted("card/unit")["unit3"]);
 
-		Assert.True(Do(GM.network(networkType.getMainFrame)));
+		Assert.True(RunToEnd(GM.network(networkType.getMainFrame)));
 		unitStruct saved = GM.GM.UnitList[2];
 		Assert.Equal(new[] { 7, 6, 4 }, new[] { saved.memberList[1], saved.memberList[2], saved.memberList[3] });
 		Assert.Equal(7, saved.leader_id);

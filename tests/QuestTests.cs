@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -33,57 +31,10 @@ public class QuestTests : TestHost
 	}
 
 	// ---- helpers ----
-	const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
-
-	// Gives a component's named fields blank objects as its scene does: "name" one (a child carrying the field's
-	// component, a GameObject, a Transform or a Sprite), "name:n" an array or list of n of them.
-	static T Fill<T>(T c, params string[] fields) where T : Component
+	// The digits of the scenes' blank numbers.
+	protected override void FillBlankParts(Component c)
 	{
-		foreach (string spec in fields) {
-			string[] p = spec.Split(':');
-			FieldInfo f = null;
-			for (Type t = c.GetType(); f == null; t = t.BaseType) f = t.GetField(p[0], All);
-			Type ft = f.FieldType;
-			if (p.Length == 1) { f.SetValue(c, Blank(ft, c.gameObject, p[0])); continue; }
-			int n = int.Parse(p[1]);
-			Type et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
-			IList list = ft.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
-			for (int i = 0; i < n; i++) {
-				object o = Blank(et, c.gameObject, p[0] + i);
-				if (ft.IsArray) list[i] = o; else list.Add(o);
-			}
-			f.SetValue(c, list);
-		}
-		return c;
-	}
-
-	static object Blank(Type t, GameObject parent, string name)
-	{
-		if (t == typeof(Sprite)) return new Sprite { name = name };
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		if (t == typeof(GameObject)) return go;
-		if (t == typeof(Transform)) return go.transform;
-		Component c = go.AddComponent(t);
 		if (c is quest_number || c is Quest_Result_ScoreSet) Fill(c, "numberObject:9", "numberSprite:10");
-		return c;
-	}
-
-	static T Btn<T>(GameObject parent, string name, Vector3 pos, string func = null) where T : CommonButton
-	{
-		T b = Host.Button<T>(parent, name, pos);
-		b.menuFunc = func;
-		return b;
-	}
-
-	// A prefab that is a button: sprite, collider, tagged ReAction.
-	static T PrefabButton<T>(string name) where T : Component
-	{
-		GameObject p = Player.NewPrefab(name);
-		p.tag = "ReAction";
-		p.AddComponent<SpriteRenderer>();
-		p.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
-		return p.AddComponent<T>();
 	}
 
 	// The number a ScoreSet or quest_number shows: its enabled digit sprites, lowest first.
@@ -95,48 +46,15 @@ public class QuestTests : TestHost
 		return n;
 	}
 
-	bool Do(IEnumerator routine)
-	{
-		bool done = false;
-		GM.StartCoroutine(Then(routine, () => done = true));
-		return Run(() => done);
-	}
-
-	static IEnumerator Then(IEnumerator routine, Action after)
-	{
-		yield return routine;
-		after();
-	}
-
-	// Logs in as user 1 through the game's own network path, as login_core does, then loads the main frame.
-	void Login()
-	{
-		Boot();
-		Assert.True(Do(GM.network(Constains.networkType.postLogin, "tester@example.com|" + CommonFunc.GetMd5Hash("pass1234"))));
-		Assert.False(GM.getNetworkError());
-		Assert.True(Do(GM.network(Constains.networkType.getMainFrame)));
-		Assert.False(GM.getNetworkError());
-		if (GM.GetComponent<Live2dManager>() == null) {
-			GameObject png = Player.NewPrefab("png");
-			png.AddComponent<SpriteRenderer>();
-			png.AddComponent<CommonCharacterPNG>();
-			GM.gameObject.AddComponent<Live2dManager>().pngPrefab = png;
-		}
-	}
-
-	// A number of the stand-in's state, as the seed or a route left it.
-	static int N(JsonNode n) { return (int)double.Parse(n.ToString()); }
-
 	JsonObject Row(string table, string key, int id)
 	{
-		lock (Server.S) return Server.S[table].AsArray().Select(x => x.AsObject()).First(x => N(x[key]) == id);
+		lock (Server.S) return Server.S[table].AsArray().Select(x => x.AsObject()).First(x => IntOf(x[key]) == id);
 	}
 
 	// From the quest list: the first normal quest, song 1 and unit 1, tapped as a player does.
 	void PickNormalQuest()
 	{
-		GM.pushLoadScene("scene_Quest_main");
-		Assert.True(Run(() => questMain != null && !GM.loadingScreen.activeSelf));
+		OpenScene("scene_Quest_main", () => questMain != null);
 		Host.Tap(questMain.normalQuests[0]);
 		Assert.True(Run(() => questNormal != null && !GM.loadingScreen.activeSelf));
 		Host.Tap(GameObject.Find("Musics/1"));
@@ -203,15 +121,15 @@ public class QuestTests : TestHost
 		questMain.normalQuestBar = Host.Add<Transform>(go, "NormalBar");
 		questMain.normalQuests = new GameObject[3];
 		for (int i = 0; i < 3; i++)
-			questMain.normalQuests[i] = Fill(Btn<quest_object_core>(go, "Normal" + i, Vector3.zero), "normal_quest_banner",
+			questMain.normalQuests[i] = Fill(Button<quest_object_core>(go, "Normal" + i, Vector3.zero), "normal_quest_banner",
 				"normal_apNumber", "normal_goldNumber", "normal_expNumber", "normal_scNumber").gameObject;
-		quest_object_core ev = Fill(Btn<quest_object_core>(go, "Event", new Vector3(0, -40, 0)), "event_questImage", "event_dayNumber",
+		quest_object_core ev = Fill(Button<quest_object_core>(go, "Event", new Vector3(0, -40, 0)), "event_questImage", "event_dayNumber",
 			"event_hourNumber", "event_minuteNumber", "event_secondNumber", "event_dayDesc", "eventColons:2");
 		ev.questType = quest_object_core.type.eventQuest;
 		questMain.eventQuestObject = ev.gameObject;
 		questMain.rareQuestSpot = Host.Add<BoxCollider>(go, "RareSpot").transform;
 		questMain.rareQuestSpot.gameObject.AddComponent<SmoothMove>();
-		quest_object_core rare = Fill(PrefabButton<quest_object_core>("rareQuest"), "rare_musicIcon", "rare_leaderUserText", "rare_leaderIcon",
+		quest_object_core rare = Fill(PrefabButton<quest_object_core>("rareQuest", new Vector3(100, 100, 1)), "rare_musicIcon", "rare_leaderUserText", "rare_leaderIcon",
 			"titleText", "rare_musicText", "rare_difficulty", "difficultySprites:3", "rare_successRatioNumber", "rare_difficultyStar",
 			"difficultyStarPoint", "rare_dayNumber", "rare_hourNumber", "rare_minuteNumber", "rare_secondNumber", "rare_dayDesc", "rareColons:2");
 		rare.questType = quest_object_core.type.rareQuest;
@@ -233,12 +151,12 @@ public class QuestTests : TestHost
 		questNormal.questTop = Fill(Host.Add<quest_normal_top>(go, "Top"), "questTitleText", "musicText", "apNumber", "diffcultyStarPrefab",
 			"diffcultyStarSpot", "unitIcon", "musicIcon", "unitNameText", "musicNameText");
 		quest_normal_buttonControl bc = Host.Add<quest_normal_buttonControl>(go, "Buttons");
-		bc.backButton = Btn<quest_button>(go, "Back", new Vector3(470, -280, 0), "back").gameObject;
-		bc.cancelButton = Btn<quest_button>(go, "Cancel", new Vector3(470, -380, 0), "quest_cancel").gameObject;
-		bc.selectAlbumButton = Btn<quest_button>(go, "Album", new Vector3(-20, -380, 0), "quest_album_list").gameObject;
-		bc.selectUnitButton = Btn<quest_button>(go, "UnitList", new Vector3(-20, -280, 0), "quest_unit_list").gameObject;
-		bc.startQuestButton = Btn<quest_button>(go, "Start", new Vector3(-180, -380, 0), "quest_start").gameObject;
-		bc.unitSceneButton = Btn<quest_button>(go, "UnitScene", new Vector3(-400, -380, 0), "loadScene").gameObject;
+		bc.backButton = Button<quest_button>(go, "Back", new Vector3(470, -280, 0), "back").gameObject;
+		bc.cancelButton = Button<quest_button>(go, "Cancel", new Vector3(470, -380, 0), "quest_cancel").gameObject;
+		bc.selectAlbumButton = Button<quest_button>(go, "Album", new Vector3(-20, -380, 0), "quest_album_list").gameObject;
+		bc.selectUnitButton = Button<quest_button>(go, "UnitList", new Vector3(-20, -280, 0), "quest_unit_list").gameObject;
+		bc.startQuestButton = Button<quest_button>(go, "Start", new Vector3(-180, -380, 0), "quest_start").gameObject;
+		bc.unitSceneButton = Button<quest_button>(go, "UnitScene", new Vector3(-400, -380, 0), "loadScene").gameObject;
 		questNormal.buttonControl = bc;
 		questNormal.unitObjects = Units(go, out questNormal.unitSpot);
 		questNormal.unitSpot.position = new Vector3(1300, 0, 0);
@@ -247,9 +165,9 @@ public class QuestTests : TestHost
 		questNormal.musicSelect = Host.Add<quest_normal_music_core>(questNormal.musicSpot.gameObject, "Musics");
 		questNormal.musicSelect.gameObject.AddComponent<BoxCollider>();
 		questNormal.musicSelect.gameObject.AddComponent<SmoothMove>();
-		questNormal.musicSelect.musicObjectPrefab = Fill(PrefabButton<quest_normal_music_object>("music"), "musicImage", "selectedSprite",
+		questNormal.musicSelect.musicObjectPrefab = Fill(PrefabButton<quest_normal_music_object>("music", new Vector3(100, 100, 1)), "musicImage", "selectedSprite",
 			"rankObject", "rankSprites:1").gameObject;
-		questNormal.pointChargePopup = Popup<CommonPointChargePopup>("pointCharge");
+		questNormal.pointChargePopup = PointChargePopupPrefab();
 		go.SetActive(true);
 	}
 
@@ -270,7 +188,7 @@ public class QuestTests : TestHost
 		return spot;
 	}
 
-	static quest_unit_object[] Units(GameObject go, out Transform spot)
+	quest_unit_object[] Units(GameObject go, out Transform spot)
 	{
 		spot = Host.Add<Transform>(go, "UnitSpot");
 		quest_unit_object[] units = new quest_unit_object[3];
@@ -279,14 +197,14 @@ public class QuestTests : TestHost
 		return units;
 	}
 
-	static quest_unit_object UnitObject(GameObject parent, int i)
+	quest_unit_object UnitObject(GameObject parent, int i)
 	{
-		quest_unit_object u = Fill(Btn<quest_unit_object>(parent, "Unit" + i, new Vector3(-300 + 300 * i, -100, 0)), "unitNameText",
+		quest_unit_object u = Fill(Button<quest_unit_object>(parent, "Unit" + i, new Vector3(-300 + 300 * i, -100, 0)), "unitNameText",
 			"leaderSkillNameText", "leaderSkillDescText", "statusSprites:3", "mentalSprites:3", "statusSprite", "mentalMaxSprite", "selectedSprite",
 			"mentalNumber", "costNumber", "passionNumber", "talentNumber", "visualNumber");
 		u.unitMembers = new quest_unit_member[3];
 		for (int m = 0; m < 3; m++) {
-			quest_unit_member member = Fill(Btn<quest_unit_member>(u.gameObject, "Member" + m, new Vector3(-80 + 80 * m, 60, 0)),
+			quest_unit_member member = Fill(Button<quest_unit_member>(u.gameObject, "Member" + m, new Vector3(-80 + 80 * m, 60, 0)),
 				"memberIcon", "lowMental", "memberDesc");
 			member.conversationButton = Host.Add<BoxCollider>(member.gameObject, "Conversation").gameObject;
 			member.produceButton = Host.Add<BoxCollider>(member.gameObject, "Produce").gameObject;
@@ -294,22 +212,6 @@ public class QuestTests : TestHost
 			u.unitMembers[m] = member;
 		}
 		return u;
-	}
-
-	// A popup prefab of the project's own kind, with the parts CommonPopupCore uses.
-	static GameObject Popup<T>(string name) where T : CommonPopupCore
-	{
-		GameObject p = Player.NewPrefab(name);
-		p.tag = "Popup";
-		T core = Fill(p.AddComponent<T>(), "screenMask", "secretaryImage", "objectSubject", "objectInputField", "inputFieldSprites:2", "errorButtons:2");
-		core.objectTextContents = Host.Add<TextMesh>(p, "text").gameObject;
-		core.buttonAccept = Host.Button<CommonPopupButton>(p, "OK", new Vector3(-1, -2, 0)).gameObject;
-		core.buttonCancel = Host.Button<CommonPopupButton>(p, "Cancel", new Vector3(1, -2, 0)).gameObject;
-		core.buttonBuy = Host.Button<CommonPopupButton>(p, "Buy", new Vector3(0, -3, 0)).gameObject;
-		core.subjectSprites = new List<Sprite>();
-		core.popupStyle = new GUIStyle();
-		if (core is CommonPointChargePopup charge) charge.itemButtons = new CommonPopupItemButton[0];
-		return p;
 	}
 
 	void BuildQuestEvent()
@@ -327,9 +229,9 @@ public class QuestTests : TestHost
 		GameObject rank = Player.NewPrefab("rankObject");
 		Fill(rank.AddComponent<quest_event_rankObject>(), "partyNameText", "userIcon", "partyDescSprite", "partyPointNumber", "partyOrderNumber");
 		questEvent.partyObjectPrefab = rank;
-		questEvent.startGameButton = Btn<quest_button>(go, "Start", new Vector3(-20, -280, 0), "quest_start").gameObject;
-		questEvent.rankingButton = Btn<quest_button>(go, "Ranking", new Vector3(200, -280, 0), "quest_unit_list").gameObject;
-		questEvent.cancelButton = Btn<quest_button>(go, "Cancel", new Vector3(470, -280, 0), "back").gameObject;
+		questEvent.startGameButton = Button<quest_button>(go, "Start", new Vector3(-20, -280, 0), "quest_start").gameObject;
+		questEvent.rankingButton = Button<quest_button>(go, "Ranking", new Vector3(200, -280, 0), "quest_unit_list").gameObject;
+		questEvent.cancelButton = Button<quest_button>(go, "Cancel", new Vector3(470, -280, 0), "back").gameObject;
 		go.SetActive(true);
 	}
 
@@ -350,10 +252,10 @@ public class QuestTests : TestHost
 		Fill(party.AddComponent<quest_rare_partyObject>(), "partyNameText", "userIcon", "partyDescSprite", "leaderPointNumber", "partyPointNumber", "partyOrderNumber");
 		questRare.partyObjectPrefab = party;
 		quest_rare_buttonControl bc = Host.Add<quest_rare_buttonControl>(go, "Buttons");
-		bc.cancelButton = Btn<quest_button>(go, "Cancel", new Vector3(470, -280, 0), "back").gameObject;
-		bc.nextStepButton = Btn<quest_button>(go, "Next", new Vector3(-180, -380, 0), "quest_rare_next_step").gameObject;
-		bc.unitSelectButton = Btn<quest_button>(go, "UnitSelect", new Vector3(-20, -280, 0), "quest_unit_list").gameObject;
-		bc.startQuestButton = Btn<quest_button>(go, "Start", new Vector3(-20, -380, 0), "quest_start").gameObject;
+		bc.cancelButton = Button<quest_button>(go, "Cancel", new Vector3(470, -280, 0), "back").gameObject;
+		bc.nextStepButton = Button<quest_button>(go, "Next", new Vector3(-180, -380, 0), "quest_rare_next_step").gameObject;
+		bc.unitSelectButton = Button<quest_button>(go, "UnitSelect", new Vector3(-20, -280, 0), "quest_unit_list").gameObject;
+		bc.startQuestButton = Button<quest_button>(go, "Start", new Vector3(-20, -380, 0), "quest_start").gameObject;
 		questRare.buttonControl = bc;
 		go.SetActive(true);
 	}
@@ -369,7 +271,7 @@ public class QuestTests : TestHost
 			t.tutorialPopupPrefabSet = new GameObject[2];
 			for (int i = 0; i < 2; i++) {
 				t.tutorialPopupPrefabSet[i] = Player.NewPrefab("tutorialPopup" + i);
-				Btn<Quest_Game_Tutorial_Popup>(t.tutorialPopupPrefabSet[i], "Close", new Vector3(0, 200, 0));
+				Button<Quest_Game_Tutorial_Popup>(t.tutorialPopupPrefabSet[i], "Close", new Vector3(0, 200, 0));
 			}
 			t.tutorialPopupTime = new float[] { 3, 6 };
 		}
@@ -384,9 +286,9 @@ public class QuestTests : TestHost
 		game.buttonR = GameButton(go, "buttonR", new Vector3(250, -400, 0));
 		game.introObject = Host.Add<Transform>(go, "Intro").gameObject;
 		Host.Add<Transform>(game.introObject, "introPopup");
-		autoButton = Btn<Quest_Game_AutoButton>(game.introObject, "Auto", new Vector3(-100, -200, 0), "Auto");
+		autoButton = Button<Quest_Game_AutoButton>(game.introObject, "Auto", new Vector3(-100, -200, 0), "Auto");
 		Fill(autoButton, "autoButtonSprite:2").QGC = game;
-		startButton = Btn<Quest_Game_AutoButton>(game.introObject, "StartGame", new Vector3(100, -200, 0), "StartGame");
+		startButton = Button<Quest_Game_AutoButton>(game.introObject, "StartGame", new Vector3(100, -200, 0), "StartGame");
 		startButton.QGC = game;
 		startButton.gameObject.SetActive(false);
 		game.introStartButtonObject = startButton.gameObject;
@@ -414,13 +316,13 @@ public class QuestTests : TestHost
 		Fill(counter.AddComponent<Quest_Game_Counter>(), "counterNumberSprite:4", "counterSpriteRenderer");
 		game.counterPrefab = counter;
 		GameObject over = Player.NewPrefab("gameover");
-		Btn<Quest_Game_GameoverButton>(over, "Resume", new Vector3(-100, 100, 0), "Resume");
-		Btn<Quest_Game_GameoverButton>(over, "Cancel", new Vector3(100, 100, 0), "Cancel");
+		Button<Quest_Game_GameoverButton>(over, "Resume", new Vector3(-100, 100, 0), "Resume");
+		Button<Quest_Game_GameoverButton>(over, "Cancel", new Vector3(100, 100, 0), "Cancel");
 		game.gameoverPrefab = over;
 		go.SetActive(true);
 	}
 
-	static Quest_Game_Button GameButton(GameObject parent, string func, Vector3 pos)
+	Quest_Game_Button GameButton(GameObject parent, string func, Vector3 pos)
 	{
 		Quest_Game_Button b = Fill(Host.Button<Quest_Game_Button>(parent, func, pos), "buttonOn", "hitEffect", "hitStarEffect", "hitLongEffect",
 			"clickEffect", "buttonClickSound", "buttonLongSound");
@@ -455,10 +357,10 @@ public class QuestTests : TestHost
 	[Fact]
 	public void NormalQuestRunsFromTheListThroughAutoPlayToTheResult()
 	{
-		Login();
+		LogInAsSeededUser();
 		PickNormalQuest();
 		Assert.True(Run(() => game != null && startButton.gameObject.activeSelf));
-		Assert.Equal(25, N(Row("users", "id", 1)["action_point"]));
+		Assert.Equal(25, IntOf(Row("users", "id", 1)["action_point"]));
 		Host.Tap(autoButton.gameObject);
 		Host.Tap(startButton.gameObject);
 		Assert.True(Run(() => result != null));
@@ -474,16 +376,16 @@ public class QuestTests : TestHost
 		Assert.True(Run(() => Shown(result.rewardObjSet[2]) == 5));
 		JsonObject record;
 		lock (Server.S) record = Server.S["quests"]["records"].AsArray()[0].AsObject();
-		Assert.Equal(played.score, N(record["best_score"]));
+		Assert.Equal(played.score, IntOf(record["best_score"]));
 		Assert.Equal(new[] { 15, 0, 0, 0, 15 }, result.gameObjSet.Select(Shown));
 		Assert.Equal(new[] { played.score, played.extra, played.chara, played.score + played.extra + played.chara },
 			result.scoreObjSet.Concat(new[] { result.totalScoreObj }).Select(Shown));
 		Assert.Equal(new[] { 300, 30, 5 }, result.rewardObjSet.Select(Shown));
-		Assert.Equal(50300, N(Row("users", "id", 1)["gold"]));
+		Assert.Equal(50300, IntOf(Row("users", "id", 1)["gold"]));
 		Assert.Equal("ui_result_rank_" + (string)record["best_rank"], result.rankSpriteRenderer.sprite.name);
 		Quest_Result_Character[] members = result.unitObject.GetComponentsInChildren<Quest_Result_Character>();
 		Assert.Equal(3, members.Length);
-		Assert.Equal(new[] { 1, 2, 3 }.Select(id => N(Row("user_cards", "id", id)["level"])).OrderBy(l => l),
+		Assert.Equal(new[] { 1, 2, 3 }.Select(id => IntOf(Row("user_cards", "id", id)["level"])).OrderBy(l => l),
 			members.Select(m => Shown(m.levelNumber)).OrderBy(l => l));
 		Assert.Equal(1, result.rewardObject.transform.childCount);
 		Assert.True(Run(() => Application.loadedLevelName == "scene_Quest_main"));
@@ -497,7 +399,7 @@ public class QuestTests : TestHost
 	public void TapsAtEachTimingWindowsEdgeAreJudgedPerfectGreatGoodBad()
 	{
 		SetChart("L4,L8,L12,L16,L20,L24,L28,L32,L36,L38", "Normal,Normal,Normal,Normal,Normal,Normal,Normal,Normal,LongStart,LongEnd", 42);
-		Login();
+		LogInAsSeededUser();
 		PickNormalQuest();
 		Assert.True(Run(() => game != null && startButton.gameObject.activeSelf));
 		Host.Tap(startButton.gameObject);
@@ -534,7 +436,7 @@ public class QuestTests : TestHost
 	[Fact]
 	public void GameOverContinuesForPrizmsAndPlaysOn()
 	{
-		Login();
+		LogInAsSeededUser();
 		PickNormalQuest();
 		Assert.True(Run(() => game != null && startButton.gameObject.activeSelf));
 		Host.Tap(startButton.gameObject);
@@ -543,13 +445,13 @@ public class QuestTests : TestHost
 		Assert.Equal(0, HP());
 		Assert.False(song.isPlaying);
 		Host.Tap(GameObject.Find("gameover(Clone)/Resume"));
-		GameObject popup = GameObject.FindGameObjectWithTag("Popup");
-		Assert.Equal("quest_game_resume", popup.GetComponent<CommonPopupCore>().buttonAccept.GetComponent<CommonPopupButton>().menuFunc);
-		Host.Tap(popup.GetComponent<CommonPopupCore>().buttonAccept);
+		CommonPopupCore popup = Popup();
+		Assert.Equal("quest_game_resume", popup.buttonAccept.GetComponent<CommonPopupButton>().menuFunc);
+		Host.Tap(popup.buttonAccept);
 		Assert.True(Run(() => song.isPlaying));
 		Assert.Null(GameObject.Find("gameover(Clone)"));
 		Assert.Contains(Server.Posts, p => p.Key == "quest/play/continue");
-		Assert.Equal(95, N(Row("users", "id", 1)["amusement_coin"]));
+		Assert.Equal(95, IntOf(Row("users", "id", 1)["amusement_coin"]));
 		Assert.Equal(10, HP());
 		Assert.True(Run(() => result != null));
 		// song 1's 15 entries: 13 notes, each long note one miss from its start to its end
@@ -562,7 +464,7 @@ public class QuestTests : TestHost
 	[Fact]
 	public void FailedPlayAfterAClearShowsNoRewards()
 	{
-		Login();
+		LogInAsSeededUser();
 		PickNormalQuest();
 		Assert.True(Run(() => game != null && startButton.gameObject.activeSelf));
 		Host.Tap(autoButton.gameObject);
@@ -592,14 +494,14 @@ public class QuestTests : TestHost
 	public void TooLittleApOpensTheChargePopupInsteadOfPlaying()
 	{
 		lock (Server.S) Server.S["users"][0]["action_point"] = 3;
-		Login();
+		LogInAsSeededUser();
 		PickNormalQuest();
-		Assert.True(Run(() => GameObject.FindGameObjectWithTag("Popup") != null));
+		WaitForPopup();
 		Run(() => false, 30);
-		Assert.NotNull(GameObject.FindGameObjectWithTag("Popup").GetComponent<CommonPointChargePopup>());
+		Assert.NotNull(Popup().GetComponent<CommonPointChargePopup>());
 		Assert.Equal("scene_Quest_normal", Application.loadedLevelName);
 		Assert.DoesNotContain(Server.Posts, p => p.Key == "quest/play/normal");
-		Assert.Equal(3, N(Row("users", "id", 1)["action_point"]));
+		Assert.Equal(3, IntOf(Row("users", "id", 1)["action_point"]));
 	}
 
 	// The event banner of the list opens the event quest; its ranking lists the stand-in's high rankers in order,
@@ -608,9 +510,8 @@ public class QuestTests : TestHost
 	public void EventQuestRankingShowsTheStandInsRankers()
 	{
 		lock (Server.S) Server.S["quests"]["event"][0]["points"].AsArray().Add(new JsonObject { ["user_id"] = 1, ["point"] = 4000 });
-		Login();
-		GM.pushLoadScene("scene_Quest_main");
-		Assert.True(Run(() => questMain != null && !GM.loadingScreen.activeSelf));
+		LogInAsSeededUser();
+		OpenScene("scene_Quest_main", () => questMain != null);
 		Assert.True(questMain.eventQuestObject.activeSelf);
 		Host.Tap(questMain.eventQuestObject);
 		Assert.True(Run(() => questEvent != null && !GM.loadingScreen.activeSelf && questEvent.partySpot.childCount == 3));
@@ -632,9 +533,8 @@ public class QuestTests : TestHost
 	[Fact]
 	public void RareQuestPlayKeepsTheMembersScore()
 	{
-		Login();
-		GM.pushLoadScene("scene_Quest_main");
-		Assert.True(Run(() => questMain != null && !GM.loadingScreen.activeSelf));
+		LogInAsSeededUser();
+		OpenScene("scene_Quest_main", () => questMain != null);
 		Host.Tap(GameObject.Find("RareSpot/1"));
 		Assert.True(Run(() => questRare != null && !GM.loadingScreen.activeSelf));
 		Assert.Contains(Server.Requests, r => r.StartsWith("GET quest/result/rare/all"));
@@ -657,16 +557,14 @@ public class QuestTests : TestHost
 	public void ExpiredRareQuestIsClaimedFromTheList()
 	{
 		lock (Server.S) Server.S["quests"]["rare"][0]["end_time"] = 1000;
-		Login();
-		GM.pushLoadScene("scene_Quest_main");
-		Assert.True(Run(() => questMain != null && !GM.loadingScreen.activeSelf));
+		LogInAsSeededUser();
+		OpenScene("scene_Quest_main", () => questMain != null);
 		Player.Step();
 		Host.Tap(GameObject.Find("RareSpot/1"));
-		Assert.True(Run(() => GameObject.FindGameObjectWithTag("Popup") != null));
+		WaitForPopup();
 		Assert.Equal("scene_Quest_main", Application.loadedLevelName);
 		Assert.Contains(Server.Posts, p => p.Key == "quest/result/rare/receive");
-		Assert.Equal(StringManager.getString("questRare_7", "D"),
-			GameObject.FindGameObjectWithTag("Popup").GetComponent<CommonPopupCore>().objectTextContents.GetComponent<TextMesh>().text);
+		Assert.Equal(StringManager.getString("questRare_7", "D"), PopupText());
 		lock (Server.S) Assert.Equal("true", Server.S["quests"]["rare"][0]["members"][0]["received"].ToString());
 		Assert.True(Run(() => GameObject.Find("RareSpot/2") != null && GameObject.Find("RareSpot/1") == null));
 	}
@@ -676,18 +574,16 @@ public class QuestTests : TestHost
 	public void LowMentalIsRestoredWithAnMtItem()
 	{
 		lock (Server.S) Server.S["user_cards"][0]["mental"] = 2;
-		Login();
+		LogInAsSeededUser();
 		PickNormalQuest();
-		Assert.True(Run(() => GameObject.FindGameObjectWithTag("Popup") != null));
-		CommonPopupCore popup = GameObject.FindGameObjectWithTag("Popup").GetComponent<CommonPopupCore>();
+		CommonPopupCore popup = WaitForPopup();
 		Assert.Equal("chargeunitmental_normal", popup.buttonAccept.GetComponent<CommonPopupButton>().menuFunc);
 		Assert.DoesNotContain(Server.Posts, p => p.Key == "quest/play/normal");
 		Host.Tap(popup.buttonAccept);
-		Assert.True(Run(() => GameObject.FindGameObjectWithTag("Popup") != null && GameObject.FindGameObjectWithTag("Popup").GetComponent<CommonPopupCore>()
-			.objectTextContents.GetComponent<TextMesh>().text == StringManager.getString("questNormal_5")));
+		Assert.True(Run(() => PopupText() == StringManager.getString("questNormal_5")));
 		Assert.Contains(Server.Posts, p => p.Key == "user/1/item");
-		Assert.Equal(100, N(Row("user_cards", "id", 1)["mental"]));
-		lock (Server.S) Assert.Equal(0, N(Server.S["user_items"].AsArray().First(x => N(x["item_id"]) == 3)["quantity"]));
+		Assert.Equal(100, IntOf(Row("user_cards", "id", 1)["mental"]));
+		lock (Server.S) Assert.Equal(0, IntOf(Server.S["user_items"].AsArray().First(x => IntOf(x["item_id"]) == 3)["quantity"]));
 	}
 
 	// The tutorial's rhythm game on the tutorial's own stage: at each step time the game stops under that step's
@@ -695,14 +591,14 @@ public class QuestTests : TestHost
 	[Fact]
 	public void TutorialRhythmGameStopsForEachStepAndTalksBeforeTheResult()
 	{
-		Login();
+		LogInAsSeededUser();
 		GM.TM.tutorialScriptEnginePrefab = TutorialEnginePrefab();
 		tutorialManager_Network.readStringXML();
 		GM.tutorial = true;
 		GM.TM.nowPhase = tutorialManager.phase.rhythmgame1;
 		// as the tutorial's quest screens do: its quests and its stage, answered from the tutorial's data
-		Assert.True(Do(GM.network(Constains.networkType.getQuests)));
-		Assert.True(Do(GM.network(Constains.networkType.postQuestPlayNormal, "1", "31002")));
+		Assert.True(RunToEnd(GM.network(Constains.networkType.getQuests)));
+		Assert.True(RunToEnd(GM.network(Constains.networkType.postQuestPlayNormal, "1", "31002")));
 		GM.GM.Gamedata.now_select_unit = 1;
 		GM.loadScene("scene_Quest_Game_Tutorial");
 		Assert.True(Run(() => game is Quest_Game_core_tutorial && startButton.gameObject.activeSelf));
@@ -728,23 +624,5 @@ public class QuestTests : TestHost
 		Assert.True(GM.GM.Gamedata.questResult.success);
 		Assert.Equal(7, GM.GM.Gamedata.questResult.gameResult.bad);
 		Assert.DoesNotContain(Server.Posts, p => p.Key.StartsWith("quest/"));
-	}
-
-	// tutorialScriptEnginePrefab: the tutorial's talk engine with the objects its talk touches.
-	static GameObject TutorialEnginePrefab()
-	{
-		GameObject p = Player.NewPrefab("TutorialEngine");
-		p.tag = "ReAction";
-		p.AddComponent<BoxCollider>().size = new Vector3(4, 4, 1);
-		p.AddComponent<ScriptEngine_XML_Loader>();
-		tutorialEngineAddon engine = p.AddComponent<tutorialEngineAddon>();
-		engine.screenMaskBlack = Host.Add<SpriteRenderer>(p, "MaskBlack").gameObject;
-		engine.screenMaskWhite = Host.Add<SpriteRenderer>(p, "MaskWhite").gameObject;
-		engine.transformTextW = Host.Add<SmoothMove>(p, "TextWindow").transform;
-		Host.Add<TextMesh>(engine.transformTextW.gameObject, "TextWindow_Text");
-		Host.Add<TextMesh>(engine.transformTextW.gameObject, "TextWindow_Name");
-		engine.transformSelect1 = Host.Add<SmoothMove>(p, "Select1").transform;
-		engine.transformSelect2 = Host.Add<SmoothMove>(p, "Select2").transform;
-		return p;
 	}
 }

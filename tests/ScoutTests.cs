@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -33,7 +32,6 @@ public class ScoutTests : TestHost
 	}
 
 	// ---- scene builders ----
-	static Sprite[] Sprites(int n) { return Enumerable.Range(0, n).Select(i => new Sprite { name = i.ToString() }).ToArray(); }
 	static SpriteRenderer R(GameObject parent, string name) { return Host.Add<SpriteRenderer>(parent, name); }
 
 	// Blank children for the renderer and text mesh fields the type declares, named after them.
@@ -58,13 +56,6 @@ public class ScoutTests : TestHost
 		return int.Parse(string.Concat(n.numberObject.Where(d => d.enabled).Reverse().Select(d => d.sprite.name)));
 	}
 
-	static GameObject ChargePopup()
-	{
-		GameObject p = Host.PopupPrefab<CommonPointChargePopup>("pointChargePopup");
-		p.GetComponent<CommonPointChargePopup>().itemButtons = new CommonPopupItemButton[0];
-		return p;
-	}
-
 	void BuildScout()
 	{
 		GameObject go = new GameObject("Scout");
@@ -75,12 +66,8 @@ public class ScoutTests : TestHost
 		scout.scoutListSet.position = new Vector3(0, 1000, 0);	// above the popups' buttons
 		scout.barControl = Host.Add<characterList_barControl>(go, "Bar");
 		scout.barControl.barObject = scout.barControl.gameObject;
-		scout.pointChargePopup = ChargePopup();
-		GameObject row = Player.NewPrefab("scoutObject");
-		row.tag = "ReAction";
-		row.AddComponent<SpriteRenderer>();
-		row.AddComponent<BoxCollider>().size = new Vector3(900, 160, 1);
-		row.AddComponent<Scout_Button>();
+		scout.pointChargePopup = PointChargePopupPrefab();
+		GameObject row = PrefabButton<Scout_Button>("scoutObject", new Vector3(900, 160, 1)).gameObject;
 		Scout_Object_core o = row.AddComponent<Scout_Object_core>();
 		Fill(o, typeof(Scout_Object_core));
 		o.remainTimeObject = new SpriteRenderer[0];
@@ -118,8 +105,7 @@ public class ScoutTests : TestHost
 
 	static Transform Select<T>(GameObject parent, string name, string func, string value, float x, float y = 0) where T : CommonButton
 	{
-		T b = Host.Button<T>(parent, name, new Vector3(x, y, -1));
-		b.menuFunc = func;
+		T b = Button<T>(parent, name, new Vector3(x, y, -1), func);
 		b.menuFuncValue = value;
 		b.gameObject.AddComponent<SmoothMove>().isNotDragUse = true;
 		Host.Add<TextMesh>(b.gameObject, "SelectText");
@@ -144,13 +130,9 @@ public class ScoutTests : TestHost
 		engine.onceNumber = Number(go, "OnceNumber");
 		engine.tentimesNumber = Number(go, "TenTimesNumber");
 		Fill(engine, typeof(Scout_event_Core));
-		engine.pointChargePopup = ChargePopup();
-		Scout_Button auto = Host.Button<Scout_Button>(go, "AutoButton", new Vector3(100, 500, -1));
-		auto.menuFunc = "scout_auto";
-		engine.autoButton = auto.gameObject;
-		Scout_Button skip = Host.Button<Scout_Button>(go, "SkipButton", new Vector3(-100, 500, -1));
-		skip.menuFunc = "scout_skip";
-		engine.skipButton = skip.gameObject;
+		engine.pointChargePopup = PointChargePopupPrefab();
+		engine.autoButton = Button<Scout_Button>(go, "AutoButton", new Vector3(100, 500, -1), "scout_auto").gameObject;
+		engine.skipButton = Button<Scout_Button>(go, "SkipButton", new Vector3(-100, 500, -1), "scout_skip").gameObject;
 		go.SetActive(true);
 	}
 
@@ -170,7 +152,7 @@ public class ScoutTests : TestHost
 		}
 		audition.costTypeSprite = R(go, "CostType");
 		audition.costTypeSprites = Sprites(6);
-		Host.Button<audition_button>(go, "SkipButton", new Vector3(0, 500, -1)).menuFunc = "audition_skip";
+		Button<audition_button>(go, "SkipButton", new Vector3(0, 500, -1), "audition_skip");
 		ScriptEngine_Mental_Core mental = Host.Add<ScriptEngine_Mental_Core>(go, "Mental");
 		mental.numberObject = new SpriteRenderer[] { R(mental.gameObject, "m0"), R(mental.gameObject, "m1"), R(mental.gameObject, "m2") };
 		mental.numberSprite = Sprites(10);
@@ -183,9 +165,7 @@ public class ScoutTests : TestHost
 
 	static Scout_Button ResultButton(GameObject parent, string func, float x, float y)
 	{
-		Scout_Button b = Host.Button<Scout_Button>(parent, func, new Vector3(x, y, -1));
-		b.menuFunc = func;
-		return b;
+		return Button<Scout_Button>(parent, func, new Vector3(x, y, -1), func);
 	}
 
 	void BuildResult()
@@ -196,11 +176,8 @@ public class ScoutTests : TestHost
 		result.listSpot = Host.Add<BoxCollider>(go, "ListSpot").transform;
 		result.listSpot.gameObject.AddComponent<SmoothMove>();
 		result.listSpot.position = new Vector3(-500, 300, 0);
-		GameObject card = Player.NewPrefab("resultCard");
-		card.tag = "ReAction";
-		card.AddComponent<SpriteRenderer>();
-		card.AddComponent<BoxCollider>().size = new Vector3(120, 160, 1);
-		CommonCardSmall small = card.AddComponent<CommonCardSmall>();
+		CommonCardSmall small = PrefabButton<CommonCardSmall>("resultCard", new Vector3(120, 160, 1));
+		GameObject card = small.gameObject;
 		Fill(small, typeof(CommonCard));
 		small.LevelObject = new SpriteRenderer[] { R(card, "Lv0"), R(card, "Lv1"), R(card, "Lv2") };
 		small.TierObject = new SpriteRenderer[0];
@@ -224,47 +201,20 @@ public class ScoutTests : TestHost
 	}
 
 	// ---- the way in ----
-	bool Do(IEnumerator routine)
-	{
-		bool done = false;
-		GM.StartCoroutine(Then(routine, () => done = true));
-		return Run(() => done);
-	}
+	JsonObject User1() { return Server.S["users"].AsArray().Select(x => x.AsObject()).First(x => IntOf(x["id"]) == 1); }
 
-	static IEnumerator Then(IEnumerator routine, Action after)
-	{
-		yield return routine;
-		after();
-	}
+	int ServerUser(string key) { lock (Server.S) return IntOf(User1()[key]); }
 
-	static int N(JsonNode n) { return (int)double.Parse(n.ToString()); }
-
-	JsonObject User1() { return Server.S["users"].AsArray().Select(x => x.AsObject()).First(x => N(x["id"]) == 1); }
-
-	int ServerUser(string key) { lock (Server.S) return N(User1()[key]); }
-
-	List<JsonObject> ServerCards() { lock (Server.S) return Server.S["user_cards"].AsArray().Select(x => x.AsObject()).Where(x => N(x["user_id"]) == 1).ToList(); }
+	List<JsonObject> ServerCards() { lock (Server.S) return Server.S["user_cards"].AsArray().Select(x => x.AsObject()).Where(x => IntOf(x["user_id"]) == 1).ToList(); }
 
 	List<Dictionary<string, string>> Posted(string path) { lock (Server.Posts) return Server.Posts.Where(p => p.Key == path).Select(p => p.Value).ToList(); }
 
-	// Logs in as user 1 through the game's network path, as login_core does, loads the main frame as scene_Main does,
-	// and opens the scout list as the main screen's scout button does.
+	// User 1 logs in and opens the scout list as the main screen's scout button does.
 	void OpenScoutList(int scoutingPoints = -1)
 	{
 		if (scoutingPoints >= 0) lock (Server.S) User1()["scouting_point"] = scoutingPoints;
-		Boot();
-		Assert.True(Run(() => Application.loadedLevelName == "scene_Login"));
-		Assert.True(Do(GM.network(Constains.networkType.postLogin, "tester@example.com|" + CommonFunc.GetMd5Hash("pass1234"))));
-		Assert.True(Do(GM.network(Constains.networkType.getMainFrame)));
-		Assert.False(GM.getNetworkError());
-		if (GM.GetComponent<Live2dManager>() == null) {
-			GameObject png = Player.NewPrefab("png");
-			png.AddComponent<SpriteRenderer>();
-			png.AddComponent<CommonCharacterPNG>();
-			GM.gameObject.AddComponent<Live2dManager>().pngPrefab = png;
-		}
-		GM.pushLoadScene("scene_Scout");
-		Assert.True(Run(() => scout != null && GameObject.Find("scout3") != null && !GM.loadingScreen.activeSelf));
+		LogInAsSeededUser();
+		OpenScene("scene_Scout", () => scout != null && GameObject.Find("scout3") != null);
 	}
 
 	// The choice of the scout scene (stop / once / n times) is up, its buttons slid in.
@@ -299,7 +249,7 @@ public class ScoutTests : TestHost
 		List<Constains.cardStruct> drawn = GM.GM.Gamedata.newCards.FindAll(c => c.card_id > 1);
 		foreach (Constains.cardStruct c in drawn) {
 			Assert.Contains(GM.GM.CardList, x => x.id == c.id && x.card_id == c.card_id);
-			Assert.Contains(ServerCards(), x => N(x["id"]) == c.id);
+			Assert.Contains(ServerCards(), x => IntOf(x["id"]) == c.id);
 		}
 		Assert.Equal(ServerCards().Count, GM.GM.CardList.Count);
 		Assert.Equal(drawn.Select(c => c.card_id + "_card_small"), ResultCards().Take(drawn.Count).Select(x => x.CardImageObject.sprite.name));
@@ -366,14 +316,13 @@ public class ScoutTests : TestHost
 		Assert.True(Run(() => Application.loadedLevelName == "scene_Scout_event"));
 		WaitChoice();
 		Host.Tap(engine.transformSelect2.gameObject);
-		Assert.True(Run(() => GameObject.FindGameObjectWithTag("Popup") != null));
-		GameObject popup = GameObject.FindGameObjectWithTag("Popup");
+		CommonPopupCore popup = WaitForPopup();
 		// the user holds a Scout Drink (an SC item), so the charge popup, not the plain warning
 		Assert.NotNull(popup.GetComponent<CommonPointChargePopup>());
 		Run(() => false, 10);
-		Assert.Equal(StringManager.getString("common_4"), popup.GetComponent<CommonPopupCore>().objectTextContents.GetComponent<TextMesh>().text);
+		Assert.Equal(StringManager.getString("common_4"), popup.objectTextContents.GetComponent<TextMesh>().text);
 		// closed, and the screen tapped on: back to scoutStart.xml's choice, nothing sent, nothing spent
-		Host.Tap(popup.GetComponent<CommonPopupCore>().buttonAccept);
+		Host.Tap(popup.buttonAccept);
 		ReadUntilChoice();
 		Assert.Empty(Posted("card"));
 		Assert.Equal(3, ServerUser("scouting_point"));
@@ -404,11 +353,10 @@ public class ScoutTests : TestHost
 	void StartAudition()
 	{
 		Host.Tap(GameObject.Find("scout3"));
-		Assert.True(Run(() => GameObject.FindGameObjectWithTag("Popup") != null));
-		GameObject popup = GameObject.FindGameObjectWithTag("Popup");
+		CommonPopupCore popup = WaitForPopup();
 		Run(() => false, 10);
-		Assert.Equal("scout_audition_checked", popup.GetComponent<CommonPopupCore>().buttonAccept.GetComponent<CommonPopupButton>().menuFunc);
-		Host.Tap(popup.GetComponent<CommonPopupCore>().buttonAccept);
+		Assert.Equal("scout_audition_checked", popup.buttonAccept.GetComponent<CommonPopupButton>().menuFunc);
+		Host.Tap(popup.buttonAccept);
 		Assert.True(Run(() => audition != null));
 	}
 
@@ -466,9 +414,9 @@ public class ScoutTests : TestHost
 		// another: no ticket, so the game states the price first
 		audition_core first = audition;
 		Host.Tap(audition.transformSelect2.gameObject);
-		Assert.True(Run(() => GameObject.FindGameObjectWithTag("Popup") != null));
+		WaitForPopup();
 		Run(() => false, 10);
-		Host.Tap(GameObject.FindGameObjectWithTag("Popup").GetComponent<CommonPopupCore>().buttonAccept);
+		Host.Tap(Popup().buttonAccept);
 		Assert.True(Run(() => audition != first && audition != null));
 		Assert.Equal(2, Posted("card").Count);
 		Assert.Equal(80, ServerUser("amusement_coin"));
@@ -501,16 +449,15 @@ public class ScoutTests : TestHost
 		Run(() => result.ejectCardList.Count > 0, 30);
 		Assert.Equal(new[] { id.ToString() }, result.ejectCardList);
 		Host.Tap(result.buttonControl.ejectExecButton);
-		Assert.True(Run(() => GameObject.FindGameObjectWithTag("Popup") != null));
-		GameObject popup = GameObject.FindGameObjectWithTag("Popup");
+		CommonPopupCore popup = WaitForPopup();
 		Run(() => false, 10);
-		Assert.Equal(StringManager.getString("scoutResult_8", "1", "500"), popup.GetComponent<CommonPopupCore>().objectTextContents.GetComponent<TextMesh>().text);
-		Host.Tap(popup.GetComponent<CommonPopupCore>().buttonAccept);
+		Assert.Equal(StringManager.getString("scoutResult_8", "1", "500"), popup.objectTextContents.GetComponent<TextMesh>().text);
+		Host.Tap(popup.buttonAccept);
 		Assert.True(Run(() => Posted("card/delete").Count == 1 && GM.networkQueue.Count == 0));
 		Run(() => false, 60);
 
 		Assert.Equal(id.ToString(), Posted("card/delete")[0]["id"]);
-		Assert.DoesNotContain(ServerCards(), x => N(x["id"]) == id);
+		Assert.DoesNotContain(ServerCards(), x => IntOf(x["id"]) == id);
 		Assert.Equal(gold + 500, ServerUser("gold"));
 		Assert.Equal(gold + 500, GM.GM.User.gold);
 		Assert.Empty(GM.GM.Gamedata.newCards);

@@ -1,7 +1,6 @@
 // The script engine: the XML loader, a conversation in scene_ScriptEngine played on taps (choices, postConversation,
 // the card's mental), the paid choice refused without AP, and the engine put over another scene (ScriptEngineAddon).
 using System;
-using System.Collections;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -90,37 +89,18 @@ public class ScriptEngineTests : TestHost
 		return new[] { Host.Add<SpriteRenderer>(parent, "d0"), Host.Add<SpriteRenderer>(parent, "d1"), Host.Add<SpriteRenderer>(parent, "d2") };
 	}
 
-	// Booted to scene_Login, user 1 logged in through the game's network path and the main frame loaded, as
-	// login_core and main_core do; the GAMEMASTER's Live2dManager shows characters as still images.
+	// User 1 logged in and the main frame loaded, as login_core and main_core do.
 	void LogIn()
 	{
-		Boot();
-		Assert.True(Run(() => Application.loadedLevelName == "scene_Login"));
-		if (GM.GetComponent<Live2dManager>() == null) {
-			Live2dManager lm = GM.gameObject.AddComponent<Live2dManager>();
-			lm.pngPrefab = Player.NewPrefab("png");
-			lm.pngPrefab.AddComponent<SpriteRenderer>();
-			lm.pngPrefab.AddComponent<CommonCharacterPNG>();
-		}
-		bool done = false;
-		GM.StartCoroutine(LogInSteps(() => done = true));
-		Assert.True(Run(() => done));
+		LogInAsSeededUser();
 		Assert.Equal(1, GM.GM.User.user_id);
-	}
-
-	IEnumerator LogInSteps(Action done)
-	{
-		yield return GM.StartCoroutine(GM.network(Constains.networkType.postLogin, "tester@example.com|" + CommonFunc.GetMd5Hash("pass1234")));
-		yield return GM.StartCoroutine(GM.network(Constains.networkType.getMainFrame));
-		done();
 	}
 
 	// As main_core.callScriptEngine does for the card shown on the main screen.
 	void TalkTo(int userCard)
 	{
 		GM.GM.Gamedata.now_select_card = userCard;
-		GM.pushLoadScene("scene_ScriptEngine");
-		Assert.True(Run(() => engine != null && !GM.loadingScreen.activeSelf));
+		OpenScene("scene_ScriptEngine", () => engine != null);
 	}
 
 	string Shown(string obj)
@@ -223,8 +203,7 @@ public class ScriptEngineTests : TestHost
 	{
 		lock (Server.S) Row(Server.S["users"], 1)["action_point"] = 10;
 		LogIn();
-		GM.NoticeBar.pointChargePopup = Host.PopupPrefab<CommonPointChargePopup>("pointChargePopup");
-		GM.NoticeBar.pointChargePopup.GetComponent<CommonPointChargePopup>().itemButtons = new CommonPopupItemButton[0];
+		GM.NoticeBar.pointChargePopup = PointChargePopupPrefab();
 		TalkTo(1);
 
 		SeeLine("Tester", "무슨 이야기를 할까?");

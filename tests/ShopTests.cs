@@ -1,6 +1,5 @@
 // Shop and prism purchases (issue 11): the shop scenes as they hold shop_core, its tiles and popups, bought
 // through by taps; seeded user 1 has 50000 gold, 100 prisms and a 15% prism coupon.
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -8,8 +7,6 @@ using Xunit;
 
 public class ShopTests : TestHost
 {
-	bool networkDone;
-
 	public ShopTests()
 	{
 		Player.LevelLoaded += BuildShop;
@@ -100,9 +97,8 @@ public class ShopTests : TestHost
 
 		Assert.Equal("Neo", Server.Posts.Single(p => p.Key == "shop/6").Value["param1"]);
 		Assert.Equal(50, GM.GM.User.amusement_coin);
-		networkDone = false;
-		GM.StartCoroutine(Network(Constains.networkType.getMainFrame));
-		Assert.True(Run(() => networkDone));
+		Assert.True(RunToEnd(GM.network(Constains.networkType.getMainFrame)));
+		Assert.False(GM.getNetworkError());
 		Assert.Equal("Neo", GM.GM.User.name);
 	}
 
@@ -111,7 +107,7 @@ public class ShopTests : TestHost
 	{
 		OpenShop("scene_Shop_item");
 		Host.Tap(GameObject.Find("shopButton_eventShop"));
-		Assert.True(Run(() => Application.loadedLevelName == "scene_Shop_event" && !GM.loadingScreen.activeSelf));
+		WaitForScene("scene_Shop_event");
 		shop_core shop = GameObject.Find("Shop").GetComponent<shop_core>();
 		Assert.Equal("Spring Fair", shop.coupon.titleText.text);
 		// Event item 1: three stamina drinks for 10 prisms.
@@ -142,25 +138,12 @@ public class ShopTests : TestHost
 
 	// ---- the path to the shop ----
 
-	// Logs in seeded user 1 through the game's own network path, as login_core does, then opens a shop scene.
+	// Seeded user 1 logs in and opens a shop scene.
 	void OpenShop(string scene)
 	{
-		Boot();
-		Assert.True(Run(() => Application.loadedLevelName == "scene_Login"));
-		GM.StartCoroutine(Network(Constains.networkType.postLogin, "tester@example.com|" + CommonFunc.GetMd5Hash("pass1234")));
-		Assert.True(Run(() => networkDone));
-		networkDone = false;
-		GM.StartCoroutine(Network(Constains.networkType.getMainFrame));
-		Assert.True(Run(() => networkDone));
+		LogInAsSeededUser();
 		Assert.Equal("Tester", GM.GM.User.name);
-		GM.pushLoadScene(scene);
-		Assert.True(Run(() => Application.loadedLevelName == scene && !GM.loadingScreen.activeSelf));
-	}
-
-	IEnumerator Network(Constains.networkType type, params string[] values)
-	{
-		yield return GM.StartCoroutine(GM.network(type, values));
-		networkDone = !GM.getNetworkError();
+		OpenScene(scene);
 	}
 
 	void BuyPrismPack3()
@@ -169,19 +152,6 @@ public class ShopTests : TestHost
 		// With the 15% coupon: OK buys pack 3 with it.
 		Assert.Equal(StringManager.getString("store_7", new string[] { "15" }), PopupText());
 		Host.Tap(Popup().buttonAccept);
-	}
-
-	// The newest popup (an older one may still wait for its end-of-frame destroy).
-	static CommonPopupCore Popup()
-	{
-		GameObject[] popups = GameObject.FindGameObjectsWithTag("Popup");
-		return popups.Length == 0 ? null : popups[popups.Length - 1].GetComponent<CommonPopupCore>();
-	}
-
-	static string PopupText()
-	{
-		CommonPopupCore p = Popup();
-		return p == null ? null : p.objectTextContents.GetComponent<TextMesh>().text;
 	}
 
 	int ServerItemCount(int itemId)
@@ -218,27 +188,15 @@ public class ShopTests : TestHost
 			shop.coupon.titleText = Host.Add<TextMesh>(shop.coupon.gameObject, "Title");
 			shop.coupon.descText = Host.Add<TextMesh>(shop.coupon.gameObject, "Desc");
 		} else {
-			shop_button ev = Host.Button<shop_button>(go, "shopButton_eventShop", new Vector3(3, 4, 0));
-			ev.menuFunc = "loadScene";
-			ev.menuFuncValue = "Shop_event";
+			Button<shop_button>(go, "shopButton_eventShop", new Vector3(3, 4, 0), "loadScene").menuFuncValue = "Shop_event";
 		}
 		go.SetActive(true);
 	}
 
-	static GameObject TilePrefab<T>(string name) where T : Component
-	{
-		GameObject p = Player.NewPrefab(name);
-		p.tag = "ReAction";
-		p.AddComponent<SpriteRenderer>();
-		p.AddComponent<BoxCollider>().size = new Vector3(1, 0.5f, 0.1f);
-		p.AddComponent<T>();
-		return p;
-	}
-
 	static GameObject ItemTilePrefab()
 	{
-		GameObject p = TilePrefab<shop_itemObject_Core>("shopObject");
-		shop_itemObject_Core t = p.GetComponent<shop_itemObject_Core>();
+		shop_itemObject_Core t = PrefabButton<shop_itemObject_Core>("shopObject", new Vector3(1, 0.5f, 0.1f));
+		GameObject p = t.gameObject;
 		t.itemNameText = Host.Add<TextMesh>(p, "Name");
 		t.itemDescText = Host.Add<TextMesh>(p, "Desc");
 		t.icon = Host.Add<SpriteRenderer>(p, "Icon");
@@ -251,8 +209,8 @@ public class ShopTests : TestHost
 
 	static GameObject AlbumTilePrefab()
 	{
-		GameObject p = TilePrefab<shop_albumObject_Core>("albumObject");
-		shop_albumObject_Core t = p.GetComponent<shop_albumObject_Core>();
+		shop_albumObject_Core t = PrefabButton<shop_albumObject_Core>("albumObject", new Vector3(1, 0.5f, 0.1f));
+		GameObject p = t.gameObject;
 		t.albumNameText = Host.Add<TextMesh>(p, "Name");
 		t.albumDesc1Text = Host.Add<TextMesh>(p, "Desc1");
 		t.albumDesc2Text = Host.Add<TextMesh>(p, "Desc2");
@@ -276,8 +234,7 @@ public class ShopTests : TestHost
 		core.quantityNumbers = new shop_itemObject_Number[2];
 		core.priceNumbers = new shop_itemObject_Number[2];
 		for (int i = 0; i < 2; i++) {
-			shop_button b = Host.Button<shop_button>(p, "Select" + (i + 1), new Vector3(-1 + 2 * i, 0, 0));
-			b.menuFunc = "shop_item_buy_select";
+			shop_button b = Button<shop_button>(p, "Select" + (i + 1), new Vector3(-1 + 2 * i, 0, 0), "shop_item_buy_select");
 			Host.Add<SpriteRenderer>(b.gameObject, "check");
 			core.selectButtons[i] = b.gameObject;
 			core.quantityNumbers[i] = Number(b.gameObject, "Quantity");
@@ -292,10 +249,5 @@ public class ShopTests : TestHost
 		n.numberObject = Enumerable.Range(0, 6).Select(i => Host.Add<SpriteRenderer>(n.gameObject, "digit" + i)).ToArray();
 		n.numberSprite = Sprites(10);
 		return n;
-	}
-
-	static Sprite[] Sprites(int count)
-	{
-		return Enumerable.Range(0, count).Select(i => new Sprite { name = i.ToString() }).ToArray();
 	}
 }
