@@ -225,8 +225,6 @@ public class GiftMessageTests : TestHost
 		return go;
 	}
 
-	static SpriteRenderer Sr(GameObject parent, string name) { return Host.Add<SpriteRenderer>(parent, name); }
-	static TextMesh Text(GameObject parent, string name) { return Host.Add<TextMesh>(parent, name); }
 
 	static Transform List(GameObject parent)
 	{

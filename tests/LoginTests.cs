@@ -8,8 +8,7 @@ using Xunit;
 // scene_Login (join, login, login.data), scene_tutorial (the tutorial's first phase) and scene_Rollbook (the day's stamp).
 public class LoginTests : TestHost
 {
-	login_core login;
-	login_button startButton, continueButton, check1, check2, accept, joinButton, loginButton;
+	LoginScene loginScene;
 	rollbook_core rollbook;
 
 	public LoginTests()
@@ -19,58 +18,12 @@ public class LoginTests : TestHost
 
 	void OnLevel(string level)
 	{
-		if (level == "scene_Login") BuildLogin();
+		if (level == "scene_Login") loginScene = new LoginScene();
 		else if (level == "scene_tutorial") Host.Add<tutorial_core>(null, "Tutorial");
 		else if (level == "scene_Rollbook") BuildRollbook();
 	}
 
 	// ---- scene builders ----
-	void BuildLogin()
-	{
-		GameObject go = new GameObject("Login");
-		go.SetActive(false);
-		login = go.AddComponent<login_core>();
-		login.versionText = Host.Add<TextMesh>(go, "Version");
-		login.logo_big = Host.Add<SpriteRenderer>(go, "LogoBig");
-		login.logo_small = Host.Add<SpriteRenderer>(go, "LogoSmall");
-		login.termsWindow = Window(go, "Terms");
-		login.termsWindow_JP = Window(go, "TermsJP");
-		login.joinWindow = Window(go, "Join");
-		login.loginWindow = Window(go, "LoginWindow");
-		login.textMeshes = new TextMesh[4];
-		for (int i = 0; i < 4; i++)
-			login.textMeshes[i] = Host.Add<TextMesh>(go, "Field" + i);
-		login.textMeshesBaseString = new string[] { "nickname", "code", "id", "password" };
-		login.textwarnings = new TextMesh[0];
-		login.loginGUIStyle = new GUIStyle();
-		login.termsGUIStyle = new GUIStyle();
-		startButton = Btn(go, "login_start", new Vector3(0, -4, 0));
-		login.startButton = startButton.GetComponent<SpriteRenderer>();
-		continueButton = Btn(go, "login_continue", new Vector3(2, -4, 0));
-		login.continueButton = continueButton.gameObject;
-		login.terms1Button_kr = check1 = Btn(login.termsWindow, "terms_check_1", new Vector3(-2, 1, 0));
-		login.terms2Button_kr = check2 = Btn(login.termsWindow, "terms_check_2", new Vector3(-2, 0, 0));
-		accept = Btn(login.termsWindow, "terms_accept", new Vector3(2, 0, 0));
-		login.terms1Button_jp = Btn(login.termsWindow_JP, "terms_check_1", new Vector3(-2, 1, 0));
-		login.joinButton = joinButton = Btn(login.joinWindow, "login_join", new Vector3(2, 1, 0));
-		loginButton = Btn(login.loginWindow, "login_login", new Vector3(2, 2, 0));
-		go.SetActive(true);
-	}
-
-	static GameObject Window(GameObject parent, string name)
-	{
-		GameObject w = Host.Add<Transform>(parent, name).gameObject;
-		w.transform.position = new Vector3(1500, 0, -1);
-		return w;
-	}
-
-	static login_button Btn(GameObject parent, string func, Vector3 pos)
-	{
-		login_button b = Button<login_button>(parent, func, pos, func);
-		b.checkerSprites = new Sprite[] { new Sprite(), new Sprite() };
-		return b;
-	}
-
 	void BuildRollbook()
 	{
 		GameObject go = new GameObject("Rollbook");
@@ -107,7 +60,7 @@ public class LoginTests : TestHost
 	void ToLoginScreen()
 	{
 		Boot();
-		Assert.True(Run(() => login != null && Application.loadedLevelName == "scene_Login" && !GM.loadingScreen.activeSelf));
+		Assert.True(Run(() => loginScene != null && Application.loadedLevelName == "scene_Login" && !GM.loadingScreen.activeSelf));
 		GM.TM.tutorialScriptEnginePrefab = TutorialEnginePrefab();
 	}
 
@@ -120,14 +73,14 @@ public class LoginTests : TestHost
 	void Join(string nick)
 	{
 		ToLoginScreen();
-		Tap(startButton);
-		Assert.Equal(login_core.screenNum.terms, login.NowScreenNum);
-		Tap(check1);
-		Tap(check2);
-		Tap(accept);
-		Assert.Equal(login_core.screenNum.join, login.NowScreenNum);
+		Tap(loginScene.startButton);
+		Assert.Equal(login_core.screenNum.terms, loginScene.login.NowScreenNum);
+		Tap(loginScene.check1);
+		Tap(loginScene.check2);
+		Tap(loginScene.accept);
+		Assert.Equal(login_core.screenNum.join, loginScene.login.NowScreenNum);
 		TypeIntoFields(nick);
-		Tap(joinButton);
+		Tap(loginScene.joinButton);
 	}
 
 	string[] LoginData()
@@ -168,11 +121,11 @@ public class LoginTests : TestHost
 
 		// The game starts again: the login screen reads login.data, and the start button logs in with it.
 		Restart(OnLevel);
-		login = null;
+		loginScene = null;
 		ToLoginScreen();
-		Assert.True(login.loginable);
-		Assert.False(continueButton.GetComponent<BoxCollider>().enabled);
-		Tap(startButton);
+		Assert.True(loginScene.login.loginable);
+		Assert.False(loginScene.continueButton.GetComponent<BoxCollider>().enabled);
+		Tap(loginScene.startButton);
 		Assert.True(Run(() => Application.loadedLevelName == "scene_Main"));	// stamped already today: no attendance book
 		Assert.Equal(new[] { tempEmail, tempEmail }, Posted("user/login", "email"));
 		Assert.Equal(tempPassword, Posted("user/login", "password")[1]);	// unregistered: the temporary password as is
@@ -187,15 +140,15 @@ public class LoginTests : TestHost
 	public void EmptyNicknameIsRefusedBeforeTheServer()
 	{
 		ToLoginScreen();
-		Tap(startButton);
-		Tap(accept);	// the terms unchecked
+		Tap(loginScene.startButton);
+		Tap(loginScene.accept);	// the terms unchecked
 		Assert.Equal(StringManager.getString("join_14"), PopupText());
-		Assert.Equal(login_core.screenNum.terms, login.NowScreenNum);
+		Assert.Equal(login_core.screenNum.terms, loginScene.login.NowScreenNum);
 		Tap(Popup().buttonAccept.transform);
-		Tap(check1);
-		Tap(check2);
-		Tap(accept);
-		Tap(joinButton);
+		Tap(loginScene.check1);
+		Tap(loginScene.check2);
+		Tap(loginScene.accept);
+		Tap(loginScene.joinButton);
 		Assert.Equal(StringManager.getString("join_12"), PopupText());
 		Assert.Empty(Posted("user/new", "name"));
 		Assert.False(File.Exists(CommonFunc.pathForDocumentsFile("login.data")));
@@ -205,16 +158,16 @@ public class LoginTests : TestHost
 	public void WrongPasswordShowsTheServersErrorAndStaysOnLogin()
 	{
 		ToLoginScreen();
-		Tap(continueButton);
-		Assert.Equal(login_core.screenNum.login, login.NowScreenNum);
+		Tap(loginScene.continueButton);
+		Assert.Equal(login_core.screenNum.login, loginScene.login.NowScreenNum);
 		TypeIntoFields("tester@example.com", "wrong");
-		Tap(loginButton);
+		Tap(loginScene.loginButton);
 		Assert.Equal("Wrong email or password.", PopupText());
 		Assert.Equal(new[] { "tester@example.com" }, Posted("user/login", "email"));
 		lock (Server.Posts) Assert.Equal(CommonFunc.GetMd5Hash("wrong"), Server.Posts.Last().Value["password"]);
 		Run(() => false, 60);
 		Assert.Equal("scene_Login", Application.loadedLevelName);
-		Assert.True(continueButton.GetComponent<BoxCollider>().enabled);
+		Assert.True(loginScene.continueButton.GetComponent<BoxCollider>().enabled);
 		Assert.False(File.Exists(CommonFunc.pathForDocumentsFile("login.data")));
 	}
 
@@ -251,9 +204,9 @@ public class LoginTests : TestHost
 		lock (Server.S) Server.S["users"][0]["attendance"] = System.Text.Json.Nodes.JsonNode.Parse(
 			"{\"year\":" + kst.Year + ",\"month\":" + kst.Month + ",\"count\":2,\"day\":0}");
 		ToLoginScreen();
-		Tap(continueButton);
+		Tap(loginScene.continueButton);
 		TypeIntoFields("tester@example.com", "pass1234");
-		Tap(loginButton);
+		Tap(loginScene.loginButton);
 		Assert.True(Run(() => Application.loadedLevelName == "scene_Rollbook" && rollbook != null && rollbook.GetComponent<BoxCollider>().enabled));
 		Assert.Equal(3, GM.GM.AttendanceInfo.count);
 		Assert.Equal(kst.Month + "월 출석부", rollbook.monthText.text);

@@ -30,8 +30,6 @@ public class OfficeTests : TestHost
 		return go;
 	}
 
-	static SpriteRenderer Sr(GameObject parent, string name) { return Host.Add<SpriteRenderer>(parent, name); }
-	static TextMesh Text(GameObject parent, string name) { return Host.Add<TextMesh>(parent, name); }
 	static Transform At(GameObject parent, string name, float x, float y, float z = 0)
 	{
 		Transform t = Host.Add<Transform>(parent, name);

@@ -10,7 +10,7 @@ using Xunit;
 
 public class OptionTests : TestHost
 {
-	login_button loginStart;
+	LoginScene loginScene;
 	option_core option;
 	option_button bgmUp, seDown, voiceUp, userinfo, save, voiceButton, replay;
 	help_core help;
@@ -24,7 +24,7 @@ public class OptionTests : TestHost
 
 	void OnLevel(string level)
 	{
-		if (level == "scene_Login") BuildLogin();
+		if (level == "scene_Login") loginScene = new LoginScene();
 		else if (level == "scene_Option") BuildOption();
 		else if (level == "scene_Help") BuildHelp();
 		else if (level == "scene_VoiceDownload") BuildVoice();
@@ -204,7 +204,7 @@ public class OptionTests : TestHost
 	{
 		Boot();
 		Assert.True(Run(() => Application.loadedLevelName == "scene_Login" && !GM.loadingScreen.activeSelf));
-		Tap(loginStart);
+		Tap(loginScene.startButton);
 		Assert.True(Run(() => Application.loadedLevelName != "scene_Login"));
 		GM.StartCoroutine(GM.network(Constains.networkType.getMainFrame));
 		Assert.True(Run(() => GM.networkQueue.Count == 0));
@@ -235,29 +235,6 @@ public class OptionTests : TestHost
 	}
 
 	// ---- the scenes' objects ----
-
-	void BuildLogin()
-	{
-		GameObject go = new GameObject("Login");
-		go.SetActive(false);
-		login_core l = go.AddComponent<login_core>();
-		l.versionText = Host.Add<TextMesh>(go, "Version");
-		l.logo_big = Host.Add<SpriteRenderer>(go, "LogoBig");
-		l.logo_small = Host.Add<SpriteRenderer>(go, "LogoSmall");
-		l.termsWindow = l.termsWindow_JP = l.joinWindow = l.loginWindow = Host.Add<Transform>(go, "Windows").gameObject;
-		l.textMeshes = Enumerable.Range(0, 4).Select(i => Host.Add<TextMesh>(go, "Field" + i)).ToArray();
-		l.textMeshesBaseString = new string[4];
-		l.textwarnings = new TextMesh[0];
-		l.loginGUIStyle = new GUIStyle();
-		l.termsGUIStyle = new GUIStyle();
-		loginStart = Button<login_button>(go, "Start", new Vector3(0, -4, 0), "login_start");
-		l.startButton = loginStart.GetComponent<SpriteRenderer>();
-		l.continueButton = Host.Button<login_button>(go, "Continue", new Vector3(2, -4, 0)).gameObject;
-		login_button check = Host.Button<login_button>(go, "Check", new Vector3(-2, 1, 0));
-		check.checkerSprites = new Sprite[2];
-		l.terms1Button_kr = l.terms2Button_kr = l.terms1Button_jp = check;
-		go.SetActive(true);
-	}
 
 	void BuildOption()
 	{

@@ -152,6 +152,9 @@ public class TestHost : IDisposable
 		return b;
 	}
 
+	public static TextMesh Text(GameObject parent, string name) { return Host.Add<TextMesh>(parent, name); }
+	public static SpriteRenderer Sr(GameObject parent, string name) { return Host.Add<SpriteRenderer>(parent, name); }
+
 	// A prefab that is a button: sprite, collider, tagged ReAction.
 	public static T PrefabButton<T>(string name, Vector3 colliderSize) where T : Component
 	{
@@ -242,5 +245,58 @@ public class TestHost : IDisposable
 		Player.Reset();
 		Server.Stop();
 		try { Directory.Delete(DataPath, true); } catch { }
+	}
+}
+
+// scene_Login as the scene holds it: login_core with its windows (off screen until shown) and buttons.
+public class LoginScene
+{
+	public login_core login;
+	public login_button startButton, continueButton, check1, check2, accept, joinButton, loginButton;
+
+	public LoginScene()
+	{
+		GameObject go = new GameObject("Login");
+		go.SetActive(false);
+		login = go.AddComponent<login_core>();
+		login.versionText = Host.Add<TextMesh>(go, "Version");
+		login.logo_big = Host.Add<SpriteRenderer>(go, "LogoBig");
+		login.logo_small = Host.Add<SpriteRenderer>(go, "LogoSmall");
+		login.termsWindow = Window(go, "Terms");
+		login.termsWindow_JP = Window(go, "TermsJP");
+		login.joinWindow = Window(go, "Join");
+		login.loginWindow = Window(go, "LoginWindow");
+		login.textMeshes = new TextMesh[4];
+		for (int i = 0; i < 4; i++)
+			login.textMeshes[i] = Host.Add<TextMesh>(go, "Field" + i);
+		login.textMeshesBaseString = new string[] { "nickname", "code", "id", "password" };
+		login.textwarnings = new TextMesh[0];
+		login.loginGUIStyle = new GUIStyle();
+		login.termsGUIStyle = new GUIStyle();
+		startButton = LoginButton(go, "login_start", new Vector3(0, -4, 0));
+		login.startButton = startButton.GetComponent<SpriteRenderer>();
+		continueButton = LoginButton(go, "login_continue", new Vector3(2, -4, 0));
+		login.continueButton = continueButton.gameObject;
+		login.terms1Button_kr = check1 = LoginButton(login.termsWindow, "terms_check_1", new Vector3(-2, 1, 0));
+		login.terms2Button_kr = check2 = LoginButton(login.termsWindow, "terms_check_2", new Vector3(-2, 0, 0));
+		accept = LoginButton(login.termsWindow, "terms_accept", new Vector3(2, 0, 0));
+		login.terms1Button_jp = LoginButton(login.termsWindow_JP, "terms_check_1", new Vector3(-2, 1, 0));
+		login.joinButton = joinButton = LoginButton(login.joinWindow, "login_join", new Vector3(2, 1, 0));
+		loginButton = LoginButton(login.loginWindow, "login_login", new Vector3(2, 2, 0));
+		go.SetActive(true);
+	}
+
+	static GameObject Window(GameObject parent, string name)
+	{
+		GameObject w = Host.Add<Transform>(parent, name).gameObject;
+		w.transform.position = new Vector3(1500, 0, -1);
+		return w;
+	}
+
+	static login_button LoginButton(GameObject parent, string func, Vector3 pos)
+	{
+		login_button b = TestHost.Button<login_button>(parent, func, pos, func);
+		b.checkerSprites = new Sprite[] { new Sprite(), new Sprite() };
+		return b;
 	}
 }
