@@ -500,11 +500,11 @@ public class GameManager : MonoBehaviour, FiveRocksActionRequestHandler
         else
         {
             string[] strs = new string[11];
-            // Volumes are saved as percents rounded up. For example, 0.15 becomes "15". The delay
+            // Volumes are saved as percents rounded to the nearest. For example, 0.15 becomes "15". The delay
             // is saved in milliseconds, so -0.02 becomes "-20".
-            strs[0] = Mathf.CeilToInt((GM.Gamedata.bgmVol * 100)).ToString();
-            strs[1] = Mathf.CeilToInt((GM.Gamedata.effectVol * 100)).ToString();
-            strs[2] = Mathf.CeilToInt((GM.Gamedata.voiceVol * 100)).ToString();
+            strs[0] = Mathf.RoundToInt((GM.Gamedata.bgmVol * 100)).ToString();
+            strs[1] = Mathf.RoundToInt((GM.Gamedata.effectVol * 100)).ToString();
+            strs[2] = Mathf.RoundToInt((GM.Gamedata.voiceVol * 100)).ToString();
             strs[3] = (GM.Gamedata.deviceDelay * 1000).ToString();
             strs[4] = GM.Gamedata.notice.ToString();
             strs[5] = GM.Gamedata.live2dSwitch.ToString();
@@ -827,7 +827,6 @@ public class GameManager : MonoBehaviour, FiveRocksActionRequestHandler
                     case Constains.networkType.getLoading:
                         yield return StartCoroutine(NM.networkGetLoading());
                         break;
-                    case Constains.networkType.getBanner:
                     case Constains.networkType.getMainFrame:
                         yield return StartCoroutine(NM.networkPostMainFrame(GM.User.user_id));
                         break;
@@ -922,7 +921,6 @@ public class GameManager : MonoBehaviour, FiveRocksActionRequestHandler
                     #endregion
 
                     #region 상점
-                    case Constains.networkType.officeNameChange:
                     case Constains.networkType.postPurchaseItem:
                         yield return StartCoroutine(NM.networkPostItemPurchase(value[0], value[1], value[2]));
                         break;
@@ -1045,7 +1043,6 @@ public class GameManager : MonoBehaviour, FiveRocksActionRequestHandler
                     case Constains.networkType.postQuestEventResultAll:
                         yield return StartCoroutine(NM.networkPostEventResultAll(value[0]));
                         break;
-                    case Constains.networkType.postQuestEventPlay:
                     case Constains.networkType.postQuestPlayEvent:
                         yield return StartCoroutine(NM.networkPostPlayEventQuest(value[0]));
                         break;

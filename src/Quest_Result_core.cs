@@ -393,8 +393,7 @@ public partial class Quest_Result_core : MonoBehaviour {
 		Constains.questGameResult QGR	= QRS.gameResult;
 		gameSet		= new int[]{ QGR.perfect , QGR.great , QGR.good , QGR.bad , QGR.maxcombo };
 		scoreSet	= new int[]{ QGR.score , QGR.extra , QGR.chara };
-		// A failed quest earns nothing; the result keeps an earlier quest's rewards and rank, as only a success
-		// fills them.
+		// A failed quest earns nothing, so it shows no rewards and no rank.
 		rewardSet	= QRS.success ? new int[]{ QRS.gold , QRS.exp , QRS.sc } : new int[3];
 		// The rank sprite is named after the rank letter, e.g. ..._S for "s" or "S".
 		if( QRS.success && QRS.rank != null )	rankSpriteRenderer.sprite	= System.Array.Find( rankSprite , x => x.name.EndsWith( "_" + QRS.rank.ToUpper() ) );

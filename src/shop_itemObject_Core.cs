@@ -16,6 +16,7 @@ public class shop_itemObject_Core : CommonButton {
 	public List<Sprite> costTypes;	// AC, GD, AS
 	public shop_itemObject_Number priceNumber;
 	public shop_itemObject_Number amountNumber;
+	public CommonACChargeNumber chargeNumber;	// a prism pack's store price
 	Constains.itemStruct itemData;
 	shop_core shop;
 
@@ -53,8 +54,10 @@ public class shop_itemObject_Core : CommonButton {
 			changeQuantity(GM.GM.itemList.Find(x => x.item_id == item.item_id));
 		}else{
 			amountNumber.gameObject.SetActive(false);
+			int[] prices = (GM.region == Constains.regionCode.JP) ? Constains.cashPriceYen : Constains.cashPriceWon;
+			chargeNumber.setNumberSprite(prices[item.item_id-1], GM.region);
 		}
-		// Prices show in the shops only; prism packs (MONEY) are priced by the store.
+		// Prices show in the shops only; prism packs (MONEY) draw their store price above instead.
 		string priceType = (shop.sceneType == shop_core.SceneType.iteminventory) ? string.Empty : item.price_type;
 		costType.enabled = true;
 		switch(priceType){

@@ -97,6 +97,8 @@ public class MainTests : TestHost
 	[Fact]
 	public void MainAfterLoginShowsTheSecretaryTheNewsAndTheAlarmBadges()
 	{
+		// Rare quest 1, which user 1 has played, is over and waits to be claimed.
+		lock (Server.S) Server.S["quests"]["rare"][0]["end_time"] = 0;
 		LoginToMain();
 		Run(() => false, 120);
 		Assert.Equal("Welcome to the agency!", main.newsText.text);
@@ -104,13 +106,15 @@ public class MainTests : TestHost
 		// The secretary (user card 1 = card 101) as its still image, drawn into the character's texture.
 		Assert.Equal("101_rendererTexture", main.secCharObject.renderer.material.mainTexture.name);
 		Assert.Equal("101_1_1", Object.FindObjectOfType<CommonCharacterPNG>().GetComponent<SpriteRenderer>().sprite.name);
-		// Badges from the main frame's alarm: gifts 3 seeded + the day's attendance gift, one unanswered follower, two messages.
+		// Badges from the main frame's alarm: two news, gifts 3 seeded + the day's attendance gift, one unanswered follower,
+		// two messages, one rare quest to claim.
 		Assert.Equal("4", main.giftButton.noticeNumberObject.sprite.name);
 		Assert.True(main.giftButton.noticeNumberObject.enabled);
 		Assert.Equal("1", main.officeButton.noticeNumberObject.sprite.name);
 		Assert.Equal("2", main.messageButton.noticeNumberObject.sprite.name);
-		Assert.False(main.newsButton.noticeNumberObject.enabled);
-		Assert.False(main.questButton.noticeNumberObject.enabled);
+		Assert.Equal("2", main.newsButton.noticeNumberObject.sprite.name);
+		Assert.Equal("1", main.questButton.noticeNumberObject.sprite.name);
+		Assert.True(main.questButton.noticeNumberObject.enabled);
 		Assert.Equal("30/50", Bar("AP"));
 		Assert.Equal("10", Bar("Level"));
 		// Both banners of the frame (auction and vote), each its own button.

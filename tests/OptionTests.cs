@@ -12,7 +12,7 @@ public class OptionTests : TestHost
 {
 	LoginScene loginScene;
 	option_core option;
-	option_button bgmUp, seDown, voiceUp, userinfo, save, voiceButton, replay;
+	option_button bgmUp, seDown, voiceDown, userinfo, save, voiceButton, replay;
 	help_core help;
 	help_button showHelp, helpNext, helpPrev, helpOk;
 	voiceAssetDownloader_core voice;
@@ -39,8 +39,8 @@ public class OptionTests : TestHost
 		OpenOption();
 		Tap(bgmUp);		// 15 -> 25
 		Tap(seDown);	// 20 -> 10
-		Tap(voiceUp);	// 30 -> 40
-		Assert.Equal(new[] { "25", "10", "40" }, File.ReadAllLines(CommonFunc.pathForDocumentsFile("option.data")).Take(3));
+		Tap(voiceDown);	// 30 -> 20 (saved as 20, not 21)
+		Assert.Equal(new[] { "25", "10", "20" }, File.ReadAllLines(CommonFunc.pathForDocumentsFile("option.data")).Take(3));
 		Assert.Equal(0.25f * 330 - 30, option.bgmVolume.transform.position.x, 3);
 		// AudioManager: the screen's music follows the BGM volume, the last tap's sound plays at the new SE volume.
 		AudioSource[] sources = GM.GetComponents<AudioSource>();
@@ -52,7 +52,7 @@ public class OptionTests : TestHost
 		Boot();
 		Assert.Equal(0.25f, GM.GM.Gamedata.bgmVol, 3);
 		Assert.Equal(0.1f, GM.GM.Gamedata.effectVol, 3);
-		Assert.Equal(0.4f, GM.GM.Gamedata.voiceVol, 3);
+		Assert.Equal(0.2f, GM.GM.Gamedata.voiceVol, 3);
 	}
 
 	[Fact]
@@ -271,7 +271,7 @@ public class OptionTests : TestHost
 		option.skipButton = OptionButton(go, "live2d", null, new Vector3(1, 4, 0));
 		bgmUp = OptionButton(go, "bgm", "10", new Vector3(-2, 3, 0));
 		seDown = OptionButton(go, "se", "-10", new Vector3(-2, 2, 0));
-		voiceUp = OptionButton(go, "voice", "10", new Vector3(-2, 1, 0));
+		voiceDown = OptionButton(go, "voice", "-10", new Vector3(-2, 1, 0));
 		userinfo = OptionButton(go, "register_input", null, new Vector3(0, 0, 0));
 		option.userinfoButton = userinfo.gameObject;
 		voiceButton = OptionButton(go, "voice_download", null, new Vector3(2, 0, 0));

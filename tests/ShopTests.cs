@@ -57,6 +57,9 @@ public class ShopTests : TestHost
 	public void UnpaidPrismPurchaseAddsNothing()
 	{
 		OpenShop("scene_Shop_cash");
+		// Pack 3's tile draws its store price on KR.
+		SpriteRenderer[] price = GameObject.Find("3").GetComponent<shop_itemObject_Core>().chargeNumber.numberObject;
+		Assert.Equal("11000", string.Concat(price.Where(d => d.enabled).Reverse().Select(d => d.sprite.name)));
 		BuyPrismPack3();
 		Assert.True(Run(() => PopupText() == StringManager.getString("common_8")));
 		Run(() => false, 120);
@@ -179,7 +182,7 @@ public class ShopTests : TestHost
 		shop.sceneType = scenes[level];
 		shop.itemListSpot = Host.Add<Transform>(go, "ItemList");
 		shop.itemListSpot.position = new Vector3(10, 50, 0);
-		shop.shopObjectPrefab = ItemTilePrefab();
+		shop.shopObjectPrefab = ItemTilePrefab(shop.sceneType == shop_core.SceneType.acshop);
 		shop.albumObjectPrefab = AlbumTilePrefab();
 		shop.itemBuyPopup = BuyPopupPrefab();
 		shop.nameChangePopup = Host.PopupPrefab<shop_nameChangePopup>("nameChangePopup");
@@ -193,7 +196,7 @@ public class ShopTests : TestHost
 		go.SetActive(true);
 	}
 
-	static GameObject ItemTilePrefab()
+	static GameObject ItemTilePrefab(bool charge)
 	{
 		shop_itemObject_Core t = PrefabButton<shop_itemObject_Core>("shopObject", new Vector3(1, 0.5f, 0.1f));
 		GameObject p = t.gameObject;
@@ -204,6 +207,16 @@ public class ShopTests : TestHost
 		t.costTypes = Sprites(3).ToList();
 		t.priceNumber = Number(p, "Price");
 		t.amountNumber = Number(p, "Amount");
+		if (charge) {
+			t.itemType = shop_itemObject_Core.ItemObjectType.chargeItem;
+			CommonACChargeNumber c = t.chargeNumber = Host.Add<CommonACChargeNumber>(p, "Charge");
+			c.numberObject = Enumerable.Range(0, 7).Select(i => Sr(c.gameObject, "digit" + i)).ToArray();
+			c.numberSprite = Digits();
+			c.comma1 = Sr(c.gameObject, "comma1");
+			c.comma2 = Sr(c.gameObject, "comma2");
+			c.priceObject = Sr(c.gameObject, "sign");
+			c.priceSprite = Sprites(3);
+		}
 		return p;
 	}
 

@@ -1,4 +1,4 @@
-// The game's server stand-in: answers the client's API (PROTOCOL.md) from in-memory state seeded from seed.json, and serves the asset bundles.
+// The game's server stand-in: answers the client's API from in-memory state seeded from seed.json, and serves the asset bundles.
 using System.Globalization;
 using System.IO.Compression;
 using System.Net;
@@ -490,9 +490,10 @@ public partial class Server {
 				["event"] = new JsonObject { ["auction_in_progress"] = B(auc["is_start"]) && !B(auc["is_end"]), ["item_shop_event_in_progress"] = B(ev["in_progress"]),
 					["vote_in_progress"] = Rows("votes").Any(v => B(v["is_start"]) && !B(v["is_end"])) },
 				["achievements"] = reached,
-				["alarm"] = new JsonObject { ["news"] = 0, ["gift"] = Rows("gifts", "user_id", r.Uid).Count(),
+				["alarm"] = new JsonObject { ["news"] = Arr("news").Count, ["gift"] = Rows("gifts", "user_id", r.Uid).Count(),
 					["following"] = Rows("follows", "to", r.Uid).Count(f => !Follows(r.Uid, L(f["from"]))),
-					["message"] = Rows("messages").Count(m => m["to_user_ids"].AsArray().Any(t => I(t) == r.Uid) && !m["deleted_by"].AsArray().Any(t => I(t) == r.Uid)), ["quest"] = 0 },
+					["message"] = Rows("messages").Count(m => m["to_user_ids"].AsArray().Any(t => I(t) == r.Uid) && !m["deleted_by"].AsArray().Any(t => I(t) == r.Uid)),
+					["quest"] = Q["rare"].AsArray().Count(q => L(q["end_time"]) < Now && q["members"].AsArray().Any(m => I(m["user_id"]) == r.Uid && !B(m["received"]))) },
 				["banner_list"] = Arr("banners").DeepClone(),
 				["news_list"] = Arr("news").DeepClone(),
 				["discount_list"] = Arr("discounts").DeepClone(),
