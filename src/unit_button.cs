@@ -3,7 +3,7 @@ using System.Collections;
 
 /// <summary>
 /// The unit screen's save and cancel buttons (unitButton_save in the tutorial), which
-/// unit_button_control slides in while the edited units differ from the saved ones.
+/// unit_button_control slides in while the edited units differ from the saved ones, and its back button.
 /// </summary>
 public class unit_button : CommonButton {
 
@@ -19,9 +19,14 @@ public class unit_button : CommonButton {
 		switch(menuFunc) {
 			case "unit_save":
 				yield return StartCoroutine(unit.saveUnitList());
+				if(GM.tutorial) GM.TM.loadScene();
 				break;
 			case "unit_cancel":
 				yield return StartCoroutine(unit.cancelUnitListEdit());
+				break;
+			case "back":
+				GM.setLoadingScreen(true);
+				GM.popLoadScene();
 				break;
 		}
 		yield return null;

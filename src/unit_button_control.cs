@@ -8,6 +8,11 @@ using System.Collections;
 public class unit_button_control : MonoBehaviour {
 	public GameObject saveButton;
 	public GameObject cancelButton;
+	private GameManager GM;
+
+	void Awake(){
+		GM = GameObject.FindGameObjectWithTag("GAMEMASTER").GetComponent<GameManager>();
+	}
 
 	public IEnumerator moveSavePosition(bool onoff){
 		float y = onoff ? -280 : -364;
@@ -19,5 +24,9 @@ public class unit_button_control : MonoBehaviour {
 		yield return new WaitForSeconds(0.6f);
 		saveButton.GetComponent<BoxCollider>().enabled = onoff;
 		cancelButton.GetComponent<BoxCollider>().enabled = onoff;
+		// The tutorial's save step leaves only the shown save button free.
+		if(onoff && GM.tutorial && GM.TM.nowPhase == tutorialManager.phase.unitSave){
+			GM.TM.setHitBlocker(GM.TM.nowPhase);
+		}
 	}
 }

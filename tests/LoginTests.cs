@@ -5,7 +5,8 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// scene_Login (join, login, login.data), scene_tutorial (the tutorial's first phase) and scene_Rollbook (the day's stamp).
+// scene_Login (join, login, login.data), the tutorial (scene_tutorial, then every screen it leads through, built as the
+// other tests build them) and scene_Rollbook (the day's stamp).
 public class LoginTests : TestHost
 {
 	LoginScene loginScene;
@@ -171,9 +172,73 @@ public class LoginTests : TestHost
 		Assert.False(File.Exists(CommonFunc.pathForDocumentsFile("login.data")));
 	}
 
-	[Fact]
-	public void TutorialPlaysItsFirstTalkAndAnswersFromItsData()
+	// The tutorial's player taps only what each step leaves free: a talk, the object a blocker frees (tapped where it
+	// is, through the blocker's hole), the popup a blocked screen waits on, or a screen's own button where no blocker is.
+	void Talk()
 	{
+		Assert.True(Run(() => GM.TM.tutorialScriptEngineObject != null));
+		GameObject engine = GM.TM.tutorialScriptEngineObject;
+		for (int i = 0; i < 5 && engine != null; i++) {
+			Host.Tap(engine);
+			Run(() => engine == null, 30);
+		}
+		Assert.True(engine == null);
+	}
+
+	// Waits until a blocker frees the named object (tapping the talk or scene in between if given), then taps it.
+	void TapFreed(string name, GameObject tapWhileWaiting = null)
+	{
+		Func<tutorial_HtiBlockerBreaker> freed = () => {
+			tutorial_HtiBlockerBreaker b = UnityEngine.Object.FindObjectOfType<tutorial_HtiBlockerBreaker>();
+			return b != null && b.targetObj != null && b.targetObj.name == name && b.targetObj.GetComponent<BoxCollider>().enabled ? b : null;
+		};
+		TapUntil(() => freed() != null, tapWhileWaiting);
+		Run(() => false, 10);
+		Assert.NotNull(freed());
+		Host.Tap(freed().targetObj);
+	}
+
+	// Runs until the condition holds, tapping the given object (a talk, a scene) each second in between.
+	void TapUntil(Func<bool> cond, GameObject tap)
+	{
+		for (int i = 0; i < 20 && !cond(); i++)
+			if (!Run(cond, 60) && tap != null) Host.Tap(tap);
+		Assert.True(cond());
+	}
+
+	void TapPopupOk()
+	{
+		CommonPopupCore popup = WaitForPopup();
+		Run(() => false, 30);	// as it opens, the tutorial frees its OK
+		Host.Tap(popup.buttonAccept);
+		Assert.True(Run(() => !ReferenceEquals(Popup(), popup)));	// closed, or another one over it
+	}
+
+	void TapWhenUp(string name)
+	{
+		Assert.True(Run(() => GameObject.Find(name) != null && GameObject.Find(name).GetComponent<BoxCollider>().enabled && !GM.loadingScreen.activeSelf));
+		Run(() => false, 10);
+		Host.Tap(GameObject.Find(name));
+	}
+
+	void BuildUp(string material)
+	{
+		TapWhenUp("Buildup");
+		TapPopupOk();	// pick the material
+		TapFreed(material);
+		TapFreed("produceButton5_execBuildup");
+		TapPopupOk();	// the materials popup
+		TapPopupOk();	// compose?
+		TapPopupOk();	// composed, after the animation
+		Talk();
+	}
+
+	// A new join plays the whole tutorial on its own data (tutorialData.xml), then logs in for real.
+	[Fact]
+	public void TutorialRunsFromANewJoinToTheRealLogin()
+	{
+		// the screens the tutorial leads through
+		new MainTests(true); new QuestTests(true); new ProduceTests(true); new ScoutTests(true); new OfficeTests(true); new ScriptEngineTests(true);
 		Join("Newbie");
 		Assert.True(Run(() => Application.loadedLevelName == "scene_tutorial"));
 		// The second postLogin of login_core ran during the tutorial: answered from tutorialData.xml, not the server.
@@ -189,12 +254,87 @@ public class LoginTests : TestHost
 		Assert.Equal("Hana", engine.transform.Find("TextWindow/TextWindow_Name").GetComponent<TextMesh>().text);
 		Run(() => false, 30);
 		Assert.NotNull(GM.TM.tutorialScriptEngineObject);	// waits for the player's tap
-
-		Host.Tap(engine);
+		Talk();
 		Assert.True(Run(() => GM.TM.nowPhase == tutorialManager.phase.main1 && Application.loadedLevelName == "scene_Main"));
-		Assert.True(engine == null);
-		Assert.True(GM.tutorial);
-		Assert.Equal(1, LoginRequests());
+
+		// The first quest and the tutorial's rhythm game.
+		Talk();
+		TapWhenUp("mainButton1_quest");
+		TapFreed("questNormalObject_1");
+		TapFreed("31002");
+		TapFreed("UnitObject1");
+		TapWhenUp("StartGame");
+		for (int i = 0; i < 2; i++) {
+			Assert.True(Run(() => GameObject.Find("tutorialPopup" + i + "(Clone)/Close") != null));
+			Host.Tap(GameObject.Find("tutorialPopup" + i + "(Clone)/Close"));
+		}
+		Talk();	// after the song
+		Assert.True(Run(() => Application.loadedLevelName == "scene_Quest_Result"));
+		Talk();	// the result
+		Assert.True(Run(() => Application.loadedLevelName == "scene_Main"));
+
+		// Produce: a level and a tier build-up, a costume, a talk with the card.
+		Talk();
+		TapWhenUp("mainButton2_produce");
+		Talk();
+		BuildUp("7496");
+		Assert.Equal(tutorialManager.phase.produceTierBuildUpButton, GM.TM.nowPhase);
+		BuildUp("7497");
+		TapWhenUp("Costume");
+		Talk();
+		TapWhenUp("02");
+		Talk();
+		Assert.Equal("20102_1_1", UnityEngine.Object.FindObjectOfType<CommonCharacterPNG>().GetComponent<SpriteRenderer>().sprite.name);
+		TapWhenUp("Back");	// out of the costumes
+		Talk();
+		TapWhenUp("Conversation");
+		Assert.True(Run(() => Application.loadedLevelName == "scene_ScriptEngine"));
+		GameObject window = GameObject.Find("TextWindow");
+		TapFreed("Select2_button", window);
+		TapUntil(() => GameObject.Find("Select1_button").GetComponent<BoxCollider>().enabled, window);
+		Host.Tap(GameObject.Find("Select1_button"));	// the second answer is free
+		TapFreed("Select1_button", window);
+		TapUntil(() => Application.loadedLevelName == "scene_Produce", window);
+		Talk();
+		Assert.Equal(tutorialManager.phase.main3, GM.TM.nowPhase);
+
+		// A unit: named, a member picked, saved, and back to main.
+		TapWhenUp("Back");
+		TapFreed("mainButton3_unit");
+		Talk();
+		TapWhenUp("Unit3");
+		TypeIntoFields("Team Two");
+		TapFreed("popupOk");
+		// the new unit's save button slides in before the player goes on
+		Assert.True(Run(() => GameObject.Find("unitButton_save").GetComponent<BoxCollider>().enabled));
+		TapFreed("member1");
+		TapFreed("7489");
+		TapFreed("unitButton_save");
+		Talk();
+		Assert.Equal(tutorialManager.phase.main4, GM.TM.nowPhase);
+		TapWhenUp("Back");
+
+		// Scouting: two draws, stop, the result, to main.
+		TapFreed("mainButton5_scout");
+		TapFreed("scout1");
+		TapFreed("Select2_onceButton");
+		GameObject scout = GameObject.Find("ScriptEngine");
+		TapUntil(() => GM.TM.nowPhase == tutorialManager.phase.scout2, scout);
+		TapFreed("Select2_onceButton", scout);
+		TapFreed("Select1_cancelButton", scout);
+		TapFreed("to_main_Button");
+
+		// The office's secretary, then the last talk ends the tutorial with the real login.
+		Talk();
+		TapWhenUp("mainButton4_office");
+		TapFreed("officeButton_secretary");
+		Talk();
+		Assert.Equal(tutorialManager.phase.main6, GM.TM.nowPhase);
+		TapWhenUp("BackButton");
+		Talk();
+		Assert.True(Run(() => !GM.tutorial && Application.loadedLevelName == "scene_Main" && LoginRequests() == 2));
+		Assert.Equal("Newbie", GM.GM.User.name);
+		Assert.Equal(Posted("user/login", "email")[0], Posted("user/login", "email")[1]);
 	}
 
 	[Fact]

@@ -8,7 +8,9 @@ public class MainTests : TestHost
 {
 	main_core main;
 
-	public MainTests()
+	public MainTests() : this(false) { }
+
+	internal MainTests(bool scenesOnly) : base(scenesOnly)
 	{
 		Player.LevelLoaded += level => { if (level == "scene_Main") BuildMain(); };
 	}
@@ -21,9 +23,12 @@ public class MainTests : TestHost
 		main = go.AddComponent<main_core>();
 		main.newsButton = MainButton(go, "News", -4, "loadScene", "News");
 		main.giftButton = MainButton(go, "Gift", -2, "loadScene", "Giftbox");
-		main.officeButton = MainButton(go, "Office", 0, "loadScene", "Office_main");
+		main.officeButton = MainButton(go, "mainButton4_office", 0, "loadScene", "Office_main");
 		main.messageButton = MainButton(go, "Message", 2, "loadScene", "Message");
-		main.questButton = MainButton(go, "Quest", 4, "loadScene", "Quest_main");
+		main.questButton = MainButton(go, "mainButton1_quest", 4, "loadScene", "Quest_main");
+		MainButton(go, "mainButton2_produce", 8, "loadScene", "Produce");
+		MainButton(go, "mainButton3_unit", 10, "loadScene", "Unit");
+		MainButton(go, "mainButton5_scout", 12, "loadScene", "Scout");
 		main_button mental = MainButton(go, "Mental", 6, "mentalTalk", null);
 		mental.gameObject.SetActive(false);
 		main.mentalButton = mental.gameObject;

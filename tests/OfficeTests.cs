@@ -8,7 +8,9 @@ public class OfficeTests : TestHost
 {
 	office_main_core office;
 
-	public OfficeTests()
+	public OfficeTests() : this(false) { }
+
+	internal OfficeTests(bool scenesOnly) : base(scenesOnly)
 	{
 		Player.LevelLoaded += level => {
 			if (level == "scene_Office_main") BuildOfficeMain();
@@ -106,7 +108,7 @@ public class OfficeTests : TestHost
 		office.localArea = Sr(go, "LocalArea");
 		office.localText = Text(go, "LocalText");
 		Button(go, "CatchphraseButton", new Vector3(1, 3, 0), "office_catchphrase_change");
-		Button(go, "SecretaryButton", new Vector3(-2, -3, 0), "loadScene", "Office_secretary");
+		Button(go, "officeButton_secretary", new Vector3(-2, -3, 0), "loadScene", "Office_secretary");
 		Button(go, "FriendButton", new Vector3(-1, -3, 0), "loadScene", "Office_friend_main");
 		Button(go, "AlbumButton", new Vector3(1, -3, 0), "loadScene", "Office_album_main");
 		Button(go, "AchievementButton", new Vector3(2, -3, 0), "loadScene", "Office_achievement");
@@ -410,7 +412,7 @@ public class OfficeTests : TestHost
 	public void SecretaryChangedOnItsScreenIsWhatTheNextPointCallReturns()
 	{
 		OpenOffice();
-		Open("SecretaryButton", "scene_Office_secretary");
+		Open("officeButton_secretary", "scene_Office_secretary");
 		office_secretary_core secretary = GameObject.Find("Office").GetComponent<office_secretary_core>();
 		Assert.Equal(7, secretary.cardList.Count);
 		Assert.True(GameObject.Find("1").GetComponent<CharacterListObject_core>().isSecretary.enabled);

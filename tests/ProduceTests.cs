@@ -12,7 +12,9 @@ public class ProduceTests : TestHost
 	produce_core produce;
 	unit_core unit;
 
-	public ProduceTests()
+	public ProduceTests() : this(false) { }
+
+	internal ProduceTests(bool scenesOnly) : base(scenesOnly)
 	{
 		Player.LevelLoaded += level => {
 			if (level == "scene_Produce") BuildProduce();
@@ -121,7 +123,7 @@ public class ProduceTests : TestHost
 		bc.cancelButton = Button<produce_button>(go, "Cancel", new Vector3(472, -364, -101)).gameObject;
 		bc.execCostumeButton = Button<produce_button>(go, "ExecCostume", new Vector3(314, -364, -101), "produce_costume_change").gameObject;
 		bc.execOutButton = Button<produce_button>(go, "ExecOut", new Vector3(314, -364, -101), "produce_out_exec").gameObject;
-		bc.execBuildupButton = Button<produce_button>(go, "ExecBuildup", new Vector3(314, -364, -101), "produce_buildup").gameObject;
+		bc.execBuildupButton = Button<produce_button>(go, "produceButton5_execBuildup", new Vector3(314, -364, -101), "produce_buildup").gameObject;
 		produce.buttonControl = bc;
 
 		GameObject cl = new GameObject("produceCostumeList");
@@ -204,9 +206,12 @@ public class ProduceTests : TestHost
 		GameObject go = new GameObject("Unit_core");
 		go.SetActive(false);
 		unit = go.AddComponent<unit_core>();
-		unit.commonPopupPrefab = GM.popupPrefab;
+		// The unit scene's own popup (the unit's name), its OK named as the tutorial finds it.
+		unit.commonPopupPrefab = Host.PopupPrefab();
+		unit.commonPopupPrefab.GetComponent<CommonPopupCore>().buttonAccept.name = "popupOk";
 		unit.unitObjects = new unit_object_core[3];
-		for (int i = 0; i < 3; i++) {
+		// Built from the third panel up: the tutorial's member step finds "member1" by name, the new unit's in the third.
+		for (int i = 2; i >= 0; i--) {
 			unit_object_core u = Fill(Button<unit_object_core>(go, "Unit" + (i + 1), new Vector3(0, 300 - 250 * i, 0)), "costNumber", "mentalNumber", "talentNumber",
 				"passionNumber", "vocalNumber", "mentalTotal", "unitStatus", "unitName", "memberSkillSet:3", "statusSprites:4", "mentalSprites:3",
 				"emptyUnitSprite", "inUnitSprite");
@@ -214,6 +219,7 @@ public class ProduceTests : TestHost
 			for (int k = 0; k < 3; k++) {
 				GameObject box = Host.Add<SpriteRenderer>(u.gameObject, "member" + (k + 1)).gameObject;
 				box.transform.localPosition = new Vector3(-100 + 100 * k, -100, -1);
+				box.AddComponent<BoxCollider>();	// the tutorial's member step frees the box by its collider
 				Host.Add<SpriteRenderer>(box, "lowMental");
 				u.memberSet[k] = Fill(Button<unit_object_member>(box, "icon", Vector3.zero), "selectBox", "unselectBox");
 				u.memberSet[k].unitObject = u;
@@ -232,6 +238,7 @@ public class ProduceTests : TestHost
 		unit.buttonControl = Host.Add<unit_button_control>(go, "Buttons");
 		unit.buttonControl.saveButton = Button<unit_button>(go, "unitButton_save", new Vector3(300, -364, -101), "unit_save").gameObject;
 		unit.buttonControl.cancelButton = Button<unit_button>(go, "unitButton_cancel", new Vector3(450, -364, -101), "unit_cancel").gameObject;
+		Button<unit_button>(go, "Back", new Vector3(472, -200, -101), "back");
 		unit.unitDeleteArea = Host.Add<BoxCollider>(go, "DeleteArea").gameObject.AddComponent<unit_deletearea>();
 		unit.unitDeleteArea.transform.position = new Vector3(2000, -378, 0);
 		unit.unitDeleteArea.UC = unit;

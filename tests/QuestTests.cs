@@ -17,7 +17,9 @@ public class QuestTests : TestHost
 	Quest_Game_AutoButton autoButton, startButton;
 	Quest_Result_core result;
 
-	public QuestTests()
+	public QuestTests() : this(false) { }
+
+	internal QuestTests(bool scenesOnly) : base(scenesOnly)
 	{
 		Player.LevelLoaded += level => {
 			if (level == "scene_Quest_main") BuildQuestMain();
@@ -121,7 +123,7 @@ public class QuestTests : TestHost
 		questMain.normalQuestBar = Host.Add<Transform>(go, "NormalBar");
 		questMain.normalQuests = new GameObject[3];
 		for (int i = 0; i < 3; i++)
-			questMain.normalQuests[i] = Fill(Button<quest_object_core>(go, "Normal" + i, Vector3.zero), "normal_quest_banner",
+			questMain.normalQuests[i] = Fill(Button<quest_object_core>(go, "questNormalObject_" + (i + 1), Vector3.zero), "normal_quest_banner",
 				"normal_apNumber", "normal_goldNumber", "normal_expNumber", "normal_scNumber").gameObject;
 		quest_object_core ev = Fill(Button<quest_object_core>(go, "Event", new Vector3(0, -40, 0)), "event_questImage", "event_dayNumber",
 			"event_hourNumber", "event_minuteNumber", "event_secondNumber", "event_dayDesc", "eventColons:2");
@@ -199,7 +201,7 @@ public class QuestTests : TestHost
 
 	quest_unit_object UnitObject(GameObject parent, int i)
 	{
-		quest_unit_object u = Fill(Button<quest_unit_object>(parent, "Unit" + i, new Vector3(-300 + 300 * i, -100, 0)), "unitNameText",
+		quest_unit_object u = Fill(Button<quest_unit_object>(parent, "UnitObject" + (i + 1), new Vector3(-300 + 300 * i, -100, 0)), "unitNameText",
 			"leaderSkillNameText", "leaderSkillDescText", "statusSprites:3", "mentalSprites:3", "statusSprite", "mentalMaxSprite", "selectedSprite",
 			"mentalNumber", "costNumber", "passionNumber", "talentNumber", "visualNumber");
 		u.unitMembers = new quest_unit_member[3];

@@ -15,7 +15,9 @@ public class ScoutTests : TestHost
 	audition_core audition;
 	Scout_result_core result;
 
-	public ScoutTests()
+	public ScoutTests() : this(false) { }
+
+	internal ScoutTests(bool scenesOnly) : base(scenesOnly)
 	{
 		Player.LevelLoaded += OnLevel;
 	}
@@ -119,8 +121,8 @@ public class ScoutTests : TestHost
 		engine = go.AddComponent<Scout_event_Core>();
 		EnginePanel(engine, go);
 		// the inspector value of the once/multi buttons: the script that searches
-		engine.transformSelect1 = Select<Scout_Button>(go, "Select1_button", "scout_stop", null, -1000);
-		engine.transformSelect2 = Select<Scout_Button>(go, "Select2_button", "scout_once", "scoutSearch.xml", 1000);
+		engine.transformSelect1 = Select<Scout_Button>(go, "Select1_cancelButton", "scout_stop", null, -1000);
+		engine.transformSelect2 = Select<Scout_Button>(go, "Select2_onceButton", "scout_once", "scoutSearch.xml", 1000);
 		engine.transformSelect3 = Select<Scout_Button>(go, "Select3_button", "scout_multi", "scoutSearch.xml", 1000, -100);
 		engine.transformBackGround2 = R(go, "BackGround2").transform;
 		engine.searchingImage = R(go, "Searching").transform;
@@ -195,6 +197,8 @@ public class ScoutTests : TestHost
 		result.buttonControl.ejectButton = ResultButton(b, "result_eject_select", 300, -500).gameObject;
 		result.buttonControl.ejectExecButton = ResultButton(b, "result_eject_exec", 300, -600).gameObject;
 		result.buttonControl.cancelButton = ResultButton(b, "result_eject_cancel", -300, -600).gameObject;
+		// The way back to the main screen that the tutorial's result step frees.
+		Button<main_button>(go, "to_main_Button", new Vector3(450, 250, -1), "loadScene").menuFuncValue = "Main";
 		Fill(result, typeof(Scout_result_core));
 		result.titleSprites = Sprites(2);
 		go.SetActive(true);

@@ -12,7 +12,9 @@ public class ScriptEngineTests : TestHost
 {
 	ScriptEngine_Core engine;
 
-	public ScriptEngineTests()
+	public ScriptEngineTests() : this(false) { }
+
+	internal ScriptEngineTests(bool scenesOnly) : base(scenesOnly)
 	{
 		Player.LevelLoaded += level => {
 			if (level != "scene_ScriptEngine") return;

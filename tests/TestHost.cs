@@ -20,8 +20,12 @@ public class TestHost : IDisposable
 	public GameManager GM;
 	public string DataPath;
 
-	public TestHost()
+	public TestHost() : this(false) { }
+
+	// With scenesOnly, a test's scene builders alone, for a job that runs through the scenes of several tests.
+	protected TestHost(bool scenesOnly)
 	{
+		if (scenesOnly) return;
 		Player.Reset();
 		// A new run of the game: AssetBundleManager's static lists forget the last run's bundles.
 		foreach (FieldInfo f in typeof(AssetBundleManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static)) {
