@@ -58,8 +58,7 @@ public class ShopTests : TestHost
 	{
 		OpenShop("scene_Shop_cash");
 		// Pack 3's tile draws its store price on KR.
-		SpriteRenderer[] price = GameObject.Find("3").GetComponent<shop_itemObject_Core>().chargeNumber.numberObject;
-		Assert.Equal("11000", string.Concat(price.Where(d => d.enabled).Reverse().Select(d => d.sprite.name)));
+		Assert.Equal("11000", Shown(GameObject.Find("3").GetComponent<shop_itemObject_Core>().chargeNumber.numberObject));
 		BuyPrismPack3();
 		Assert.True(Run(() => PopupText() == StringManager.getString("common_8")));
 		Run(() => false, 120);
@@ -162,10 +161,12 @@ public class ShopTests : TestHost
 		lock (Server.S) return (int)Server.S["user_items"].AsArray().First(x => (int)x["user_id"] == 1 && (int)x["item_id"] == itemId)["quantity"];
 	}
 
-	// The number a shop_itemObject_Number shows: its enabled digits, most significant first.
-	static string Shown(shop_itemObject_Number n)
+	// The number a shop_itemObject_Number (or a price's digits) shows: its enabled digits, most significant first.
+	static string Shown(shop_itemObject_Number n) { return Shown(n.numberObject); }
+
+	static string Shown(SpriteRenderer[] digits)
 	{
-		return string.Concat(n.numberObject.Where(d => d.enabled).Reverse().Select(d => d.sprite.name));
+		return string.Concat(digits.Where(d => d.enabled).Reverse().Select(d => d.sprite.name));
 	}
 
 	// ---- the shop scenes' objects ----
