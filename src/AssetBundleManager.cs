@@ -277,9 +277,10 @@ public static class AssetBundleManager
 		
 		foreach(string fileName in keysToUnload)
 		{
-			// Each stored key is passed back as a file name with version 1, so Unload builds
-			// "name1" plus "1". Entries are only removed when that rebuilt key exists.
-			Unload(fileName,1,breaker);
+			// Each stored entry supplies its own file name and version, so Unload rebuilds the
+			// same key that was stored.
+			AssetBundleRef abRef = dictAssetBundleRefs[fileName];
+			Unload(abRef.url,abRef.version,breaker);
 		}
 	}	
 
