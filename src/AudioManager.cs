@@ -15,7 +15,7 @@ public class AudioManager : MonoBehaviour
 		DontDestroyOnLoad(gameObject);
 		GM = GetComponent<GameManager>();
 		SoundBGM = GetComponent<AudioSource>();
-		currentAudio = new AudioSource();
+		currentAudio = null;
 		audios = new Dictionary<string, AudioSource>();
 		// Starts silent; Start applies the saved volume once the game data is reachable.
 		SoundBGM.volume = 0.0f;
@@ -183,7 +183,7 @@ public class AudioManager : MonoBehaviour
 	public void PauseAudio(){
 		// Only one of the two sources is paused: the current track first, and the built-in BGM
 		// only if the current track is not playing.
-		if(currentAudio.isPlaying){
+		if(currentAudio != null && currentAudio.isPlaying){
 			currentAudio.Pause();
 		}else if(SoundBGM.isPlaying){
 			SoundBGM.Pause();
@@ -195,7 +195,7 @@ public class AudioManager : MonoBehaviour
 		}
 	}
 	public void RestartAudio(){
-		if(!currentAudio.isPlaying){
+		if(currentAudio != null && !currentAudio.isPlaying){
 			currentAudio.Play();
 			StartCoroutine("UpdateAudioVolume");
 		}else if(SoundBGM.isPlaying){
