@@ -155,6 +155,7 @@ public class CharacterListObject_core : CommonButton {
 
 
         cardData = character;
+        spriteLoaded = false;
         menuFuncValue = cardData.id.ToString();
         originPosition = tierSpot.position;
 
