@@ -18,12 +18,14 @@ public class CommonACChargeNumber : MonoBehaviour
 
     Vector3 numberObjectOriginPos;
     Vector3 xMarkOriginPos;
+    Vector3 priceObjectOriginPos;
 
     double maxNumber;
 
     void Awake () {
 		GM = GameObject.FindGameObjectWithTag("GAMEMASTER").GetComponent<GameManager> ();
         numberObjectOriginPos = numberObject[0].transform.localPosition;
+        priceObjectOriginPos = priceObject.transform.localPosition;
         // Seven digits; its string length also sets the sign offset.
         maxNumber = 9999999;
     }
@@ -103,7 +105,8 @@ public class CommonACChargeNumber : MonoBehaviour
         }
 
         // Moves the sign by one digit width per unused digit, e.g. 5 digits moves it 2 widths. The
-        // move is added to the current position, so each call shifts it further.
+        // move is measured from the sign's starting position, so repeated calls give the same place.
+        priceObject.transform.localPosition = priceObjectOriginPos;
         priceObject.transform.position += new Vector3(numberObject[0].sprite.bounds.size.x * (maxNumber.ToString().Length - tempLength), 0);
 	}
 }
