@@ -72,6 +72,7 @@ public class CommonCard : MonoBehaviour
         }
         else
         {
+            LevelObject[1].color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
             LevelObject[1].sprite = numberSprite[Mathf.FloorToInt(cardData.level / 10f)];
         }
         LevelObject[2].sprite = numberSprite[(cardData.level % 10)];
