@@ -28,10 +28,13 @@ public class CommonCardBig : CommonCard {
         CommonFunc.Debug.LOG(tempTGauge + " / " + tempPGauge + " / " + tempVGauge);
 
 		for(int i=0; i<TGaugeObject.Length; i++){
-			// Segments below the floor stay as they are, the floor segment gets the fraction as
+			// Segments below the floor are shown at full alpha, the floor segment gets the fraction as
 			// alpha, later ones are hidden; 2.5 gives segments 0 and 1 full, segment 2 at half
 			// alpha, the rest clear.
-			if(i == Mathf.FloorToInt(tempTGauge)){
+			if(i < Mathf.FloorToInt(tempTGauge)){
+				TGaugeObject[i].color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+			}
+			else if(i == Mathf.FloorToInt(tempTGauge)){
 				TGaugeObject[i].color = new Color(1.0f, 1.0f, 1.0f, tempTGauge - Mathf.Floor(tempTGauge));
 			}
 			else if(i > Mathf.FloorToInt(tempTGauge)){
@@ -39,7 +42,10 @@ public class CommonCardBig : CommonCard {
 			}
 		}
 		for(int i=0; i<PGaugeObject.Length; i++){
-			if(i == Mathf.FloorToInt(tempPGauge)){
+			if(i < Mathf.FloorToInt(tempPGauge)){
+				PGaugeObject[i].color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+			}
+			else if(i == Mathf.FloorToInt(tempPGauge)){
 				PGaugeObject[i].color = new Color(1.0f, 1.0f, 1.0f, tempPGauge - Mathf.Floor(tempPGauge));
 			}
 			else if(i > Mathf.FloorToInt(tempPGauge)){
@@ -47,7 +53,10 @@ public class CommonCardBig : CommonCard {
 			}
 		}
 		for(int i=0; i<VGaugeObject.Length; i++){
-			if(i == Mathf.FloorToInt(tempVGauge)){
+			if(i < Mathf.FloorToInt(tempVGauge)){
+				VGaugeObject[i].color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+			}
+			else if(i == Mathf.FloorToInt(tempVGauge)){
 				VGaugeObject[i].color = new Color(1.0f, 1.0f, 1.0f, tempVGauge - Mathf.Floor(tempVGauge));			
 			}
 			else if(i > Mathf.FloorToInt(tempVGauge)){
