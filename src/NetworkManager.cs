@@ -1574,7 +1574,8 @@ public class NetworkManager : MonoBehaviour {
 		
 		yield return StartCoroutine( networkPostFunc("user/login"		, networkLoginDic ) );	// URI-API: user/login
 		
-		JSONNode parseText = parseTextList["user/login"];					// 파싱된 리스트를 불러옴
+		JSONNode parseText = null;
+		parseTextList.TryGetValue("user/login", out parseText);			// 파싱된 리스트를 불러옴
 
 		if(!GM.getNetworkError()) {
 			token = (string) parseText["data"]["token"];					// 받아온 토큰을 저장해두고, 이후 usage에서 token 토큰에 담아서 보냄.
@@ -1586,7 +1587,7 @@ public class NetworkManager : MonoBehaviour {
 			
 			// 출석부를 위한 오늘 날짜 판별. 다른 날짜를 제외하고, 일(Day)만 따로 처리함
 			TimeSpan time = TimeSpan.FromMilliseconds(long.Parse( (string) parseText["data"]["now_time"]) + 32400000 );	// 9시간(KST)을 더해줌
-			DateTime date = new DateTime(time.Ticks);												// KOR Time Check.
+			DateTime date = new DateTime(1970, 1, 1) + time;										// KOR Time Check.
 			GM.loginDay = date.Day;
 			
 			// Get User's birth days
@@ -1724,7 +1725,7 @@ public class NetworkManager : MonoBehaviour {
 			
 			// 로그인 날짜 - AP/SC 값 증가 체크
 			TimeSpan time = TimeSpan.FromMilliseconds(long.Parse( (string) parseText["data"]["user"]["now_time"]) + 32400000 );	// 9시간(KST)을 더해줌
-			DateTime date = new DateTime(time.Ticks);												// KOR Time Check.
+			DateTime date = new DateTime(1970, 1, 1) + time;										// KOR Time Check.
 			
 			// logDay가 0일때는, 해당 함수를 실행시키지 않다가, 로그인 할때 LogDay를 초기화 시켜주니, 그 이후부터 If->Else문 구간에서 Else 구간문을 타게 되니 Day Changed는 안 호출됨.
 			// 결과적으로 0일 때는, 아무런 조건도 필요가 없음!
@@ -3212,7 +3213,7 @@ public class NetworkManager : MonoBehaviour {
 		encryptStr += "{\"data\":{";
 		
 		foreach(KeyValuePair<string, string> networkData in inputDict) {
-			encryptStr += "\"" + networkData.Key + "\":\"" + networkData.Value + "\",";
+			encryptStr += "\"" + escapeJsonString(networkData.Key) + "\":\"" + escapeJsonString(networkData.Value) + "\",";
 		}
 		
 		if(encryptStr[encryptStr.Length - 1] == ',') {
@@ -3222,5 +3223,13 @@ public class NetworkManager : MonoBehaviour {
 		encryptStr += "}}";
 		
 		return CommonCrypt.EncryptString_Aes(encryptStr, "YOUR_AES_KEY_16B");			
+	}
+
+	// -- JSON 문자열 값의 따옴표와 역슬래시 처리 -- //
+	private static string escapeJsonString(string value) {
+		if(value == null) {
+			return value;
+		}
+		return value.Replace("\\", "\\\\").Replace("\"", "\\\"");
 	}
 }
