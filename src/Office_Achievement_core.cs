@@ -159,8 +159,8 @@ public class office_achievement_core : MonoBehaviour
 			}
 			else
 			{
-				// In this branch the drop has no +1 row, unlike the other section steps.
-				nextListPos -= new Vector3(0, Mathf.FloorToInt(achievementsUser.Count / 7) * 195);
+				// In this branch the drop adds the +1 row only when a USER section was laid out.
+				nextListPos -= new Vector3(0, (achievementsUser.Count > 0 ? Mathf.FloorToInt(achievementsUser.Count / 7) + 1 : 0) * 195);
 			}
 			GameObject category = Instantiate(categoryPrefab) as GameObject;
 			category.GetComponent<office_achievement_category>().InitCategoty("QUEST", string.Format("{0:#00}",Mathf.FloorToInt(questPercent).ToString()));
@@ -180,19 +180,21 @@ public class office_achievement_core : MonoBehaviour
 			}
 		}
 
-		// The scroll collider height is computed from the total number of entries across all
-		// sections, 260 per grid row, not from the section layout. For example, 15 entries give (2
-		// + 1) * 260 = 780.
-		listSpot.GetComponent<BoxCollider>().size = new Vector3(1090, (Mathf.FloorToInt(objectList.Count / 7) + 1) * 260);
+		// The scroll collider height is computed from the grid rows of each laid-out section,
+		// 260 per grid row. For example, 15 user entries alone give (2 + 1) * 260 = 780.
+		int layoutRows = (achievementsUser.Count > 0 ? achievementsUser.Count / 7 + 1 : 0)
+			+ (achievementsCard.Count > 0 ? achievementsCard.Count / 7 + 1 : 0)
+			+ (achievementsQuest.Count > 0 ? achievementsQuest.Count / 7 + 1 : 0);
+		listSpot.GetComponent<BoxCollider>().size = new Vector3(1090, layoutRows * 260);
 		// The centre is set half the height below listSpot, so the collider extends downward from
 		// the top of the list.
-		listSpot.GetComponent<BoxCollider>().center = new Vector3(515, -(Mathf.FloorToInt(objectList.Count / 7) + 1 ) * 260 / 2, 0);
+		listSpot.GetComponent<BoxCollider>().center = new Vector3(515, -layoutRows * 260 / 2, 0);
 		listSpot.GetComponent<SmoothMove>().limitXStart = listSpot.transform.position.x;
 		listSpot.GetComponent<SmoothMove>().limitXEnd = listSpot.transform.position.x;
 		listSpot.GetComponent<SmoothMove>().limitYStart = listSpot.transform.position.y;
-		// Scrolling is locked horizontally. The vertical limit is 0 while there are fewer than 14
-		// entries and is capped at 20000.
-		listSpot.GetComponent<SmoothMove>().limitYEnd = listSpot.transform.position.y + Mathf.Clamp((Mathf.FloorToInt(objectList.Count / 7) -1) * 270, 0, 20000);
+		// Scrolling is locked horizontally. The vertical limit is 0 while there are fewer than 3
+		// grid rows and is capped at 20000.
+		listSpot.GetComponent<SmoothMove>().limitYEnd = listSpot.transform.position.y + Mathf.Clamp((layoutRows - 2) * 270, 0, 20000);
 	}
 
 	/// <summary>
