@@ -1495,7 +1495,7 @@ public partial class Quest_Game_core : MonoBehaviour {
 	
 	/// <summary>
 	/// Marks every note from the head up to the last one before now + duration as special.
-	/// startTime is compared raw to clip seconds, without loadTimeConverter. Notes are structs, so
+	/// startTime is converted to clip seconds with loadTimeConverter. Notes are structs, so
 	/// each is copied, changed and written back.
 	/// </summary>
 	protected void skillSetSpecialNote(float skilldurationTime)
@@ -1504,7 +1504,7 @@ public partial class Quest_Game_core : MonoBehaviour {
 		float nowTime = AS.time;
 		float skillEndTime = nowTime + skilldurationTime;
 			
-		int tmpLeftCount = noteListL.FindLastIndex(x => x.startTime < skillEndTime);
+		int tmpLeftCount = noteListL.FindLastIndex(x => loadTimeConverter(x.startTime) < skillEndTime);
 			
 		if (tmpLeftCount >= 0)
 		{
@@ -1517,7 +1517,7 @@ public partial class Quest_Game_core : MonoBehaviour {
 			}
 		}
 		
-		int tmpRightCount = noteListR.FindLastIndex(x => x.startTime < skillEndTime);
+		int tmpRightCount = noteListR.FindLastIndex(x => loadTimeConverter(x.startTime) < skillEndTime);
 	
 		if (tmpRightCount >= 0)
 		{
