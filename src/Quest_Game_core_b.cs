@@ -333,8 +333,9 @@ public partial class Quest_Game_core : MonoBehaviour {
 
 	
     /// <summary>
-    /// Release is judged against the first LongEnd in the lane. If none exists, Find returns a
-    /// default struct; the catch and the 100 keep the release unjudged.
+    /// Release is judged against the first LongEnd in the lane, only while a long note is held (its
+    /// body or end heads the lane). If none exists, Find returns a default struct; the catch and
+    /// the 100 keep the release unjudged.
     /// </summary>
     protected void buttonUpFuncWork(List<Constains.stage_note> inputList, Constains.stage_noteLR bt)
     {
@@ -350,7 +351,8 @@ public partial class Quest_Game_core : MonoBehaviour {
 			{
 			   interval = 100;
 			}
-            if (Mathf.Abs(interval) < stageData.musicMPB)
+            if (Mathf.Abs(interval) < stageData.musicMPB
+                && (inputList[0].type == Constains.stage_noteType.LongIng || inputList[0].type == Constains.stage_noteType.LongEnd))
             {
 				scoreCalculate(interval);
 				hitEffect(interval, bt);
