@@ -82,8 +82,8 @@ public class Scout_numberControl : MonoBehaviour {
 
 		//チケット部分を一桁（0）の時だけ左に補正
 		if( type==numberType.ticket && digitValue==1 ) {
-			// This uses the cost icon's captured local position as a world position for digit 0.
-			numberObject[0].transform.position = costObjectOriginPos + new Vector3(-numberObject[0].sprite.bounds.size.x,0);
+			// This shifts digit 0 one digit width left of its captured world position.
+			numberObject[0].transform.position = numberObjectOriginPos + new Vector3(-numberObject[0].sprite.bounds.size.x,0);
 		}
 	}
 
