@@ -847,6 +847,7 @@ public partial class ScriptEngine_Core : MonoBehaviour
             splitText[j] = CommonFunc.wrapLine(GameObject.Find("TextWindow_Text"), splitText[j], 1000.0f, false, 1.0f);
             outputText += splitText[j] + "\n";
         }
+        outputText = originalText + outputText;
 
         if (!isTextWindowOpen)
         {
@@ -888,9 +889,9 @@ public partial class ScriptEngine_Core : MonoBehaviour
                 charString += outputText[i];
                 GameObject.Find("TextWindow_Text").GetComponent<TextMesh>().text = charString;
 
-                // "i > originalTextlength" (not >=) means the first new character also appears
-                // without delay. With 10 old characters, waits start from index 11.
-                if (i > originalTextlength)
+                // "i >= originalTextlength" means only the old characters appear without delay.
+                // With 10 old characters, waits start from index 10.
+                if (i >= originalTextlength)
                 {
                     yield return new WaitForSeconds(textShowTime);
                 }
@@ -1674,9 +1675,8 @@ public partial class ScriptEngine_Core : MonoBehaviour
 
         yield return new WaitForSeconds(waitmsec);
 
-        // With ||, this condition is true for every value, so the else branch never runs, even for
-        // null or empty names.
-        if (fileName != null || fileName != string.Empty)
+        // For null or empty names the else branch hides the event picture.
+        if (fileName != null && fileName != string.Empty)
         {
             yield return StartCoroutine(GM.loadAssetBundle(fileName + ".unity3d"));
             AssetBundle ECGAsset = AssetBundleManager.getAssetBundle(fileName + ".unity3d", 1);
@@ -1701,14 +1701,14 @@ public partial class ScriptEngine_Core : MonoBehaviour
             if (!isSkip)
             {
                 float alpha = 0f;
-                // The loop condition starts false at alpha 0, so the fade never runs and the
-                // sprite keeps its previous colour.
-                while (alpha >= 1.0f)
+                // The sprite fades in from alpha 0 over actmsec and ends fully opaque.
+                while (alpha < 1.0f)
                 {
                     transformEventCG.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, alpha);
-                    alpha += Time.deltaTime * 1000 / actmsec;
+                    alpha += Time.deltaTime / actmsec;
                     yield return null;
                 }
+                transformEventCG.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1);
             }
 
             else
