@@ -46,7 +46,7 @@ public class ScriptEngine_SelectButton : CommonButton {
 				else
 				{
 					yield return StartCoroutine(GM.network(Constains.networkType.getConversation));
-					// On a network error nothing advances and the colliders stay disabled.
+					// On a network error nothing advances and both choices are re-enabled.
 					if(!GM.getNetworkError())
 					{
 						GM.GM.Gamedata.now_script_id = GM.GM.conversation.scene;
@@ -54,6 +54,12 @@ public class ScriptEngine_SelectButton : CommonButton {
 						SE_C.Hit();
 						currentState = State.Idle;
 						SE_C.isSelect = false;
+					}
+					else
+					{
+						currentState = State.Idle;
+						GameObject.Find("Select1_button").GetComponent<BoxCollider>().enabled = true;
+						GameObject.Find("Select2_button").GetComponent<BoxCollider>().enabled = true;
 					}
 				}
 			}
