@@ -216,6 +216,11 @@ public class SmoothMove : MonoBehaviour {
 								 		dragIngMousePositionBefore1f.y - dragIngMousePositionBefore3f.y, 
 								 		0f);
 			
+			if(isCameraMove) {
+				// Match the drag mapping: the camera moves opposite to the finger on x.
+				dragTranslate = new Vector3(-dragTranslate.x, dragTranslate.y, 0f);
+			}
+			
 			float dragSpeed = Mathf.Pow(dragTranslate.x, 2) + 
 							  Mathf.Pow(dragTranslate.y, 2);
 
@@ -237,10 +242,11 @@ public class SmoothMove : MonoBehaviour {
 			
 			if(limitPage) {
 				// Displacement of the fling target relative to where the drag began, plus the drag
-				// start; it is compared against limitPageMove to decide whether the page changes.
+				// start; its distance from the drag start is compared against limitPageMove to decide
+				// whether the page changes.
 				Vector3 dragLimitCalc = dragStartTransformPosition - transform.position + dragTranslateTemp;
 				
-				if(Mathf.Abs(dragLimitCalc.x) > limitPageMove || Mathf.Abs(dragLimitCalc.y) > limitPageMove) {
+				if(Mathf.Abs(dragLimitCalc.x - dragStartTransformPosition.x) > limitPageMove || Mathf.Abs(dragLimitCalc.y - dragStartTransformPosition.y) > limitPageMove) {
 					
 					if(dragLimitCalc.x < dragStartTransformPosition.x || dragLimitCalc.y < dragStartTransformPosition.y) {
 						CommonFunc.DebugLOG("IF OK : " + dragLimitCalc);
