@@ -570,9 +570,9 @@ public class audition_core : ScriptEngine_Core
 			}
 
 			isEndofFile = false;
-			// Passing the index makes only the first card of a fresh scene replace the XML. Later
-			// cards queue the start file behind the current one.
-			StartAudition(GM.GM.Gamedata.newCardsIndex);
+			// Passing the loop index makes only the first card of this scene load replace the XML.
+			// Later cards queue the start file behind the current one.
+			StartAudition(nowCharIndex);
 			while(!isEndofFile)
 			{
 				yield return null;
