@@ -28,6 +28,10 @@ public class characterList_barControl : MonoBehaviour {
 		originPos = barObject.transform.position;
 		maxYpos = originPos.y;
 	}
+
+	float barRows(int count, int perRow){
+		return Mathf.Max(1.0f, Mathf.Ceil((float)count / perRow));
+	}
 	
 	public void initCharacterListBar(float startY, float endY, string barType){
 
@@ -44,46 +48,46 @@ public class characterList_barControl : MonoBehaviour {
         switch (barType)
         {
             case "Office_secretary":
-                // Each case is 30 divided by rows of content, using integer division: 20 cards at
-                // 5 per row give 4 rows and ratio 7.5. Fewer items than one row make the divisor
-                // zero and throw.
-                ratio = 30.0f / (GameObject.Find("Office").GetComponent<office_secretary_core>().cardList.Count / 5);
+                // Each case is 30 divided by rows of content, counting a partial last row: 20 cards at
+                // 5 per row give 4 rows and ratio 7.5. At least one row is always counted, so the
+                // divisor is never zero.
+                ratio = 30.0f / barRows(GameObject.Find("Office").GetComponent<office_secretary_core>().cardList.Count, 5);
                 break;
 
             case "Office_friend":
-                ratio = 30.0f / (GameObject.Find("Office").GetComponent<office_friend_core>().friendList.Count / 5);
+                ratio = 30.0f / barRows(GameObject.Find("Office").GetComponent<office_friend_core>().friendList.Count, 5);
                 break;
 
             case "Office_album":
-                ratio = 30.0f / ((GameObject.Find("Office").GetComponent<office_album_main>().charCountTotal) / 14);
+                ratio = 30.0f / barRows(GameObject.Find("Office").GetComponent<office_album_main>().charCountTotal, 14);
                 break;
 
             case "Office_album_costume":
-                ratio = 30.0f / ((GameObject.Find("Office").GetComponent<office_album_character>().specialCostumeCount + 9) / 12);
+                ratio = 30.0f / barRows(GameObject.Find("Office").GetComponent<office_album_character>().specialCostumeCount + 9, 12);
                 break;
 
             case "Office_album_scenario":
-                ratio = 30.0f / (GM.GM.scenarioList.FindAll(x => x.character_id == GM.GM.Gamedata.now_select_album_character.ToString()).Count / 6);
+                ratio = 30.0f / barRows(GM.GM.scenarioList.FindAll(x => x.character_id == GM.GM.Gamedata.now_select_album_character.ToString()).Count, 6);
                 break;
 
             case "Produce":
-                ratio = 30.0f / (GM.GM.CardList.Count/ 5);
+                ratio = 30.0f / barRows(GM.GM.CardList.Count, 5);
                 break;
 
             case "Unit_core":
-                ratio = 30.0f / (GameObject.Find("Unit_core").GetComponent<unit_core>().cardList.Count / 5);
+                ratio = 30.0f / barRows(GameObject.Find("Unit_core").GetComponent<unit_core>().cardList.Count, 5);
                 break;
 
             case "Scout_List":
-                ratio = 30.0f / (GM.GM.scoutList.Count / 3);
+                ratio = 30.0f / barRows(GM.GM.scoutList.Count, 3);
                 break;
 
             case "Quest_Rare_List":
-                ratio = 30.0f / (GM.GM.rareQuestList.Count / 2);
+                ratio = 30.0f / barRows(GM.GM.rareQuestList.Count, 2);
                 break;
 
             case "News_List":
-                ratio = 30.0f / (GM.GM.newsList.Count / 3);
+                ratio = 30.0f / barRows(GM.GM.newsList.Count, 3);
                 break;
         }
 
@@ -104,13 +108,15 @@ public class characterList_barControl : MonoBehaviour {
         float fixValue = (listObject.transform.position.y * ((maxYpos - minYpos) / (listEndY - listStartY))) /2 ;
 		while(true){
             
-			// Clamping skips the yield, so the loop corrects position again in the same frame.
+			// Clamping waits for the end of the frame, then the loop checks the position again.
 			if(barObject.transform.position.y > maxYpos){
 				barObject.transform.position = new Vector3(barObject.transform.position.x, maxYpos, barObject.transform.position.z);
+				yield return new WaitForEndOfFrame();
 				continue;
 			}
 			else if(barObject.transform.position.y < minYpos){
 				barObject.transform.position = new Vector3(barObject.transform.position.x, minYpos, barObject.transform.position.z);
+				yield return new WaitForEndOfFrame();
 				continue;
 			}
 
