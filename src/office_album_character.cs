@@ -212,16 +212,16 @@ public class office_album_character : MonoBehaviour {
 	void setCostumeScroll ()
 	{
 		if (specialCostumeCount > 3) {
-			// Nine is added for the three fixed rows; with 4 extras costList is 13, giving 4 rows
-			// and a 540-high collider.
+			// Nine is added for the three fixed rows; with 4 extras costList is 13, giving 5 rows
+			// and a 675-high collider.
 			int costList = 9 + specialCostumeCount;
-			characterListSpot.GetComponent<BoxCollider> ().size = new Vector3 (550, Mathf.FloorToInt (costList / 3) * 135, 1);
-			characterListSpot.GetComponent<BoxCollider> ().center = new Vector3 ( 130, -(Mathf.FloorToInt (costList / 3) * 135) / 2, 0);
+			characterListSpot.GetComponent<BoxCollider> ().size = new Vector3 (550, Mathf.CeilToInt (costList / 3f) * 135, 1);
+			characterListSpot.GetComponent<BoxCollider> ().center = new Vector3 ( 130, -(Mathf.CeilToInt (costList / 3f) * 135) / 2, 0);
 			characterListSpot.GetComponent<SmoothMove> ().limitXStart = characterListSpot.transform.position.x;
 			characterListSpot.GetComponent<SmoothMove> ().limitXEnd = characterListSpot.transform.position.x;
 			characterListSpot.GetComponent<SmoothMove> ().limitYStart = characterListSpot.transform.position.y;
 			// Scroll range is rows minus one times 132, clamped to 0–30000.
-			characterListSpot.GetComponent<SmoothMove> ().limitYEnd = Mathf.Clamp ( characterListSpot.GetComponent<SmoothMove> ().limitYStart + ((Mathf.FloorToInt (costList/3) - 1) * 132), 0, 30000);
+			characterListSpot.GetComponent<SmoothMove> ().limitYEnd = Mathf.Clamp ( characterListSpot.GetComponent<SmoothMove> ().limitYStart + ((Mathf.CeilToInt (costList/3f) - 1) * 132), 0, 30000);
 			characterListBar.initCharacterListBar ( characterListSpot.GetComponent<SmoothMove> ().limitYStart,
 				characterListSpot.GetComponent<SmoothMove> ().limitYEnd,
 				"Office_album_costume" );
