@@ -129,7 +129,7 @@ public class office_main_core : MonoBehaviour {
 		
 		// exp 37 of 120 gives 30.833… → "30.83" → front 30, rear 83; the ratio is not clamped
 		// here, so a value over 99 is capped by the number display.
-		string[] expStr = string.Format("{0:00.00}", ((float)GM.GM.User.exp / (float)GM.GM.User.nextExp) * 100).Split('.');
+		string[] expStr = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:00.00}", ((float)GM.GM.User.exp / (float)GM.GM.User.nextExp) * 100).Split('.');
 		expFrontNumber.setNumberSprite(int.Parse(expStr[0]));
 		expRearNumber.setNumberSprite(int.Parse(expStr[1]));
 		
