@@ -121,7 +121,9 @@ public class office_secretary_core : MonoBehaviour {
 		yield return StartCoroutine (GM.network (Constains.networkType.postChangeSecretary, new string[]{ GM.GM.Gamedata.now_select_secretary.ToString () }));
 		if (!GM.getNetworkError ()) {
 			// List entries are found by GameObject name, which is the card id as a string.
-			GameObject.Find (beforeSecretary.ToString ()).GetComponent<CharacterListObject_core> ().isSecretary.enabled = false;
+			if (beforeSecretary != 0) {
+				GameObject.Find (beforeSecretary.ToString ()).GetComponent<CharacterListObject_core> ().isSecretary.enabled = false;
+			}
 			GameObject.Find (GM.GM.User.secretary_card.ToString ()).GetComponent<CharacterListObject_core> ().isSecretary.enabled = true;
 
 			yield return StartCoroutine (GM.setSDSprites (GM.GM.CardList.Find (x => x.id == GM.GM.User.secretary_card).card_id));
