@@ -130,9 +130,9 @@ public class produce_characterList : MonoBehaviour {
             {
                 barControl.gameObject.SetActive(false);
             }
-            // Index is taken in creation order from objectList, while positionList slots follow
-            // the sorted order.
-            int index = objectList.FindIndex(x => x.name == GM.GM.Gamedata.now_select_card.ToString());
+            // Index is taken in sorted order from cardList, matching the positionList slots
+            // assigned above.
+            int index = cardList.FindIndex(x => x.id.ToString() == GM.GM.Gamedata.now_select_card.ToString());
             if (index > 4)
             {
                 this.transform.position -= new Vector3(0, positionList[index].y);
