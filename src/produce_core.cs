@@ -574,8 +574,9 @@ public class produce_core : MonoBehaviour {//プロデュースコア
                     yield return new WaitForFixedUpdate();
                 }
                 // The collider is re-enabled only after the retry popup closes. If the last
-                // tier-up succeeded, this branch re-enables nothing and the collider stays as
-                // composeCards left it.
+                // tier-up succeeded, it is re-enabled at once with no popup.
+                buttonControl.setCollider(true);
+            } else {
                 buttonControl.setCollider(true);
             }
         } else {
