@@ -104,6 +104,7 @@ public class produce_costume_core : MonoBehaviour
         // for this character; otherwise the label is hidden.
         if(cardTree.Exists(delegate (Constains.cardtreeStruct x) { return x.card_id == characterID + "02"; }))
         {
+            costumeTexts[1].SetActive(true);
             costumeTexts[1].GetComponent<produce_numberControl>().setNumberSprite(cardTree.Find(delegate (Constains.cardtreeStruct x) { return x.card_id == characterID + "02"; }).level_lower_bound);
         }
         else
@@ -112,6 +113,7 @@ public class produce_costume_core : MonoBehaviour
         }
         if (cardTree.Exists(delegate (Constains.cardtreeStruct x) { return x.card_id == characterID + "03"; }))
         {
+            costumeTexts[2].SetActive(true);
             costumeTexts[2].GetComponent<produce_numberControl>().setNumberSprite(cardTree.Find(delegate (Constains.cardtreeStruct x) { return x.card_id == characterID + "03"; }).level_lower_bound);
         }
         else
@@ -211,18 +213,18 @@ public class produce_costume_core : MonoBehaviour
     private void setCostumeScroll()
     {
         // Nine is added so the count covers three base rows; for example 4 created slots give 13,
-        // 13/3 = 4 rows, 540 units high.
+        // 5 rows, 675 units high.
         int costumeLine = (9 + specialCostumeCount);
 
-        costumeListSpot.GetComponent<BoxCollider>().size = new Vector3(550, Mathf.FloorToInt(costumeLine / 3) * 135, 1);
+        costumeListSpot.GetComponent<BoxCollider>().size = new Vector3(550, Mathf.CeilToInt(costumeLine / 3f) * 135, 1);
 
-        costumeListSpot.GetComponent<BoxCollider>().center = new Vector3(130, -(Mathf.FloorToInt(costumeLine / 3) * 135) / 2, 0);
+        costumeListSpot.GetComponent<BoxCollider>().center = new Vector3(130, -(Mathf.CeilToInt(costumeLine / 3f) * 135) / 2, 0);
 
         costumeListSpot.GetComponent<SmoothMove>().limitXStart = costumeListSpot.transform.position.x;
         costumeListSpot.GetComponent<SmoothMove>().limitXEnd = costumeListSpot.transform.position.x;
         costumeListSpot.GetComponent<SmoothMove>().limitYStart = costumeListSpot.transform.position.y;
         // Scroll can travel one row fewer than the total, 132 per row, clamped to 0..30000.
-        costumeListSpot.GetComponent<SmoothMove>().limitYEnd = Mathf.Clamp(costumeListSpot.GetComponent<SmoothMove>().limitYStart + ((Mathf.FloorToInt(costumeLine / 3) - 1) * 132), 0, 30000);
+        costumeListSpot.GetComponent<SmoothMove>().limitYEnd = Mathf.Clamp(costumeListSpot.GetComponent<SmoothMove>().limitYStart + ((Mathf.CeilToInt(costumeLine / 3f) - 1) * 132), 0, 30000);
 
         if(specialCostumeCount > 3)
         {
