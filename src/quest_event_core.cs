@@ -133,7 +133,7 @@ public class quest_event_core : MonoBehaviour
         {
             GameObject member = Instantiate(partyObjectPrefab) as GameObject;
             member.transform.parent = this.partySpot;
-            member.transform.position = setItemObjectPosition(i);
+            member.transform.position = setItemObjectPosition(i) + (Vector2)(this.partySpot.position - listOriginPosition);
             this.userRankList.Add(member);
             yield return StartCoroutine(member.GetComponent<quest_event_rankObject>().initPartyObject(userList[i], i));
         }
