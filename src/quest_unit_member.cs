@@ -30,12 +30,9 @@ public class quest_unit_member : CommonButton {
 		selected = false;
 		clickEffect = false;
 		originPos = this.transform.localPosition;
-		if(unit.isRare)
-			questRare = GameObject.Find("Quest").GetComponent<quest_rare_core>();
-		else if(unit.isEvent)
-			questEvent = GameObject.Find("Quest").GetComponent<quest_event_core>();
-		else
-			questNormal = GameObject.Find("Quest").GetComponent<quest_normal_core>();
+		questRare = GameObject.Find("Quest").GetComponent<quest_rare_core>();
+		questEvent = GameObject.Find("Quest").GetComponent<quest_event_core>();
+		questNormal = GameObject.Find("Quest").GetComponent<quest_normal_core>();
 		lowMental.enabled = false;
 		GetComponent<BoxCollider>().enabled = false;
 	}
@@ -118,6 +115,7 @@ public class quest_unit_member : CommonButton {
 
 		// All three colliders stay off during the pop-in animation so taps cannot land mid-tween,
 		// about 0.4 seconds.
+		bool memberTappable = GetComponent<BoxCollider>().enabled;
 		GetComponent<BoxCollider>().enabled = false;
 		produceButton.GetComponent<BoxCollider>().enabled = false;
 		conversationButton.GetComponent<BoxCollider>().enabled = false;
@@ -135,7 +133,7 @@ public class quest_unit_member : CommonButton {
 		}
 		produceButton.GetComponent<BoxCollider>().enabled = true;
 		conversationButton.GetComponent<BoxCollider>().enabled = true;
-		GetComponent<BoxCollider>().enabled = true;
+		GetComponent<BoxCollider>().enabled = memberTappable;
 	}
 
 	public void setVisible(bool onoff){
