@@ -97,8 +97,8 @@ public class rollbook_core : MonoBehaviour
 
     IEnumerator InitTodayAttend()
     {
-        // Today's stamp is drawn only while count is below 28, so day 28 gets none here.
-        if (GM.GM.AttendanceInfo.count < 28)
+        // Today's stamp is drawn only while count is at most 28, the last slot.
+        if (GM.GM.AttendanceInfo.count <= 28)
         {
             if (GM.GM.AttendList.Contains(GM.GM.AttendList.Find(x => x.count == GM.GM.AttendanceInfo.count)))
             {
