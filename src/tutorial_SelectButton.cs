@@ -51,6 +51,8 @@ public class tutorial_SelectButton : CommonButton
                     // the warning.
                     currentState = State.Idle;
                     TE_C.isSelect = false;
+                    GameObject.Find("Select1_button").GetComponent<BoxCollider>().enabled = true;
+                    GameObject.Find("Select2_button").GetComponent<BoxCollider>().enabled = true;
 
                     GameObject tmpPopup = (GameObject)Instantiate(GM.popupPrefab);
                     tmpPopup.GetComponent<CommonPopupCore>().initPopup(CommonPopupCore.popupType.OK, "warning", "APが足りません。");
@@ -63,7 +65,7 @@ public class tutorial_SelectButton : CommonButton
                     if (!GM.getNetworkError())
                     {
                         // The script id is taken only when the conversation fetch succeeds; on
-                        // error nothing advances and the state stays as it is.
+                        // error nothing advances and both choices are re-enabled.
                         GM.GM.Gamedata.now_script_id = GM.GM.conversation.scene;
 
                         TE_C.nextXMLEnqueue(scriptTarget);
@@ -71,6 +73,12 @@ public class tutorial_SelectButton : CommonButton
 
                         currentState = State.Idle;
                         TE_C.isSelect = false;
+                    }
+                    else
+                    {
+                        currentState = State.Idle;
+                        GameObject.Find("Select1_button").GetComponent<BoxCollider>().enabled = true;
+                        GameObject.Find("Select2_button").GetComponent<BoxCollider>().enabled = true;
                     }
                 }
             }
