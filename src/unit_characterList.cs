@@ -100,9 +100,9 @@ public class unit_characterList : MonoBehaviour {
 			}else{
 				barControl.gameObject.SetActive(false);
 			}
-			// Rows are matched to the secretary card by name, which is the card id as a string; -1
-			// when that card has no row.
-			int listNum = objectList.FindIndex (x=>x.name == GM.GM.Gamedata.now_select_secretary.ToString ());
+			// The secretary card's slot is its place in the sorted cardList; -1 when that card has
+			// no row.
+			int listNum = cardList.FindIndex (x=>x.id.ToString () == GM.GM.Gamedata.now_select_secretary.ToString ());
 			// Rows 0 to 4 stay in view; for a later row the list shifts by that row's slot y.
 			if(listNum > 4){
 				transform.position -= new Vector3(0, positionList[listNum].y);
@@ -131,10 +131,10 @@ public class unit_characterList : MonoBehaviour {
 	public void moveSelectedMember(string id){
 		StartCoroutine(GameObject.Find(id).GetComponent<CharacterListObject_core>().setSelectedMove(true));
 				
-		int orderNum = objectList.FindIndex (x=>x.name == id);
+		int orderNum = cardList.FindIndex (x=>x.id.ToString () == id);
 		// Same rule as sortingList: only rows past index 4 scroll the list.
 		if(orderNum > 4){
-			transform.position = originPosition - new Vector3(0, positionList[objectList.FindIndex (x=>x.name == id)].y);
+			transform.position = originPosition - new Vector3(0, positionList[orderNum].y);
 		}else{
 			transform.position = originPosition;
 		}
