@@ -157,9 +157,9 @@ public class office_secretaryList : MonoBehaviour {
 			
 			barControl.initCharacterListBar(GetComponent<SmoothMove>().limitYStart, GetComponent<SmoothMove>().limitYEnd, "Office_secretary");
 			
-			// 選択位置調整
-			int selected = objectList.FindIndex(delegate(GameObject x) {
-																	return x.name == GM.GM.Gamedata.now_select_secretary.ToString();
+			// 選択位置調整: slots follow the sorted cardList, not the build order of objectList
+			int selected = cardList.FindIndex(delegate(Constains.cardStruct x) {
+																	return x.id == GM.GM.Gamedata.now_select_secretary;
 																});
 			
 			if(selected > 4)
