@@ -92,12 +92,12 @@ public class quest_number : MonoBehaviour
     }
 
     /// <summary>
-    /// Expects "a.b" and shows only the last digit of each part: slot 1 gets a's and slot 0 gets
-    /// b's. Input without a dot throws.
+    /// Expects "a.b" (or "a,b" where the locale writes a decimal comma) and shows only the last
+    /// digit of each part: slot 1 gets a's and slot 0 gets b's. Input without a separator throws.
     /// </summary>
     public void setRatioNumberSprite(string inputData)
     {
-        string[] dot = inputData.Split('.');
+        string[] dot = inputData.Split('.', ',');
 
         float firstNumber = float.Parse(dot[0]);
         float secondNumber = float.Parse(dot[1]);
