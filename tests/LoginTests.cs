@@ -137,6 +137,16 @@ public class LoginTests : TestHost
 		Assert.Matches("^[0-9a-f]{32}$", token);
 	}
 
+	// The join's encrypted JSON carries a nickname with a quote and a backslash as typed.
+	[Fact]
+	public void NicknameWithAQuoteAndABackslashIsSentAsTyped()
+	{
+		Join("A\"b\\c");
+		Assert.True(Run(() => Application.loadedLevelName == "scene_tutorial"));
+		string sent = CommonCrypt.DecryptString_Aes(Posted("user/new", "encryptedString")[0], "YOUR_AES_KEY_16B");
+		Assert.Equal("A\"b\\c", (string)System.Text.Json.Nodes.JsonNode.Parse(sent)["data"]["name"]);
+	}
+
 	[Fact]
 	public void EmptyNicknameIsRefusedBeforeTheServer()
 	{

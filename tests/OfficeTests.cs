@@ -434,6 +434,22 @@ public class OfficeTests : TestHost
 		Assert.Equal("201_icon", office.secretaryIcon.sprite.name);
 	}
 
+	// A player without a secretary (the server's 0) chooses a first one: no list row was marked before.
+	[Fact]
+	public void FirstSecretaryIsChosenByAPlayerWithoutOne()
+	{
+		lock (Server.S) Server.S["users"][0]["secretary_card_id"] = 0;
+		OpenOffice();
+		Open("officeButton_secretary", "scene_Office_secretary");
+		office_secretary_core secretary = GameObject.Find("Office").GetComponent<office_secretary_core>();
+		Host.Tap(GameObject.Find("2"));
+		Run(() => false, 60);
+		Host.Tap(secretary.changeButton);
+		Assert.True(Run(() => PopupText() == StringManager.getString("officeSecretary_0")));
+		Assert.Equal(2, GM.GM.User.secretary_card);
+		Assert.True(GameObject.Find("2").GetComponent<CharacterListObject_core>().isSecretary.enabled);
+	}
+
 	[Fact]
 	public void FriendFoundByNameIsFollowedAndThenInTheFriendList()
 	{

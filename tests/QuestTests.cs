@@ -433,6 +433,26 @@ public class QuestTests : TestHost
 		Assert.Equal(new[] { "3", "2", "2", "3", "False" }, new[] { sent["perfect"], sent["great"], sent["good"], sent["bad"], sent["full_combo"] });
 	}
 
+	// A release is judged only while a long note is held: the release of a plain tap, with a long note's end within a
+	// beat, leaves the next plain note to its own tap.
+	[Fact]
+	public void ReleasingAPlainTapLeavesTheNextNoteToItsOwnTap()
+	{
+		SetChart("L4,L4.25,L4.5,L4.75", "Normal,Normal,LongStart,LongEnd", 8);
+		LogInAsSeededUser();
+		PickNormalQuest();
+		Assert.True(Run(() => game != null && startButton.gameObject.activeSelf));
+		Host.Tap(startButton.gameObject);
+		Assert.True(Run(() => game.buttonL.GetComponent<BoxCollider>().enabled));
+		TapAt(game.buttonL, BeatTime(4));
+		Player.Step();
+		Assert.Equal(1, Combo());
+		TapAt(game.buttonL, BeatTime(4.25f));
+		Player.Step();
+		Assert.Equal(2, Combo());
+		Assert.Equal(10, HP());
+	}
+
 	// Every note missed: HP runs out, the game stops under the game-over screen; continuing pays the stand-in its
 	// prizms, fills HP and plays on to the end.
 	[Fact]
