@@ -1,4 +1,4 @@
-// Gift box, messages, vote and auction (issue 12): each scene as it holds its core, rows and popups, used by taps
+// Gift box, messages, vote and auction: each scene as it holds its core, rows and popups, used by taps
 // after seeded user 1 (Tester) logs in. Seed: three gifts (1000 gold, a stamina drink, 10 prisms), messages from
 // Friend and Rival, 100 activity points, a vote at 10 points a vote, an auction whose top bid is Rival's 20 prisms.
 using System.Collections.Generic;

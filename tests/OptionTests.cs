@@ -1,4 +1,4 @@
-// Options, help and voice download (issue 13): scene_Option (option_core with its volume knobs, buttons and the
+// Options, help and voice download: scene_Option (option_core with its volume knobs, buttons and the
 // password-check popup), scene_Help and scene_VoiceDownload as they hold their cores, used by taps. A login is
 // login_core's own: its start button logs in with login.data, as the game does on a later start.
 using System;

@@ -1,4 +1,4 @@
-// Shop and prism purchases (issue 11): the shop scenes as they hold shop_core, its tiles and popups, bought
+// Shop and prism purchases: the shop scenes as they hold shop_core, its tiles and popups, bought
 // through by taps; seeded user 1 has 50000 gold, 100 prisms and a 15% prism coupon.
 using System.Collections.Generic;
 using System.Linq;
