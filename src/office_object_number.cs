@@ -82,7 +82,7 @@ public class office_object_number : MonoBehaviour {
 		else if(inputData >= maxNumber)
 			inputData = (float)maxNumber;
 		
-		int length = ((long)System.Math.Floor((double)inputData)).ToString().Length;
+		int length = ((long)System.Math.Floor(inputData)).ToString().Length;
 		
 		for(int index = 0; index < numberObject.Length; ++index)
 		{
@@ -90,7 +90,7 @@ public class office_object_number : MonoBehaviour {
 			{
 				numberObject[index].enabled = true;
 				// Digit at index i is floor(n / 10^i) % 10; for 4025 index 2 gives 40 % 10 = 0.
-				numberObject[index].sprite = numberSprite[(int)((long)System.Math.Floor((double)(inputData / Mathf.Pow(10, index))) % 10)];
+				numberObject[index].sprite = numberSprite[(int)((long)System.Math.Floor(inputData / Mathf.Pow(10, index)) % 10)];
 			}
 			else
 			{
