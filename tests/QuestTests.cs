@@ -82,6 +82,17 @@ public class QuestTests : TestHost
 		Host.Tap(button.gameObject);
 	}
 
+	// A normal quest on this chart, logged in, picked and started by its button, until the game takes taps.
+	void PlayChart(string notes, string types, int beats)
+	{
+		SetChart(notes, types, beats);
+		LogInAsSeededUser();
+		PickNormalQuest();
+		Assert.True(Run(() => game != null && startButton.gameObject.activeSelf));
+		Host.Tap(startButton.gameObject);
+		Assert.True(Run(() => game.buttonL.GetComponent<BoxCollider>().enabled));
+	}
+
 	// Presses the button at time t and holds it until time t2.
 	void HoldAt(Quest_Game_Button button, float t, float t2)
 	{
@@ -400,12 +411,7 @@ public class QuestTests : TestHost
 	[Fact]
 	public void TapsAtEachTimingWindowsEdgeAreJudgedPerfectGreatGoodBad()
 	{
-		SetChart("L4,L8,L12,L16,L20,L24,L28,L32,L36,L38", "Normal,Normal,Normal,Normal,Normal,Normal,Normal,Normal,LongStart,LongEnd", 42);
-		LogInAsSeededUser();
-		PickNormalQuest();
-		Assert.True(Run(() => game != null && startButton.gameObject.activeSelf));
-		Host.Tap(startButton.gameObject);
-		Assert.True(Run(() => game.buttonL.GetComponent<BoxCollider>().enabled));
+		PlayChart("L4,L8,L12,L16,L20,L24,L28,L32,L36,L38", "Normal,Normal,Normal,Normal,Normal,Normal,Normal,Normal,LongStart,LongEnd", 42);
 		float mpb = GM.GM.Gamedata.nowPlayStage.musicMPB;
 		// early (+) or late (-) by a share of the beat (0.5 s): just inside and just outside each window's edge
 		float[] offsets = { 0.23f, -0.27f, 0.32f, -0.35f, 0.48f, -0.52f, 0.98f, 1.02f };
@@ -438,12 +444,7 @@ public class QuestTests : TestHost
 	[Fact]
 	public void ReleasingAPlainTapLeavesTheNextNoteToItsOwnTap()
 	{
-		SetChart("L4,L4.25,L4.5,L4.75", "Normal,Normal,LongStart,LongEnd", 8);
-		LogInAsSeededUser();
-		PickNormalQuest();
-		Assert.True(Run(() => game != null && startButton.gameObject.activeSelf));
-		Host.Tap(startButton.gameObject);
-		Assert.True(Run(() => game.buttonL.GetComponent<BoxCollider>().enabled));
+		PlayChart("L4,L4.25,L4.5,L4.75", "Normal,Normal,LongStart,LongEnd", 8);
 		TapAt(game.buttonL, BeatTime(4));
 		Player.Step();
 		Assert.Equal(1, Combo());
