@@ -419,14 +419,14 @@ public class GameManager : MonoBehaviour, FiveRocksActionRequestHandler
 
     #region 버전체크
     /// <summary>
-    /// Returns true when the local versionCode sorts before the server version, which means an
-    /// update is needed. This uses a culture string compare, not a numeric one. For example,
-    /// "1.2.0" against "1.3.0" gives true.
+    /// Returns true when the local versionCode is older than the server version, which means an
+    /// update is needed. The parts compare as numbers. For example, "1.2.0" against "1.3.0" gives
+    /// true, and "1.10.0" against "1.9.0" gives false.
     /// </summary>
     public bool VersionCkeck()
     {
         bool isDifferent = false;
-        if (string.Compare(versionCode, currentVersion.version) < 0)
+        if (new Version(versionCode) < new Version(currentVersion.version))
             isDifferent = true;
         return isDifferent;
     }

@@ -31,4 +31,12 @@ public class BootTests : TestHost
 		Assert.False(GM.initialized);
 		Assert.DoesNotContain(Server.Requests, r => r.StartsWith("GET loading"));
 	}
+
+	[Fact]
+	public void GameVersionWithATwoDigitPartIsNotOlderThanAOneDigitOne()
+	{
+		lock (Server.S) Server.S["version"]["version"] = "1.9.0";
+		Boot(versionCode: "1.10.0");
+		Assert.True(GM.initialized);
+	}
 }

@@ -44,12 +44,14 @@ public class TestHost : IDisposable
 		Player.LevelLoaded += Host.OnLevelLoaded;
 	}
 
-	// scene_Intro with the GAMEMASTER, the data-charge popup tapped away, run until scene_Logo.
-	public void Boot(bool untilLogo = true)
+	// scene_Intro with the GAMEMASTER (of the given version, if one is given), the data-charge popup tapped away, run
+	// until scene_Logo.
+	public void Boot(bool untilLogo = true, string versionCode = null)
 	{
 		Application.LoadLevel("scene_Intro");
 		Player.Step();
 		GM = Host.CreateGameMaster();
+		if (versionCode != null) GM.versionCode = versionCode;
 		Run(() => GameObject.FindGameObjectWithTag("Popup") != null || GM.initialized);
 		GameObject popup = GameObject.FindGameObjectWithTag("Popup");
 		if (popup != null && untilLogo) Host.Tap(popup.GetComponent<CommonPopupCore>().buttonAccept);
