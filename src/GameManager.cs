@@ -801,8 +801,8 @@ public class GameManager : MonoBehaviour, FiveRocksActionRequestHandler
         }
         networkQueue.Enqueue(netType);
 
-        // The loop repeats while networkRetrySwitch is set. A success clears it, so a retry runs
-        // the same netType with the same values again.
+        // The loop repeats while networkRetrySwitch is set. A success or a non-timeout error clears
+        // it, so a retry runs the same netType with the same values again.
         do
         {
             setNetworkWorkingObject(true);
@@ -1128,7 +1128,8 @@ public class GameManager : MonoBehaviour, FiveRocksActionRequestHandler
                 }
                 else
                 {
-                    // A non-timeout error is shown once with OK only and is not retried.
+                    // A non-timeout error is shown once with OK only and is not retried, even after a retry.
+                    networkRetrySwitch = false;
                     if (onLoadType(netType))
                     {
                         errorPopup.GetComponent<CommonPopupCore>().initPopup(CommonPopupCore.popupType.OK, "warning", getNetworkErrorMessage(), "popLoadScene");

@@ -182,6 +182,25 @@ public class LoginTests : TestHost
 		Assert.False(File.Exists(CommonFunc.pathForDocumentsFile("login.data")));
 	}
 
+	// A request that timed out (NetworkManager.CheckTimeOut sets networkTimeOUT) offers Retry; a retry that the server
+	// refuses shows its error once and ends the request.
+	[Fact]
+	public void RetryAfterATimeoutThatTheServerRefusesShowsItsErrorOnce()
+	{
+		ToLoginScreen();
+		Tap(loginScene.continueButton);
+		TypeIntoFields("tester@example.com", "wrong");
+		GM.networkTimeOUT = true;
+		Tap(loginScene.loginButton);
+		CommonPopupCore retry = GameObject.FindGameObjectWithTag("Popup").GetComponent<CommonPopupCore>();
+		Assert.Equal("network_Retry", retry.buttonAccept.GetComponent<CommonPopupButton>().menuFunc);
+		Tap(retry.buttonAccept.transform);
+		Run(() => false, 120);
+		Assert.Equal(2, LoginRequests());
+		Assert.Single(GameObject.FindGameObjectsWithTag("Popup"));
+		Assert.Equal("Wrong email or password.", PopupText());
+	}
+
 	// The tutorial's player taps only what each step leaves free: a talk, the object a blocker frees (tapped where it
 	// is, through the blocker's hole), the popup a blocked screen waits on, or a screen's own button where no blocker is.
 	void Talk()
